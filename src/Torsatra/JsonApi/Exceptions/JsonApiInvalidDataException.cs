@@ -1,0 +1,11 @@
+using System;
+
+namespace Torsatra.JsonApi.Exceptions
+{
+	public class JsonApiInvalidDataException : Exception
+	{
+		public JsonApiInvalidDataException(string message) : base(message)
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Torsatra.JsonApi.Exceptions
+{
+	public class JsonApiTypeNotFoundException : Exception
+	{
+		public JsonApiTypeNotFoundException(string message) : base(message)
+		{
+		}
+	}
+}
