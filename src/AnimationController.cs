@@ -307,13 +307,13 @@ public class AnimationController : MonoBehaviour
         var easeVal = 0f;
         switch (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.easing)
         {
-            case (int)Constants.EASING_STATES.COSINE:
+            case (int)AnimationEasing.Cosine:
                 easeVal = (Mathf.Cos(2f * value * Mathf.PI) + 1f) / 2f;
                 break;
-            case (int)Constants.EASING_STATES.SINE:
+            case (int)AnimationEasing.Sine:
                 easeVal = (1f - Mathf.Sin(value * Mathf.PI));
                 break;
-            case (int)Constants.EASING_STATES.LINEAR:
+            case (int)AnimationEasing.Linear:
                 easeVal = 2f * Mathf.Abs(0.5f - value);
                 break;
             default:

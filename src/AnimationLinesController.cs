@@ -108,7 +108,7 @@ public class AnimationLinesController : MonoBehaviour
             // Snapshot taken before the new line is saved, so undo returns to the state without
             // it.
             this.UpdateUndoData();
-            Torsatra.Settings.Settings.Instance.AnimationPointsColor();
+            PicAnimate.Settings.Settings.Instance.AnimationPointsColor();
         }
         else
         {
@@ -393,7 +393,7 @@ public class AnimationLinesController : MonoBehaviour
         {
             this.lineData = new LineData() { lines = new List<Line>() };
         }
-        Torsatra.Settings.Settings.Instance.AnimationPointsColor();
+        PicAnimate.Settings.Settings.Instance.AnimationPointsColor();
 
     }
 }

@@ -45,7 +45,7 @@ public class DefaultGalleryProject : MonoBehaviour
             return;
         }
         // Entries of any type other than SAVED get the Unfinished_ prefix on the name passed on.
-        string projectName = (m_ProjectType == ProjectType.SAVED ? string.Empty : UNFINISHED) + m_ProjectName;
+        string projectName = (m_ProjectType == ProjectType.FINISHED ? string.Empty : UNFINISHED) + m_ProjectName;
         OnProjectSelect.Invoke(projectName, m_ProjectTexture);
     }
 }

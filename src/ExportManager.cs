@@ -85,8 +85,8 @@ public class ExportManager : MonoBehaviour
 
         ExportProgressBarPanel.Instance.SetProgressInfo("Creating a sequence of frames…");
 
-        bool savedIsPreviewTracker = Torsatra.Settings.Settings.Instance.IsPreviewTracks;
-        Torsatra.Settings.Settings.Instance.IsPreviewTracks = false;
+        bool savedIsPreviewTracker = PicAnimate.Settings.Settings.Instance.IsPreviewTracks;
+        PicAnimate.Settings.Settings.Instance.IsPreviewTracks = false;
         MeshController.Instance.NeedMeshForAnimation(true, MeshController.Instance.RedLines.mesh);
         LayersController.Instance.OriginGameObject.SetActive(false);
         TypeToolPanel.Instance.OnValueChanged(true);
@@ -96,7 +96,7 @@ public class ExportManager : MonoBehaviour
         Directory.CreateDirectory(frameSequenceDirectoryPath);
         yield return GenerateFrameSequence(dataToExport);
         LayersController.Instance.OriginGameObject.SetActive(true);
-        Torsatra.Settings.Settings.Instance.IsPreviewTracks = savedIsPreviewTracker;
+        PicAnimate.Settings.Settings.Instance.IsPreviewTracks = savedIsPreviewTracker;
 
         if(dataToExport.FileType == ExportFileType.JPEG_SEQ || dataToExport.FileType == ExportFileType.PNG_SEQ)
         {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using Torsatra.ProjectGallery;
+using PicAnimate.ProjectGallery;
 
 /// <summary>
 /// Singleton that owns the folder list and keeps two tile lists (default and simple) in step with
@@ -200,7 +200,7 @@ public class FoldersManager : MonoBehaviour {
 
 		GalleryFolderPrefab galleryFolderComponent = galleryFolderPrefab.GetComponent<GalleryFolderPrefab>();
 		if (galleryFolderComponent != null) {
-			galleryFolderComponent.SetFolderInfo(galleryFolder.folderID, galleryFolder.folderName, ProjectsGalleryExplorer.Instance.DefaultScrollRect);
+			galleryFolderComponent.SetFolderInfo(galleryFolder.folderID, galleryFolder.folderName, ProjectsGalleryExplorer.Instance.DefaultScroolRect);
 			galleryFolderComponent.UpdateProjectsCount(galleryFolder.filesIDs == null ? 0 : galleryFolder.filesIDs.Count);
 
 			defaultFolderPrefabsList.Add(galleryFolderComponent);
@@ -211,7 +211,7 @@ public class FoldersManager : MonoBehaviour {
 
 		SimpleGalleryFolderPrefab simpleFolderComponent = simpleFolderPrefabObj.GetComponent<SimpleGalleryFolderPrefab>();
 		if (simpleFolderComponent != null) {
-			simpleFolderComponent.SetElementInfo(galleryFolder.folderID, galleryFolder.folderName, ProjectsGalleryExplorer.Instance.SimpleScrollRect);
+			simpleFolderComponent.SetElementInfo(galleryFolder.folderID, galleryFolder.folderName, ProjectsGalleryExplorer.Instance.SimpleScroolRect);
 			simpleFolderComponent.SetCreationTime(galleryFolder.createTime);
 
 			simpleFolderPrefabsList.Add(simpleFolderComponent);

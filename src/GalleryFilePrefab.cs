@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Torsatra.ProjectGallery;
+using PicAnimate.ProjectGallery;
 
 public class GalleryFilePrefab : GalleryElement {
 	[Header("")]

@@ -19,6 +19,46 @@ public class VidelloProjectList
 }
 
 /// <summary>
+/// Raised with the parsed project list.
+/// </summary>
+[System.Serializable]
+public class VidelloRequestResult : UnityEvent<VidelloProjectList>
+{
+}
+
+/// <summary>
+/// Raised with the error text of a failed request.
+/// </summary>
+[System.Serializable]
+public class VidelloErrorResult : UnityEvent<string>
+{
+}
+
+/// <summary>
+/// Answer of the file host: the link to the uploaded file.
+/// </summary>
+[System.Serializable]
+public class UploadVideoResult
+{
+    public string link;
+}
+
+/// <summary>
+/// Error answer of the video platform, e.g. {"metadata":{"error":"..."}}.
+/// </summary>
+[System.Serializable]
+public class VidelloError
+{
+    [System.Serializable]
+    public class Metadata
+    {
+        public string error;
+    }
+
+    public Metadata metadata;
+}
+
+/// <summary>
 /// Talks to the video platform's project API with form posts. Results and errors reach callers only
 /// through the three events below, never as return values.
 /// </summary>

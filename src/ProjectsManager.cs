@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Torsatra.ProjectGallery;
+using PicAnimate.ProjectGallery;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -129,7 +129,7 @@ public class ProjectsManager : MonoBehaviour
         var addElement = fileElement.GetComponent<GalleryFilePrefab>();
         if (addElement != null)
         {
-            addElement.SetFileInfo(galleryFile.projectID, galleryFile.projectName, galleryFile.projectTexture, ProjectsGalleryExplorer.Instance.DefaultScrollRect);
+            addElement.SetFileInfo(galleryFile.projectID, galleryFile.projectName, galleryFile.projectTexture, ProjectsGalleryExplorer.Instance.DefaultScroolRect);
             defaultProjectPrefabsList.Add(addElement);
         }
 
@@ -140,7 +140,7 @@ public class ProjectsManager : MonoBehaviour
         var simpleElement = fileSimpleElement.GetComponent<SimpleGalleryFilePrefab>();
         if (simpleElement != null)
         {
-            simpleElement.SetElementInfo(galleryFile.projectID, galleryFile.projectName, ProjectsGalleryExplorer.Instance.SimpleScrollRect);
+            simpleElement.SetElementInfo(galleryFile.projectID, galleryFile.projectName, ProjectsGalleryExplorer.Instance.SimpleScroolRect);
             simpleElement.SetCreationTime(galleryFile.createTime);
             simpleProjectPrefabsList.Add(simpleElement);
         }

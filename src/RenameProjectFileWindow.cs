@@ -1,4 +1,4 @@
-using Torsatra.ProjectGallery;
+using PicAnimate.ProjectGallery;
 using UnityEngine;
 using UnityEngine.UI;
 

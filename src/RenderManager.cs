@@ -172,29 +172,7 @@ public class RenderManager : MonoBehaviour
 
     private void Scaled(Texture2D src, int width, int height, ref Texture2D result)
     {
-        Rect texR = new Rect(0, 0, width, height);
-
-        Gpu_scale(src, width, height, FilterMode.Trilinear);
-
-        // Resize keeps result at the requested size, and ReadPixels with mipmaps also rebuilds its
-        // mip chain.
-        result.Resize(width, height);
-        result.ReadPixels(texR, 0, 0, true);
-    }
-
-    private void Gpu_scale(Texture2D src, int width, int height, FilterMode fmode)
-    {
-        src.filterMode = fmode;
-        // Apply(true) uploads the texture with mipmaps so trilinear filtering can use them.
-        src.Apply(true);
-
-        Graphics.SetRenderTarget(scaleRenderTexture);
-
-        // Pixel space is mapped to 0..1 with Y flipped, so the unit rectangle fills the whole
-        // target.
-        GL.LoadPixelMatrix(0, 1, 1, 0);
-        GL.Clear(true, true, new Color(0.0f, 0.0f, 0.0f, 0.0f));
-        Graphics.DrawTexture(new Rect(0, 0, 1, 1), src);
+        TextureScaler.Scale(src, width, height, FilterMode.Trilinear, scaleRenderTexture, result);
     }
 
     private void OnDestroy()

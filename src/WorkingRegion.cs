@@ -1,4 +1,3 @@
-using Loader_NS;
 using UnityEngine;
 using UnityEngine.UI;
 

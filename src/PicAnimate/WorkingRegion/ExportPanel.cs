@@ -337,46 +337,46 @@ namespace PicAnimate.WorkingRegion {
 
                 switch (CropMasking.Instance.CropPreset)
                 {
-                    case (int)Constants.CROP_TYPE.ORIGINAL:
-                    case (int)Constants.CROP_TYPE.CUSTOM:
-                    case (int)Constants.CROP_TYPE.SQUARE:
-                    case (int)Constants.CROP_TYPE.FREE:
+                    case Constants.CROP_TOOL_PANEL_ORIGINAL_CROP_INDEX:
+                    case Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX:
+                    case Constants.CROP_TOOL_PANEL_4_3_CROP_INDEX:
+                    case Constants.CROP_TOOL_PANEL_FREE_CROP_INDEX:
                         widthInput.text = Mathf.FloorToInt(widthT).ToString();
                         heightInput.text = Mathf.FloorToInt(heightT).ToString();
                         break;
-                    case (int)Constants.CROP_TYPE.BANNER:
+                    case Constants.CROP_TOOL_PANEL_FACEBOOK_CROP_INDEX:
                         widthInput.text = "820";
                         heightInput.text = "312";
                         break;
-                    case (int)Constants.CROP_TYPE.YOUTUBE:
+                    case Constants.CROP_TOOL_PANEL_720_CROP_INDEX:
                         widthInput.text = "1280";
                         heightInput.text = "720";
                         break;
-                    case (int)Constants.CROP_TYPE.YOUTUBE_SHORT:
+                    case Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX:
                         widthInput.text = "720";
                         heightInput.text = "1080";
                         break;
-                    case (int)Constants.CROP_TYPE.FULL_HD:
+                    case Constants.CROP_TOOL_PANEL_1080_CROP_INDEX:
                         widthInput.text = "1920";
                         heightInput.text = "1080";
                         break;
-                    case (int)Constants.CROP_TYPE.FULL_HD_PORTRAIT:
+                    case Constants.CROP_TOOL_PANEL_1080_PORTRAIT_CROP_INDEX:
                         widthInput.text = "1080";
                         heightInput.text = "1920";
                         break;
-                    case (int)Constants.CROP_TYPE.FOUR_TO_K:
+                    case Constants.CROP_TOOL_PANEL_4K_CROP_INDEX:
                         widthInput.text = "3840";
                         heightInput.text = "2160";
                         break;
-                    case (int)Constants.CROP_TYPE.FOUR_TO_K_PORTRAIT:
+                    case Constants.CROP_TOOL_PANEL_4K_PORTRAIT_CROP_INDEX:
                         widthInput.text = "2160";
                         heightInput.text = "3840";
                         break;
-                    case (int)Constants.CROP_TYPE.HD_SQUARE:
+                    case Constants.CROP_TOOL_PANEL_SQUARE_720_CROP_INDEX:
                         widthInput.text = "720";
                         heightInput.text = "720";
                         break;
-                    case (int)Constants.CROP_TYPE.FULL_HD_SQUARE:
+                    case Constants.CROP_TOOL_PANEL_SQUARE_1080_CROP_INDEX:
                         widthInput.text = "1080";
                         heightInput.text = "1080";
                         break;

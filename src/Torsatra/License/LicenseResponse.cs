@@ -19,7 +19,7 @@ namespace Torsatra.License
 		public string LicenseKey { get; private set; }
 		public LicenseResponseStatus Code { get; private set; }
         [JsonApiAttribute("message", StringComparison.Ordinal)]
-        public string Message { get; private set; }
+        public string Message { get; set; }
 		[JsonApiAttribute("activation_code", StringComparison.Ordinal)]
 		public string ActivationCode { get; private set; }
 		[JsonApiAttribute("scheme_id", StringComparison.Ordinal)]

@@ -9,15 +9,15 @@ namespace Torsatra.Pixabay {
 	/// </summary>
 	public class ImageResponse {
 		// General
-		[PublicAPI, JsonApi("total")]
+		[PublicAPI, JsonApiAttribute("total")]
 		public int Total;
-		[PublicAPI, JsonApi("totalHits")]
+		[PublicAPI, JsonApiAttribute("totalHits")]
 		public int TotalHits;
 		/// <summary>
 		/// Hits keeps the decoded entries as untyped objects. The typed ImageHit values go in
 		/// HitValues, which starts empty and is not filled by this class.
 		/// </summary>
-		[PublicAPI, JsonApi("hits")]
+		[PublicAPI, JsonApiAttribute("hits")]
 		public List<object> Hits;
 
 		/// <summary>
@@ -29,90 +29,90 @@ namespace Torsatra.Pixabay {
 		/// One result entry. The URL fields point to different sizes of the same image.
 		/// </summary>
 		public class ImageHit {
-			[PublicAPI, JsonApi("id")]
+			[PublicAPI, JsonApiAttribute("id")]
 			public int Id;
 
-			[PublicAPI, JsonApi("pageURL")]
+			[PublicAPI, JsonApiAttribute("pageURL")]
 			public string PageUrl;
 			
-			[PublicAPI, JsonApi("type")]
+			[PublicAPI, JsonApiAttribute("type")]
 			public string ImageType;
 
-			[PublicAPI, JsonApi("tags")]
+			[PublicAPI, JsonApiAttribute("tags")]
 			public string Tags;
 
 			// Preview
-			[PublicAPI, JsonApi("previewURL")]
+			[PublicAPI, JsonApiAttribute("previewURL")]
 			public string PreviewUrl;
 
-			[PublicAPI, JsonApi("previewWidth")]
+			[PublicAPI, JsonApiAttribute("previewWidth")]
 			public int PreviewWidth;
 
-			[PublicAPI, JsonApi("previewHeight")]
+			[PublicAPI, JsonApiAttribute("previewHeight")]
 			public int PreviewHeight;
 
 			// WebFormatImage
-			[PublicAPI, JsonApi("webformatURL")]
+			[PublicAPI, JsonApiAttribute("webformatURL")]
 			public string WebFormatUrl;
 
-			[PublicAPI, JsonApi("webformatWidth")]
+			[PublicAPI, JsonApiAttribute("webformatWidth")]
 			public int WebFormatWidth;
 
-			[PublicAPI, JsonApi("webformatHeight")]
+			[PublicAPI, JsonApiAttribute("webformatHeight")]
 			public int WebFormatHeight;
 
 			// Large image
-			[PublicAPI, JsonApi("largeImageURL")]
+			[PublicAPI, JsonApiAttribute("largeImageURL")]
 			public string LargeImageUrl;
 
 			// FullHDImage
-			[PublicAPI, JsonApi("fullHDURL")]
+			[PublicAPI, JsonApiAttribute("fullHDURL")]
 			public string FullHdUrl;
 
 			// Vector image
-			[PublicAPI, JsonApi("vectorURL")]
+			[PublicAPI, JsonApiAttribute("vectorURL")]
 			public string VectorUrl;
 
 			// Image with maximum size
-			[PublicAPI, JsonApi("imageURL")]
+			[PublicAPI, JsonApiAttribute("imageURL")]
 			public string ImageUrl;
 
-			[PublicAPI, JsonApi("imageWidth")]
+			[PublicAPI, JsonApiAttribute("imageWidth")]
 			public int ImageWidth;
 
-			[PublicAPI, JsonApi("imageHeight")]
+			[PublicAPI, JsonApiAttribute("imageHeight")]
 			public int ImageHeight;
 
 			/// <summary>
 			/// Long, unlike the other numbers, so sizes beyond the int range fit.
 			/// </summary>
-			[PublicAPI, JsonApi("imageSize")]
+			[PublicAPI, JsonApiAttribute("imageSize")]
 			public long ImageSize;
 
 			// Popularity
-			[PublicAPI, JsonApi("views")]
+			[PublicAPI, JsonApiAttribute("views")]
 			public int Views;
 
-			[PublicAPI, JsonApi("downloads")]
+			[PublicAPI, JsonApiAttribute("downloads")]
 			public int Downloads;
 
-			[PublicAPI, JsonApi("favorites")]
+			[PublicAPI, JsonApiAttribute("favorites")]
 			public int Favorites;
 		
-			[PublicAPI, JsonApi("likes")]
+			[PublicAPI, JsonApiAttribute("likes")]
 			public int Likes;
 
-			[PublicAPI, JsonApi("comments")]
+			[PublicAPI, JsonApiAttribute("comments")]
 			public int Comments;
 		
 			// Author
-			[PublicAPI, JsonApi("user_id")]
+			[PublicAPI, JsonApiAttribute("user_id")]
 			public int UserId;
 
-			[PublicAPI, JsonApi("user")]
+			[PublicAPI, JsonApiAttribute("user")]
 			public string User;
 		
-			[PublicAPI, JsonApi("userImageURL")]
+			[PublicAPI, JsonApiAttribute("userImageURL")]
 			public string UserImageUrl;
 		}
 	}

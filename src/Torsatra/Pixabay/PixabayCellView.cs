@@ -1,5 +1,4 @@
 using System;
-using Torsatra.Extension;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

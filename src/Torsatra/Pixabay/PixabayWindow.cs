@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using Torsatra.Tutorial;
 using UnityEngine;
 
 namespace Torsatra.Pixabay {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using JetBrains.Annotations;
-using Torsatra.Async;
 using Torsatra.UI;
 using SFB;
 using UniRx;

@@ -7,6 +7,6 @@ namespace Torsatra.UI
         /// <summary>
         /// Sets the single button's label and its click action.
         /// </summary>
-        IOneDialogButtonDialogMessageBuilder SetButtonData(string name, Action action);
+        IOneDialogButtonDialogMessageBuilder SetButtonData(string name, Action action = null);
     }
 }

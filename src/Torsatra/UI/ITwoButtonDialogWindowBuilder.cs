@@ -7,6 +7,6 @@ namespace Torsatra.UI
         /// <summary>
         /// The index chooses which of the two buttons gets this label and action.
         /// </summary>
-        ITwoButtonDialogWindowBuilder SetButtonData(int index, string name, Action action);
+        ITwoButtonDialogWindowBuilder SetButtonData(int index, string name, Action action = null);
     }
 }

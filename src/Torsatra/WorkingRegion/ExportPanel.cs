@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JetBrains.Annotations;
+using PicAnimate.WorkingRegion;
 using Torsatra.AmemberProduct;
 using Torsatra.UI;
 using SFB;

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace Torsatra.Utils
+{
+	/// <summary>
+	/// Keeps values by key in memory; Put overwrites.
+	/// </summary>
+	public class SimpleCache
+	{
+		private readonly Dictionary<string, object> items = new Dictionary<string, object>();
+
+		public bool Contains(string key)
+		{
+			return items.ContainsKey(key);
+		}
+
+		public void Put(string key, object value)
+		{
+			items[key] = value;
+		}
+
+		public object Get(string key)
+		{
+			object value;
+			return items.TryGetValue(key, out value) ? value : null;
+		}
+	}
+}

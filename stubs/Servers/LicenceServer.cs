@@ -1,0 +1,17 @@
+// Stand-in for the licence server (softsale API, current and legacy paths): it knows no key,
+// so it refuses every check, activation and deactivation.
+namespace Stubs.Servers
+{
+    public static class LicenceServer
+    {
+        public static string Answer(string path)
+        {
+            if (path.EndsWith("/deactivate"))
+            {
+                return "{\"code\":\"other_error\",\"message\":\"Deactivation refused: no activation of this key is known.\"}";
+            }
+
+            return "{\"code\":\"license_not_found\",\"message\":\"The license key was not found.\"}";
+        }
+    }
+}

@@ -1,0 +1,84 @@
+// Stand-in for the outside servers the program calls: one loopback HTTP listener that answers
+// under STUBS_SERVER, where the WWW stand-in sends a request for https://<host><path> as
+// STUBS_SERVER/<host><path>. Each service is a small class beside this one.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace Stubs.Servers
+{
+    public class StubServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public string Url { get; private set; }
+
+        public static StubServer Start()
+        {
+            return new StubServer();
+        }
+
+        private StubServer()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            Url = "http://127.0.0.1:" + port;
+            listener.Prefixes.Add(Url + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        private static void Answer(HttpListenerContext context)
+        {
+            string body;
+            using (StreamReader reader = new StreamReader(context.Request.InputStream))
+            {
+                body = reader.ReadToEnd();
+            }
+
+            string path = context.Request.Url.AbsolutePath;
+            int status = 200;
+            string answer = string.Empty;
+            if (path.Contains("/softsale/api/"))
+            {
+                answer = LicenceServer.Answer(path);
+            }
+
+            byte[] bytes = Encoding.UTF8.GetBytes(answer);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+}
