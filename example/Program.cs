@@ -39,16 +39,16 @@ public static class Program
     private static void Settle()
     {
         string screen = Screen();
-        for (int i = 0; i < 20 && !Host.QuitRequested; i++)
+        for (int still = 0; still < 25 && !Host.QuitRequested; still++)
         {
-            Host.RunFrames(15);
-            string now = Screen();
-            if (now == screen && i > 0)
-            {
-                break;
-            }
-            screen = now;
+            Host.RunFrames(3);
             System.Threading.Thread.Sleep(20);
+            string now = Screen();
+            if (now != screen)
+            {
+                screen = now;
+                still = 0;
+            }
         }
 
         if (printed != screen)
@@ -58,32 +58,26 @@ public static class Program
         }
     }
 
-    /// <summary>The texts of each active window: the children of the canvas and the popups.</summary>
+    /// <summary>The texts of each active window: a child of the canvas, or a popup.</summary>
     private static string Screen()
     {
         var windows = new List<Transform>();
-        foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+        var texts = new Dictionary<Transform, List<string>>();
+        foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)))
         {
-            if (root.name == "Canvas")
+            Transform window = text.transform;
+            while (window.parent != null && window.parent.name != "Canvas")
             {
-                windows.AddRange(root.Cast<Transform>());
+                window = window.parent;
             }
-            else
+            if (!texts.ContainsKey(window))
             {
-                windows.Add(root);
+                windows.Add(window);
+                texts[window] = new List<string>();
             }
+            texts[window].Add(text.text);
         }
-
-        var lines = new List<string>();
-        foreach (var window in windows.Where(w => w.gameObject.activeInHierarchy))
-        {
-            var texts = window.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
-            if (texts.Length > 0)
-            {
-                lines.Add("[" + window.name + "] " + string.Join(" | ", texts));
-            }
-        }
-        return string.Join(Environment.NewLine, lines) + Environment.NewLine + "----";
+        return string.Concat(windows.Select(w => "[" + w.name + "] " + string.Join(" | ", texts[w]) + Environment.NewLine)) + "----";
     }
 
     private static void Run(string line)
@@ -91,6 +85,8 @@ public static class Program
         string[] words = line.Split(' ', 3);
         switch (words[0])
         {
+            case "":
+                break;
             case "click":
                 Find<Button>(words[1])?.onClick.Invoke();
                 break;

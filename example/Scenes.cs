@@ -139,10 +139,11 @@ public static class Scenes
         }
         else
         {
+            elementButton.gameObject.AddComponent<Image>();
             elementButton.onClick.AddPersistentListener(tile.OnElementButtonClick);
         }
-        Button(prefab, "EditButton", tile.OnEditElementButtonClick);
-        Button(prefab, "RemoveButton", tile.OnRemoveElementButtonClick);
+        Button(prefab, "Edit", tile.OnEditElementButtonClick);
+        Button(prefab, "Remove", tile.OnRemoveElementButtonClick);
         return prefab;
     }
 
