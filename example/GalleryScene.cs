@@ -1,0 +1,122 @@
+// The "ProjectsGallery" scene: the licence gate, the loader and the project gallery.
+using PicAnimate.ProjectGallery;
+using Torsatra.License.LicenseWindow;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    private static void BuildProjectsGallery()
+    {
+        // The loader is kept across scenes, so only the first load makes it.
+        if (Loader.instance == null)
+        {
+            var loaderObject = new GameObject("Loader");
+            loaderObject.SetActive(false);
+            var loader = loaderObject.AddComponent<Loader>();
+            Get<GameObject>(loader, "loader").SetActive(false);
+            loaderObject.SetActive(true);
+        }
+
+        var canvas = new GameObject("Canvas");
+        canvas.AddComponent<Canvas>();
+        BuildGallery(canvas);
+        BuildLicenseGate(canvas);
+    }
+
+    private static void BuildGallery(GameObject canvas)
+    {
+        var gallery = Child(canvas, "ProjectsGallery", false);
+        var foldersManager = Child(gallery, "FoldersManager").AddComponent<FoldersManager>();
+        var projectsManager = Child(gallery, "ProjectsManager").AddComponent<ProjectsManager>();
+        var explorer = gallery.AddComponent<ProjectsGalleryExplorer>();
+
+        Set(projectsManager, "defaultProjectPrefab", TilePrefab<GalleryFilePrefab>("GalleryFilePrefab"));
+        Set(projectsManager, "simpleProjectPrefab", TilePrefab<SimpleGalleryFilePrefab>("SimpleGalleryFilePrefab"));
+        Set(foldersManager, "defaultFolderPrefab", TilePrefab<GalleryFolderPrefab>("GalleryFolderPrefab"));
+        Set(foldersManager, "simpleFolderPrefab", TilePrefab<SimpleGalleryFolderPrefab>("SimpleGalleryFolderPrefab"));
+        Set(projectsManager, "defaultProjectContentTransform", Get<ScrollRect>(explorer, "defaultScroolRect").content = Child(Get<ScrollRect>(explorer, "defaultScroolRect").gameObject, "Content").transform as RectTransform);
+        Set(projectsManager, "simpleProjectContentTransform", Get<ScrollRect>(explorer, "simpleScroolRect").content = Child(Get<ScrollRect>(explorer, "simpleScroolRect").gameObject, "Content").transform as RectTransform);
+        Set(foldersManager, "defaultFolderContentTransform", Get<Transform>(projectsManager, "defaultProjectContentTransform"));
+        Set(foldersManager, "simpleFolderContentTransform", Get<Transform>(projectsManager, "simpleProjectContentTransform"));
+
+        // Panels the gallery shows on demand start hidden.
+        foreach (var panel in new[] { "folderNamePanel", "backToProjectButton", "currentOpenedFolder", "newProjectInFolder", "removeFolderConfirmWindow" })
+        {
+            Get<GameObject>(foldersManager, panel).SetActive(false);
+        }
+        Get<GameObject>(projectsManager, "confirmRemoveProjectPanel").SetActive(false);
+        Get<RenameProjectFileWindow>(explorer, "renameProjectWindow").gameObject.SetActive(false);
+
+        // The sort toggles are one group; the view toggles another, each showing its scroll view.
+        var sortGroup = Child(gallery, "SortToggles").AddComponent<ToggleGroup>();
+        var alphabet = Get<Toggle>(explorer, "alphabetSortToggle");
+        var date = Get<Toggle>(explorer, "dateSortToggle");
+        alphabet.group = sortGroup;
+        date.group = sortGroup;
+        alphabet.isOn = true;
+        alphabet.onValueChanged.AddPersistentListener(explorer.SortByName);
+        date.onValueChanged.AddPersistentListener(explorer.SortByDate);
+
+        var viewGroup = Child(gallery, "ViewToggles").AddComponent<ToggleGroup>();
+        var images = Get<Toggle>(explorer, "imagesViewToggle");
+        var names = Get<Toggle>(explorer, "namesViewToggle");
+        images.group = viewGroup;
+        names.group = viewGroup;
+        images.isOn = true;
+        images.onValueChanged.AddPersistentListener(Get<ScrollRect>(explorer, "defaultScroolRect").gameObject.SetActive);
+        names.onValueChanged.AddPersistentListener(Get<ScrollRect>(explorer, "simpleScroolRect").gameObject.SetActive);
+        Get<ScrollRect>(explorer, "simpleScroolRect").gameObject.SetActive(false);
+
+        gallery.SetActive(true);
+    }
+
+    /// <summary>A gallery tile prefab: the element button opens it, two more edit and remove it.</summary>
+    private static GameObject TilePrefab<T>(string name) where T : GalleryElement
+    {
+        var prefab = Host.Prefab(name);
+        var tile = prefab.AddComponent<T>();
+        var elementButton = prefab.GetComponentInChildren<Button>();
+        if (elementButton == null)
+        {
+            Button(prefab, "ElementButton", tile.OnElementButtonClick);
+        }
+        else
+        {
+            elementButton.gameObject.AddComponent<Image>();
+            elementButton.onClick.AddPersistentListener(tile.OnElementButtonClick);
+        }
+        Button(prefab, "Edit", tile.OnEditElementButtonClick);
+        Button(prefab, "Remove", tile.OnRemoveElementButtonClick);
+        return prefab;
+    }
+
+    private static void BuildLicenseGate(GameObject canvas)
+    {
+        var gate = Child(canvas, "License", false);
+        var controller = gate.AddComponent<LicenseController>();
+        Get<GameObject>(controller, "checkingLicensePanel").SetActive(false);
+        Label(Get<GameObject>(controller, "checkingLicensePanel"), "Text", "Checking license...");
+
+        var agreement = Get<AgreementWnd>(controller, "agreementWindow");
+        agreement.gameObject.SetActive(false);
+        Label(agreement.gameObject, "Title", "License Agreement");
+        var agreeToggle = Get<Toggle>(agreement, "agreeToggle");
+        Label(agreeToggle.gameObject, "Label", "I accept the terms of the license agreement");
+        agreeToggle.isOn = false;
+        agreeToggle.onValueChanged.AddPersistentListener(_ => agreement.OnToggle());
+        var next = Get<Button>(agreement, "nextBtn");
+        Label(next.gameObject, "Text", "Next");
+        next.interactable = false;
+        next.onClick.AddPersistentListener(agreement.OnNextClick);
+        Button(agreement.gameObject, "Cancel", agreement.OnCancelClick);
+
+        var inputKey = Get<InputKeyWnd>(controller, "inputKeyWindow");
+        inputKey.gameObject.SetActive(false);
+        Label(inputKey.gameObject, "Title", Constants.LICENCE_WINDOW_MESSAGE_INPUT_LICENCE_MESSAGE);
+        Button(inputKey.gameObject, "Activate", inputKey.OnNextClick);
+        Button(inputKey.gameObject, "Quit", inputKey.OnCancelClick);
+
+        gate.SetActive(true);
+    }
+}
