@@ -6,6 +6,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    static partial void BuildAccount(GameObject canvas);
+
     private static void BuildProjectsGallery()
     {
         // The loader is kept across scenes, so only the first load makes it.
@@ -22,6 +24,7 @@ public static partial class Scenes
         canvas.AddComponent<Canvas>();
         BuildGallery(canvas);
         BuildLicenseGate(canvas);
+        BuildAccount(canvas);
     }
 
     private static void BuildGallery(GameObject canvas)

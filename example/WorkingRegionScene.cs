@@ -3,9 +3,18 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+    static partial void BuildEditor(GameObject canvas);
+
+    static partial void BuildFileMenu(GameObject canvas);
+
+    static partial void BuildWatermark(GameObject canvas);
+
     private static void BuildWorkingRegion()
     {
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();
+        BuildEditor(canvas);
+        BuildFileMenu(canvas);
+        BuildWatermark(canvas);
     }
 }
