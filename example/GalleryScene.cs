@@ -25,6 +25,7 @@ public static partial class Scenes
         BuildGallery(canvas);
         BuildLicenseGate(canvas);
         BuildAccount(canvas);
+        BuildPixabay(canvas);
     }
 
     private static void BuildGallery(GameObject canvas)
@@ -71,7 +72,57 @@ public static partial class Scenes
         names.onValueChanged.AddPersistentListener(Get<ScrollRect>(explorer, "simpleScroolRect").gameObject.SetActive);
         Get<ScrollRect>(explorer, "simpleScroolRect").gameObject.SetActive(false);
 
+        BuildGalleryWindows(gallery, projectsManager, foldersManager, explorer);
         gallery.SetActive(true);
+    }
+
+    /// <summary>The create window (its event joined to AddNewProject), a sample, search, and the buttons of the panels.</summary>
+    private static void BuildGalleryWindows(GameObject gallery, ProjectsManager projectsManager, FoldersManager foldersManager, ProjectsGalleryExplorer explorer)
+    {
+        var window = Get<CreateGalleryProjectWindow>(projectsManager, "createProjectWindow");
+        window.gameObject.SetActive(false);
+        Button(window.gameObject, "Browse", window.OnBrowseButtonClick);
+        Button(window.gameObject, "Create", window.OnCreateButtonClick);
+        Button(window.gameObject, "Cancel", () => window.gameObject.SetActive(false));
+        projectsManager.InitCreateProjectEvent();
+        Button(gallery, "NewProject", () => window.gameObject.SetActive(true));
+        Button(Get<GameObject>(explorer, "newProjectPlane"), "NewProject", () => window.gameObject.SetActive(true));
+        Button(Get<GameObject>(foldersManager, "newProjectInFolder"), "NewProject", () => { foldersManager.CreateProjectInFolder(); window.gameObject.SetActive(true); });
+
+        // A sample project: its toggle opens the window with the sample's image and name.
+        var sampleObject = Child(gallery, "SampleProject", false);
+        var sample = sampleObject.AddComponent<DefaultGalleryProject>();
+        var sampleTexture = new Texture2D(256, 256);
+        Set(sample, "m_ProjectName", "Sunset");
+        Set(sample, "m_ProjectTexture", sampleTexture);
+        Set(sample, "m_ProjectType", ProjectType.UNFINISHED);
+        var onSelect = Set(sample, "OnProjectSelect", new DefaultProjectEvent());
+        onSelect.AddPersistentListener((name, texture) => window.gameObject.SetActive(true));
+        onSelect.AddPersistentListener(window.OnSampleProjectSelect);
+        Get<Toggle>(sample, "m_ProjectToggle").onValueChanged.AddPersistentListener(sample.OnSelectProjectToggleClick);
+        sampleObject.SetActive(true);
+
+        var search = Child(gallery, "Search").AddComponent<InputField>();
+        search.onValueChanged.AddPersistentListener(projectsManager.SearchProject);
+        search.onValueChanged.AddPersistentListener(foldersManager.SearchFolder);
+
+        var removeProject = Get<GameObject>(projectsManager, "confirmRemoveProjectPanel");
+        Button(removeProject, "Yes", () => { projectsManager.RemoveProject(); removeProject.SetActive(false); });
+        Button(removeProject, "No", () => removeProject.SetActive(false));
+
+        var rename = Get<RenameProjectFileWindow>(explorer, "renameProjectWindow");
+        Button(rename.gameObject, "Update", rename.OnUpdateButtonClick);
+        Button(rename.gameObject, "Cancel", () => rename.gameObject.SetActive(false));
+
+        Button(Get<GameObject>(foldersManager, "createFolderButton"), "CreateFolder", foldersManager.ShowFolderNamePanel);
+        Button(Get<GameObject>(foldersManager, "folderNamePanel"), "Apply", foldersManager.ApplyFolderSettings);
+        Button(Get<GameObject>(foldersManager, "folderNamePanel"), "Cancel", foldersManager.CancelFolderSettings);
+        Button(Get<GameObject>(foldersManager, "backToProjectButton"), "Back", foldersManager.BackToProject);
+        Button(Get<GameObject>(foldersManager, "currentOpenedFolder"), "EditFolder", foldersManager.EditFolder);
+        Button(Get<GameObject>(foldersManager, "currentOpenedFolder"), "RemoveFolder", foldersManager.RemoveFolder);
+        var removeFolder = Get<GameObject>(foldersManager, "removeFolderConfirmWindow");
+        Button(removeFolder, "Yes", () => { foldersManager.ConfirmRemoveWindow(); removeFolder.SetActive(false); });
+        Button(removeFolder, "No", () => removeFolder.SetActive(false));
     }
 
     /// <summary>A gallery tile prefab: the element button opens it, two more edit and remove it.</summary>

@@ -8,6 +8,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
+    static partial void BuildPixabay(GameObject canvas);
+
     public static void Register()
     {
         Host.RegisterScene(Constants.PROJECT_GALERY, BuildProjectsGallery);

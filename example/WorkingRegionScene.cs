@@ -9,12 +9,16 @@ public static partial class Scenes
 
     static partial void BuildWatermark(GameObject canvas);
 
+    static partial void BuildExport(GameObject canvas);
+
     private static void BuildWorkingRegion()
     {
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();
         BuildEditor(canvas);
+        BuildExport(canvas);
         BuildFileMenu(canvas);
         BuildWatermark(canvas);
+        BuildPixabay(canvas);
     }
 }

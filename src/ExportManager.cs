@@ -207,7 +207,7 @@ public class ExportManager : MonoBehaviour
 
         yield return ZipUtil.Zip(dataToExport.Name, ExportProgressBarPanel.Instance.SetProgress, sequenceImages);
         // Opens the finished archive with the shell's default handler.
-        Process.Start(dataToExport.Name);
+        Application.OpenURL(dataToExport.Name);
     }
 
     private IEnumerator GenerateFrameSequence(ExportData dataToExport)

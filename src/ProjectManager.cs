@@ -186,7 +186,7 @@ public class ProjectManager
         else if (File.Exists(savePath))
         {
             File.Delete(savePath);
-            projectData.watermarkData = null;
+            projectData.watermarkData = new WatermarkSaveData();
         }
 
         // projectInfo.txt holds the editor settings; projectData.txt below holds the gallery
@@ -248,9 +248,6 @@ public class ProjectManager
         string sourceProjectPath = Application.persistentDataPath + "/Projects/" + hashName;
         string sourceTexturePath = Application.persistentDataPath + "/Projects/" + hashName + "/" + hashName + ".png";
 
-        // The counter is advanced before use here, whereas AddNewProject uses the current value
-        // and then advances.
-        lastFreeIndex++;
         string newHashName = HashSum.Md5Sum("ProjectID_" + lastFreeIndex);
         string destinationProjectPath = Application.persistentDataPath + "/Projects/" + newHashName;
         string destinationTexturePath = Application.persistentDataPath + "/Projects/" + newHashName + "/" + newHashName + ".png";
@@ -267,9 +264,10 @@ public class ProjectManager
 
         // From here galleryFile points at the new id, so the next SaveProject writes into the new
         // folder.
-        galleryFile.projectID = lastFreeIndex;
+        galleryFile.projectID = lastFreeIndex++;
         galleryFile.projectName = projectName;
         galleryFile.textureName = newHashName;
+        projectPath = destinationProjectPath;
 
         //duplicate audio files
         Directory.CreateDirectory(destinationProjectPath + "/Audio");
@@ -388,6 +386,7 @@ public class ProjectManager
         newProjectFile.createTime = DateTime.Now.Ticks;
 
         Directory.CreateDirectory(newProjectPath);
+        Directory.CreateDirectory(newProjectPath + "/Audio");
 
         // Throws if the destination image already exists.
         File.Copy(newProjectFile.texturePath, newProjectPath + "/" + newProjectHashName + ".png");

@@ -27,7 +27,7 @@ namespace Torsatra
 
         [Header("Export panel")]
         [SerializeField]
-        private PicAnimate.WorkingRegion.ExportPanel exportPanel;
+        private Torsatra.WorkingRegion.ExportPanel exportPanel;
 
         [Header("Shortcuts")]
         [SerializeField]

@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
@@ -32,7 +33,14 @@ namespace Stubs.Servers
             listener.Prefixes.Add(Url + "/");
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
+
+            // The hosts point STUBS_SERVER here; .NET keeps its own copy of the environment, so the
+            // native urlmon.dll stand-in, which reads it with getenv, is told here.
+            setenv("STUBS_SERVER", Url, 1);
         }
+
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
 
         private void Serve()
         {
@@ -61,11 +69,22 @@ namespace Stubs.Servers
             }
 
             string path = context.Request.Url.AbsolutePath;
+            if (path.StartsWith("/pixabay.com/"))
+            {
+                // Its own status (400 for a bad key) and image bytes.
+                PixabayServer.Answer(context);
+                return;
+            }
+
             int status = 200;
             string answer = string.Empty;
             if (path.Contains("/softsale/api/"))
             {
-                answer = LicenceServer.Answer(path);
+                answer = LicenceServer.Answer(path, body);
+            }
+            else if (path.Contains("/api/check-access/"))
+            {
+                answer = AmemberServer.Answer(context.Request.QueryString);
             }
 
             byte[] bytes = Encoding.UTF8.GetBytes(answer);

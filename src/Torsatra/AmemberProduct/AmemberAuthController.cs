@@ -116,7 +116,7 @@ namespace Torsatra.AmemberProduct
                         authWindow.SetActive(false);
                         modalBackground.enabled = false;
 
-                        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = true;
+                        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
                         SaveAuthData();
                         AmemberAuthState.Singleton.IsLoggedIn = true;
                         SetInteractable(true);

@@ -258,7 +258,8 @@ namespace Torsatra.Pixabay {
 			}
 
 			IObservable<SearchImageResult> o = cache.Get(hash) as IObservable<SearchImageResult>;
-			o?.Subscribe(result => imageSearchResult.OnNext(result),
+			// A cached result carries this search's index, so it is not dropped as an older one.
+			o?.Select(result => new SearchImageResult(result.SearchResult, localIndex)).Subscribe(result => imageSearchResult.OnNext(result),
 				exception => {
 					// Stop previous subscriptions
 					Subject<SearchImageResult> previous = imageSearchResult;

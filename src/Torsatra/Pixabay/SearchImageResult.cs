@@ -14,6 +14,10 @@ namespace Torsatra.Pixabay
         {
         }
 
+        public SearchImageResult([NotNull] IEnumerable<ICellData> searchResult, uint salt) : base(searchResult, salt)
+        {
+        }
+
         /// <summary>
         /// Parses the raw JSON body. If the body is not a JSON object, this throws with the raw
         /// text as the message, so the error dialog shows what the service returned.

@@ -241,8 +241,8 @@ namespace Torsatra.Pixabay
                 // Coroutines are stopped before Destroy so no pending work touches the cell after
                 // removal.
                 cell.StopAllCoroutines();
-                Destroy(cell.gameObject);
-                cellList.Remove(item);
+                // RemoveCell shows the placeholder again when no cell is left.
+                RemoveCell(item);
             }
         }
 

@@ -1,0 +1,172 @@
+// The working region's editor parts: the layers and their render, the mask tools, the tool panels,
+// undo, hot keys and the animation parts they need to start. Built inactive, wired as the scene
+// held them, then woken.
+using System.Collections.Generic;
+using Torsatra.WorkingRegion;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static partial void BuildEditor(GameObject canvas)
+    {
+        canvas.tag = "MainCanvas";
+        if (EventSystem.current == null)
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+        }
+
+        var editor = Child(canvas, "Editor", false);
+        editor.AddComponent<UndoController>();
+        editor.AddComponent<ToggleController>();
+        var workingRegion = Child(editor, "WorkingRegion").AddComponent<WorkingRegion>();
+        Get<GameObject>(workingRegion, "saveAlertWindow").SetActive(false);
+        Get<CreateGalleryProjectWindow>(workingRegion, "createProjectWindow").gameObject.SetActive(false);
+
+        // The workspace (zoomed and moved by the hand tool) holds the working image: the project
+        // image on screen, 512x256 pixels from the screen's origin.
+        var workspace = Child(editor, "Workspace");
+        workspace.AddComponent<MoveWithMouse>();
+        var workingImage = Child(workspace, "WorkingImage").AddComponent<RawImage>();
+        workingImage.gameObject.AddComponent<WorkingImageController>();
+        workingImage.rectTransform.sizeDelta = new Vector2(512, 256);
+        workingImage.rectTransform.position = new Vector3(256, 128, 0);
+
+        var layers = Child(editor, "Layers").AddComponent<LayersController>();
+        var painter = Get<MaskPainter>(layers, "maskPainter");
+        Set(painter, "uiPreviewImage", workingImage);
+        Set(Get<MaskLineDrawer>(layers, "maskLineDrawer"), "uiPreviewImage", workingImage);
+        Child(editor, "RenderManager").AddComponent<RenderManager>();
+
+        var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();
+        Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(brushPanel.ShowHidePanel);
+        Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(v => painter.IsActive = v);
+        Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(brushPanel.OnBrushSizeValueChange);
+        Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(v => painter.Radius = v);
+        Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(brushPanel.OnDropDownValueChange);
+        Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(painter.OnBrushTypeChanged);
+        Child(editor, "AutomatedMaskToolPanel").AddComponent<AutomatedMaskToolPanel>();
+
+        var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
+        Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
+        Get<Slider>(feather, "foregroundSlider").onValueChanged.AddPersistentListener(v => feather.BlurValue = v);
+        Get<Toggle>(feather, "backgroundToggle").onValueChanged.AddPersistentListener(feather.OnBackgroundToggle);
+        Get<Toggle>(feather, "foregroundToggle").onValueChanged.AddPersistentListener(feather.OnForeGroundToggle);
+        Get<GameObject>(feather, "featherPreviewPanel").SetActive(false);
+
+        var brightness = Child(editor, "BrightnessContrastToolPanel").AddComponent<BrightnessContrastToolPanel>();
+        Get<Slider>(brightness, "brightnessSlider").onValueChanged.AddPersistentListener(brightness.OnBrightnessSliderValueChange);
+        Get<Slider>(brightness, "contrastSlider").onValueChanged.AddPersistentListener(brightness.OnContrastSliderValueChange);
+        Get<InputField>(brightness, "brightnessValueText").onEndEdit.AddPersistentListener(brightness.OnBrightnessTextValueChange);
+        Get<InputField>(brightness, "contrastValueText").onEndEdit.AddPersistentListener(brightness.OnContrastTextValueChange);
+        Get<Toggle>(brightness, "brightnessContrastToggle").onValueChanged.AddPersistentListener(brightness.ShowHidePanel);
+        Get<GameObject>(brightness, "brightnessContrastPanel").SetActive(false);
+
+        Child(editor, "CropMasking").AddComponent<CropMasking>();
+        var crop = Child(editor, "CropToolPanel").AddComponent<CropToolPanel>();
+        Get<Dropdown>(crop, "selectPresetDropDown").onValueChanged.AddPersistentListener(crop.OnSelectPreset);
+        foreach (var field in new[] { "customWidth", "customHeight" })
+        {
+            Get<InputField>(crop, field).textComponent = Label(Get<InputField>(crop, field).gameObject, "Text", "");
+        }
+        Get<InputField>(crop, "customWidth").onEndEdit.AddPersistentListener(crop.OnCustomWidthValueChange);
+        Get<InputField>(crop, "customHeight").onEndEdit.AddPersistentListener(crop.OnCustomHeightValueChange);
+        Get<Toggle>(crop, "hideCropContainerToggle").onValueChanged.AddPersistentListener(v => crop.IsHideMaskContainer = v);
+        Get<Toggle>(crop, "cropToolToggle").onValueChanged.AddPersistentListener(crop.ShowHidePanel);
+        Get<GameObject>(crop, "cropToolPanel").SetActive(false);
+
+        var zoom = Child(editor, "ZoomToolPanel").AddComponent<ZoomToolPanel>();
+        Set(zoom, "objectToZoom", workspace.transform as RectTransform);
+        var zoomSlider = Get<Slider>(zoom, "zoomSlider");
+        zoomSlider.minValue = 50;
+        zoomSlider.maxValue = 1000;
+        zoomSlider.value = 100;
+        zoomSlider.onValueChanged.AddPersistentListener(zoom.OnZoomSliderValueChange);
+        Get<Toggle>(zoom, "zoomToggle").onValueChanged.AddPersistentListener(zoom.ShowHidePanel);
+        Get<GameObject>(zoom, "zoomPanel").SetActive(false);
+
+        var layersPanel = Child(editor, "LayersPanel").AddComponent<LayersPanel>();
+        Set(layersPanel, "objectsToShowHide", new List<GameObject> { layers.OriginGameObject });
+        Get<Toggle>(layersPanel, "imageLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnImageLayerToggle);
+        Get<Toggle>(layersPanel, "maskLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnMaskLayerToggle);
+        Get<Toggle>(layersPanel, "pointsLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnPointsLayerToggle);
+        Get<Toggle>(layersPanel, "meshLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnMeshLayerToggle);
+        Get<Toggle>(layersPanel, "linesLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnLinesLayerToggle);
+        Get<Toggle>(layersPanel, "textLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnTextLayerToggle);
+
+        Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
+        var move = Child(editor, "MoveTool").AddComponent<MoveTool>();
+        Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(move.OnValueChanged);
+        Child(editor, "ColorPicker").AddComponent<ColorPickerController>();
+        Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>();
+        Child(editor, "ToolTip").AddComponent<ToolTip>();
+        Child(editor, "Mesh").AddComponent<MeshController>();
+        Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
+        Child(editor, "Animation").AddComponent<AnimationController>();
+        Child(editor, "AnimationProperties").AddComponent<AnimationProperties>();
+        Child(editor, "AnimationPoints").AddComponent<AnimationPoints>();
+        Child(editor, "TypeToolPanel").AddComponent<TypeToolPanel>();
+        BuildSettings(editor);
+
+        var topMenu = Child(editor, "TopPanelMenu").AddComponent<TopPanelMenu>();
+        Get<Button>(topMenu, "undoButton").onClick.AddPersistentListener(topMenu.Undo);
+        Get<Button>(topMenu, "redoButton").onClick.AddPersistentListener(topMenu.Redo);
+
+        // The shortcuts list opens on its key; its scroll view has content.
+        var shortcuts = Child(editor, "Shortcuts", false).AddComponent<global::ShortcutsPanel>();
+        var scroll = Get<ScrollRect>(shortcuts, "toolTipScroll");
+        scroll.content = Child(scroll.gameObject, "Content").transform as RectTransform;
+
+        // The hot keys press the same toggles and buttons as the pointer does.
+        var hotKeys = Child(editor, "HotKeys").AddComponent<WorkingRegionHotKeys>();
+        Set(hotKeys, "undoButton", Get<Button>(topMenu, "undoButton"));
+        Set(hotKeys, "redoButton", Get<Button>(topMenu, "redoButton"));
+        Set(hotKeys, "brushToolToggle", Get<Toggle>(brushPanel, "brushToolsToggle"));
+        Set(hotKeys, "brushSizeSlider", Get<Slider>(brushPanel, "brushSizeSlider"));
+        Get<Button>(hotKeys, "maskAllButton").onClick.AddPersistentListener(painter.MaskAll);
+        Get<Button>(hotKeys, "unmaskAllButton").onClick.AddPersistentListener(painter.UnMaskAll);
+        Set(hotKeys, "zoomScroll", zoomSlider);
+        Set(hotKeys, "cropToolToggle", Get<Toggle>(crop, "cropToolToggle"));
+        Set(hotKeys, "cropToolPanel", Get<GameObject>(crop, "cropToolPanel"));
+        Set(hotKeys, "handToolToggle", Get<Toggle>(move, "moveTool"));
+        Set(hotKeys, "shortcutsPanel", shortcuts.gameObject);
+        foreach (var layer in new[] { "Image", "Mask", "Points", "Mesh", "Lines", "Text" })
+        {
+            Set(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));
+        }
+
+        editor.SetActive(true);
+    }
+
+    /// <summary>The settings panel: its three colour groups hold a toggle per colour scheme option.</summary>
+    private static void BuildSettings(GameObject editor)
+    {
+        var settings = Child(editor, "Settings").AddComponent<PicAnimate.Settings.Settings>();
+        foreach (var (group, click) in new (string, System.Action<int>)[]
+        {
+            ("animationPointsToggleGroup", settings.ClickOnAnimationPointsColor),
+            ("brushMaskToggleGroup", settings.ClickOnBrushMaskColor),
+            ("automatedMaskToggleGroup", settings.ClickOnAutomatedMaskColor),
+        })
+        {
+            var toggleGroup = Get<ToggleGroup>(settings, group);
+            for (int i = 0; i < 4; i++)
+            {
+                int index = i;
+                var toggle = Child(toggleGroup.gameObject, "Option" + i).AddComponent<Toggle>();
+                toggle.group = toggleGroup;
+                toggle.onValueChanged.AddPersistentListener(on => { if (on) click(index); });
+            }
+        }
+        Get<Toggle>(settings, "previewTracksToggle").onValueChanged.AddPersistentListener(settings.OnPreviewTracks);
+        Get<Toggle>(settings, "autosaveToggle").onValueChanged.AddPersistentListener(settings.OnAutosave);
+        Get<Toggle>(settings, "moreOrLessOptionsToggle").onValueChanged.AddPersistentListener(settings.ShowMoreOrLessOprions);
+        var preset = Get<Dropdown>(settings, "colorPresetDropDown");
+        foreach (var name in new[] { "Custom", "Preset 1", "Preset 2", "Preset 3", "Preset 4" })
+        {
+            preset.options.Add(new Dropdown.OptionData(name));
+        }
+        preset.onValueChanged.AddPersistentListener(settings.OnPresetChanged);
+    }
+}
