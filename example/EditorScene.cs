@@ -11,7 +11,9 @@ public static partial class Scenes
 {
     static partial void BuildEditor(GameObject canvas)
     {
+        // The main canvas covers the screen.
         canvas.tag = "MainCanvas";
+        ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         if (EventSystem.current == null)
         {
             new GameObject("EventSystem").AddComponent<EventSystem>();
@@ -25,19 +27,25 @@ public static partial class Scenes
         Get<CreateGalleryProjectWindow>(workingRegion, "createProjectWindow").gameObject.SetActive(false);
 
         // The workspace (zoomed and moved by the hand tool) holds the working image: the project
-        // image on screen, 512x256 pixels from the screen's origin.
+        // image on screen at its own size from the screen's origin, one screen pixel an image pixel.
         var workspace = Child(editor, "Workspace");
         workspace.AddComponent<MoveWithMouse>();
         var workingImage = Child(workspace, "WorkingImage").AddComponent<RawImage>();
         workingImage.gameObject.AddComponent<WorkingImageController>();
-        workingImage.rectTransform.sizeDelta = new Vector2(512, 256);
-        workingImage.rectTransform.position = new Vector3(256, 128, 0);
+        var image = ProjectManager.Instance.GetProjectTexture();
+        var imageSize = image != null ? new Vector2(image.width, image.height) : new Vector2(512, 512);
+        workingImage.texture = image;
+        workingImage.rectTransform.sizeDelta = imageSize;
+        workingImage.rectTransform.position = imageSize / 2;
 
         var layers = Child(editor, "Layers").AddComponent<LayersController>();
         var painter = Get<MaskPainter>(layers, "maskPainter");
         Set(painter, "uiPreviewImage", workingImage);
-        Set(Get<MaskLineDrawer>(layers, "maskLineDrawer"), "uiPreviewImage", workingImage);
-        Child(editor, "RenderManager").AddComponent<RenderManager>();
+        var lineDrawer = Get<MaskLineDrawer>(layers, "maskLineDrawer");
+        Set(lineDrawer, "uiPreviewImage", workingImage);
+        Set(Get<CursorHelper>(lineDrawer, "cursorHelper"), "handCursor", new Texture2D(32, 32));
+        var mainCamera = Child(editor, "Main Camera").AddComponent<RenderManager>().GetComponent<Camera>();
+        mainCamera.targetTexture = new RenderTexture((int)imageSize.x, (int)imageSize.y, 24);
 
         var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(brushPanel.ShowHidePanel);
@@ -46,7 +54,9 @@ public static partial class Scenes
         Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(v => painter.Radius = v);
         Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(brushPanel.OnDropDownValueChange);
         Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(painter.OnBrushTypeChanged);
-        Child(editor, "AutomatedMaskToolPanel").AddComponent<AutomatedMaskToolPanel>();
+        var autoMaskPanel = Child(editor, "AutomatedMaskToolPanel").AddComponent<AutomatedMaskToolPanel>();
+        Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(autoMaskPanel.ShowHidePanel);
+        Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(v => lineDrawer.IsActive = v);
 
         var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
         Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
@@ -95,14 +105,32 @@ public static partial class Scenes
         Get<Toggle>(layersPanel, "linesLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnLinesLayerToggle);
         Get<Toggle>(layersPanel, "textLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnTextLayerToggle);
 
-        Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
+        var selection = Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
+        Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.ShowHidePanel);
+        Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.UpdateToggleState);
+        Get<Toggle>(selection, "directSelectionToolToggle").onValueChanged.AddPersistentListener(selection.OnDirectSelectionTool);
+        Get<Toggle>(selection, "lassoSelectionToolToggle").onValueChanged.AddPersistentListener(selection.OnLassoSelectionTool);
+        Set(Child(workingImage.gameObject, "Lasso").AddComponent<LassoSelection>(), "pointsList", new List<Vector3>());
+
+        // The hand tool: its toggle turns the image tools' pointer events off and shows the hand
+        // cursor; the workspace is then dragged.
         var move = Child(editor, "MoveTool").AddComponent<MoveTool>();
+        Set(move, "eventTrigger", workingImage.gameObject.AddComponent<EventTrigger>());
+        Set(Child(move.gameObject, "Cursor").AddComponent<CursorHelper>(), "handCursor", new Texture2D(32, 32));
         Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(move.OnValueChanged);
-        Child(editor, "ColorPicker").AddComponent<ColorPickerController>();
-        Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>();
-        Child(editor, "ToolTip").AddComponent<ToolTip>();
+
+        // The colour picker window (a popup) and its eyedropper over the main camera's picture.
+        var pickerWindow = Child(editor, "ColorPickerWindow", false);
+        var pickerObject = Child(pickerWindow, "ColorPicker");
+        pickerObject.AddComponent<uCPf.ColorPicker>();
+        var picker = pickerObject.AddComponent<ColorPickerController>();
+        picker.HEXText.onEndEdit.AddPersistentListener(picker.SetHEX);
+        Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>().CPC = picker;
+        Child(Get<GameObject>(Child(editor, "ToolTip").AddComponent<ToolTip>(), "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
         Child(editor, "Mesh").AddComponent<MeshController>();
-        Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
+        var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
+        Set(animationLines, "lineRendererTemplate", LinePrefab());
+        Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
         Child(editor, "Animation").AddComponent<AnimationController>();
         Child(editor, "AnimationProperties").AddComponent<AnimationProperties>();
         Child(editor, "AnimationPoints").AddComponent<AnimationPoints>();
@@ -123,6 +151,17 @@ public static partial class Scenes
         Set(hotKeys, "undoButton", Get<Button>(topMenu, "undoButton"));
         Set(hotKeys, "redoButton", Get<Button>(topMenu, "redoButton"));
         Set(hotKeys, "brushToolToggle", Get<Toggle>(brushPanel, "brushToolsToggle"));
+        Set(hotKeys, "automatedMaskToolToggle", Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle"));
+        // Area to mask: the left button strokes the foreground; area to animate: the background.
+        Get<Toggle>(hotKeys, "automatedMaskToolAreaToMaskToggle").onValueChanged.AddPersistentListener(autoMaskPanel.OnAreaToMask);
+        Get<Toggle>(hotKeys, "automatedMaskToolAreaToMaskToggle").onValueChanged.AddPersistentListener(v => { if (v) lineDrawer.InversePointerButtons = false; });
+        Get<Toggle>(hotKeys, "automatedMaskToolAreaToAnimateToggle").onValueChanged.AddPersistentListener(autoMaskPanel.OnAreaToAnimate);
+        Get<Toggle>(hotKeys, "automatedMaskToolAreaToAnimateToggle").onValueChanged.AddPersistentListener(v => { if (v) lineDrawer.InversePointerButtons = true; });
+        // The mask brush paints with the left button, the eraser erases with it.
+        Get<Toggle>(hotKeys, "brushToolMaskBrushToggle").onValueChanged.AddPersistentListener(brushPanel.OnMaskBrush);
+        Get<Toggle>(hotKeys, "brushToolMaskBrushToggle").onValueChanged.AddPersistentListener(v => { if (v) painter.InversePointerButtons = false; });
+        Get<Toggle>(hotKeys, "brushToolEraserBrushToggle").onValueChanged.AddPersistentListener(brushPanel.OnEraserBrush);
+        Get<Toggle>(hotKeys, "brushToolEraserBrushToggle").onValueChanged.AddPersistentListener(v => { if (v) painter.InversePointerButtons = true; });
         Set(hotKeys, "brushSizeSlider", Get<Slider>(brushPanel, "brushSizeSlider"));
         Get<Button>(hotKeys, "maskAllButton").onClick.AddPersistentListener(painter.MaskAll);
         Get<Button>(hotKeys, "unmaskAllButton").onClick.AddPersistentListener(painter.UnMaskAll);
@@ -130,6 +169,11 @@ public static partial class Scenes
         Set(hotKeys, "cropToolToggle", Get<Toggle>(crop, "cropToolToggle"));
         Set(hotKeys, "cropToolPanel", Get<GameObject>(crop, "cropToolPanel"));
         Set(hotKeys, "handToolToggle", Get<Toggle>(move, "moveTool"));
+        Get<Button>(hotKeys, "goToProjectButton").onClick.AddPersistentListener(workingRegion.CheckProject);
+        Get<Toggle>(hotKeys, "featherPreviewToggle").onValueChanged.AddPersistentListener(feather.ShowHidePanel);
+        Set(hotKeys, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
+        Set(hotKeys, "selectionToolDirectSelectionToolToggle", Get<Toggle>(selection, "directSelectionToolToggle"));
+        Set(hotKeys, "selectionToolLassoSelectionToolToggle", Get<Toggle>(selection, "lassoSelectionToolToggle"));
         Set(hotKeys, "shortcutsPanel", shortcuts.gameObject);
         foreach (var layer in new[] { "Image", "Mask", "Points", "Mesh", "Lines", "Text" })
         {
@@ -137,6 +181,20 @@ public static partial class Scenes
         }
 
         editor.SetActive(true);
+    }
+
+    /// <summary>
+    /// A motion line: its renderer, the start point (a toggle tagged as an animated point, shown
+    /// selected when on) and the end point.
+    /// </summary>
+    private static LineController LinePrefab()
+    {
+        var prefab = Host.Prefab("Line");
+        var line = prefab.AddComponent<LineController>();
+        var startPoint = Get<Toggle>(line, "startPoint");
+        startPoint.gameObject.tag = Constants.START_ANIMATION_POINT;
+        startPoint.targetGraphic = startPoint.gameObject.AddComponent<Image>();
+        return line;
     }
 
     /// <summary>The settings panel: its three colour groups hold a toggle per colour scheme option.</summary>

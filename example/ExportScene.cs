@@ -79,16 +79,13 @@ public static partial class Scenes
         Child(canvas, "VidelloManager").AddComponent<VidelloManager>();
     }
 
-    /// <summary>A track row: its play toggle previews, its add toggle chooses it for the export
-    /// (an undo step first).</summary>
+    /// <summary>A track row: its play toggle previews, its add toggle chooses it for the export.</summary>
     private static GameObject MusicElementPrefab()
     {
         var prefab = Host.Prefab("MusicElement");
         var element = prefab.AddComponent<MusicElement>();
         Get<Toggle>(element, "playToggle").onValueChanged.AddPersistentListener(element.OnPlay);
-        var add = Get<Toggle>(element, "addAudioToProjectToggle");
-        add.onValueChanged.AddPersistentListener(_ => AddAudioPanel.Instance.AddUndoEvent());
-        add.onValueChanged.AddPersistentListener(element.OnAddAudio);
+        Get<Toggle>(element, "addAudioToProjectToggle").onValueChanged.AddPersistentListener(element.OnAddAudio);
         return prefab;
     }
 }

@@ -75,7 +75,9 @@ public class AutomatedMask : MonoBehaviour {
         startInfo.WindowStyle = ProcessWindowStyle.Hidden;
         startInfo.RedirectStandardOutput = true;
         startInfo.RedirectStandardError = true;
-        process = new Process();
+        // Kept in the field only once started: a tool that fails to start would make StopProcessing
+        // (run before every undo and redo) throw on HasExited.
+        var process = new Process();
         process.StartInfo = startInfo;
         process.OutputDataReceived += OnProcessOutDataRecived;
         process.ErrorDataReceived += OnProcessOutErrorRecived;
@@ -85,6 +87,7 @@ public class AutomatedMask : MonoBehaviour {
 
     private IEnumerator GrabcutProcessing(Process process, UnityAction<Texture2D> okAction, int resultWidth, int resultHeight) {
         process.Start();
+        this.process = process;
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         // Polls every 0.1 s instead of blocking, so the main thread stays responsive while the

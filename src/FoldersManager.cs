@@ -461,6 +461,7 @@ public class FoldersManager : MonoBehaviour {
 	/// path.
 	/// </summary>
 	public void AddProjectToCurrentFolder(int projectID) {
+		EditFolder(currentFolder.folderID);
 		AddRemoveProjectIndex(projectID);
 		ApplyFolderSettings();
 		selectedProjectsIDs = new List<int>(currentFolder.filesIDs);

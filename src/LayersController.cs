@@ -131,6 +131,9 @@ public class LayersController : MonoBehaviour
         RenderManager.Instance.BlendTexture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32);
 
         InitMaskLineDrawer();
+        // The painter holds a copy of the mask from the start, so Ctrl+A / Ctrl+Q work before the
+        // brush panel is first opened (which takes a fresh copy).
+        maskPainter.Init();
 
         StartCoroutine(Initialization());
     }

@@ -53,7 +53,7 @@ public class MaskLineDrawer : MonoBehaviour
     private int textureWidth;
     private int textureHeight;
 
-    private MouseButtonType lastPressedButton;
+    private MouseButtonType lastPressedButton = MouseButtonType.NONE;
 
     public bool InversePointerButtons
     {

@@ -39,9 +39,14 @@ public class UndoController : MonoBehaviour
         changesCounter = 0;
     }
 
+    /// <summary>
+    /// A new working region starts a new history: changes left unsaved in a project closed before
+    /// do not count for the one now open.
+    /// </summary>
     private void Awake()
     {
         Instance = this;
+        ResetChangesCounter();
     }
 
     private void OnDestroy()

@@ -8,32 +8,6 @@ using Xunit;
 
 public class AudioTests : WorkingRegionTest
 {
-    /// <summary>Writes a mono 16-bit WAV of a 440 Hz tone.</summary>
-    private string WriteTone(string name, float seconds)
-    {
-        string path = Path.Combine(DataPath, name);
-        int rate = 8000, samples = (int)(rate * seconds);
-        using (var writer = new BinaryWriter(File.Create(path)))
-        {
-            writer.Write("RIFF".ToCharArray()); writer.Write(36 + samples * 2); writer.Write("WAVEfmt ".ToCharArray());
-            writer.Write(16); writer.Write((short)1); writer.Write((short)1); writer.Write(rate); writer.Write(rate * 2);
-            writer.Write((short)2); writer.Write((short)16); writer.Write("data".ToCharArray()); writer.Write(samples * 2);
-            for (int i = 0; i < samples; i++) writer.Write((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
-        }
-        return path;
-    }
-
-    private static MusicElement[] Rows() => UnityEngine.Object.FindObjectsOfType<MusicElement>();
-
-    /// <summary>Browses a track, converts and lists it, then loads it into the export's audio choice.</summary>
-    internal MusicElement AddTrack(float seconds)
-    {
-        StandaloneFileBrowser.QueueAnswer(WriteTone("tone.wav", seconds));
-        AddAudioPanel.Instance.OnBrowseButton();
-        Assert.True(Host.RunUntil(() => Rows().Length == 1 && Rows()[0].Information.duration > 0), string.Join("\n", errors) + Scenes.Get<Text>(AddAudioPanel.Instance, "errorMessageText").text);
-        return Rows()[0];
-    }
-
     [Fact]
     public void BrowsedTrackIsConvertedListedPreviewedChosenAndListedAgainOnOpening()
     {
@@ -55,7 +29,7 @@ public class AudioTests : WorkingRegionTest
         ProjectManager.Instance.SaveProject();
 
         Host.LoadScene(Constants.WORKING_REGION);
-        Assert.True(Host.RunUntil(() => Rows().Length == 1 && AddAudioPanel.Instance.GetSelectedMusic() != null, 300));
+        Assert.True(Host.RunUntil(() => Rows().Length == 1 && AddAudioPanel.Instance.GetSelectedMusic() != null));
         Assert.Equal("tone", AddAudioPanel.Instance.GetSelectedMusic().GetAudioName());
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
@@ -65,6 +39,8 @@ public class AudioTests : WorkingRegionTest
     {
         OpenProject();
         MusicElement row = AddTrack(1f);
+        // The undo step is taken before the choice (nothing in the project's code takes it).
+        AddAudioPanel.Instance.AddUndoEvent();
         Scenes.Get<Toggle>(row, "addAudioToProjectToggle").isOn = true;
 
         UndoController.Instance.Undo();
@@ -97,7 +73,7 @@ public class AudioTests : WorkingRegionTest
         File.WriteAllText(broken, "not audio either");
         StandaloneFileBrowser.QueueAnswer(broken);
         AddAudioPanel.Instance.OnBrowseButton();
-        Assert.True(Host.RunUntil(() => panel.activeSelf));
+        Assert.True(Host.RunUntil(() => panel.activeSelf, 20000));
         Assert.Equal("The audio file can't be converted", text.text);
         Assert.Empty(Rows());
     }

@@ -215,4 +215,429 @@ public class EditorTests : SceneTest
         Assert.Equal(0, ProjectManager.Instance.Data.brightnessContrastToolData.brightnessValue);
         Assert.Equal(0.5f, panel.BrightnessValue);
     }
+
+    [Fact]
+    public void CropPresetsFitTheirRatioInTheImage()
+    {
+        OpenProject();
+        var crop = Find<CropToolPanel>();
+        var presets = Scenes.Get<Dropdown>(crop, "selectPresetDropDown");
+        Assert.Equal(13, presets.options.Count);
+        Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
+
+        // 16:9 in a 2:1 image: the full height, 8/9 of the width, centred.
+        presets.value = 4;
+        Assert.Equal(4, CropMasking.Instance.CropPreset);
+        Assert.Equal(8f / 9f, CropMasking.Instance.UVRect.width, 4);
+        Assert.Equal(1f / 18f, CropMasking.Instance.UVRect.x, 4);
+        Assert.Equal(8f / 9f, ProjectManager.Instance.Data.cropMaskData.MaskNormalizedWidth, 4);
+        Assert.Equal(4, ProjectManager.Instance.Data.cropToolData.SelectedPresetIndex);
+
+        // 720p portrait, 9:16: a 9/32 wide strip.
+        presets.value = 5;
+        Assert.Equal(9f / 32f, CropMasking.Instance.UVRect.width, 4);
+        presets.value = 1;
+        Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
+
+        // A custom ratio that is not a number or not above 0 counts as 1.
+        Scenes.Get<InputField>(crop, "customWidth").text = "abc";
+        Scenes.Get<InputField>(crop, "customHeight").text = "0";
+        presets.value = 12;
+        Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), CropMasking.Instance.UVRect);
+        Scenes.Get<InputField>(crop, "customHeight").text = "1";
+        Scenes.Get<InputField>(crop, "customWidth").text = "4";
+        Scenes.Get<InputField>(crop, "customWidth").onEndEdit.Invoke("4");
+        Assert.Equal(1f, CropMasking.Instance.UVRect.width, 4);
+        Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
+
+        crop.OnResetButtonClick();
+        Assert.Equal(0, CropMasking.Instance.CropPreset);
+        Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
+
+        UndoController.Instance.Undo();
+        Host.RunFrames(1);
+        Assert.Equal(12, presets.value);
+        Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
+    }
+
+    [Fact]
+    public void ZoomScalesTheImageFromSliderAndKeys()
+    {
+        OpenProject();
+        var zoom = ZoomToolPanel.Instance;
+        var slider = Scenes.Get<Slider>(zoom, "zoomSlider");
+        var workspace = Scenes.Get<RectTransform>(zoom, "objectToZoom");
+
+        slider.value = 250;
+        Assert.Equal(2.5f, workspace.localScale.x);
+        Assert.Equal("250%", Scenes.Get<Text>(zoom, "zoomValueText").text);
+        slider.value = 5000;
+        Assert.Equal(10f, workspace.localScale.x);
+
+        zoom.OnResetButtonClick();
+        Assert.Equal(1f, workspace.localScale.x);
+        Key("[+]");
+        Assert.Equal(1.1f, workspace.localScale.x, 4);
+        Key("[-]");
+        Key("[-]");
+        Assert.Equal(0.9f, workspace.localScale.x, 4);
+    }
+
+    [Fact]
+    public void LayerTogglesShowAndHideLayersWithUndo()
+    {
+        OpenProject();
+        var panel = LayersPanel.Instance;
+        Assert.True(Layers.HighlightMask.gameObject.activeSelf);
+
+        panel.MaskLayerToggle.isOn = false;
+        Assert.False(Layers.HighlightMask.gameObject.activeSelf);
+        panel.ImageLayerToggle.isOn = false;
+        Assert.False(Layers.BgTransform.gameObject.activeSelf);
+        Assert.False(Layers.OriginGameObject.activeSelf);
+        panel.LinesLayerToggle.isOn = false;
+        Assert.False(Layers.ForegroundLines.gameObject.activeSelf);
+
+        UndoController.Instance.Undo();
+        Assert.True(Layers.ForegroundLines.gameObject.activeSelf);
+        UndoController.Instance.Undo();
+        Assert.True(Layers.BgTransform.gameObject.activeSelf);
+        Assert.False(Layers.HighlightMask.gameObject.activeSelf);
+        UndoController.Instance.Redo();
+        Assert.False(Layers.BgTransform.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CutOutStrokesRunGrabcutIntoTheMaskWithUndo()
+    {
+        OpenProject();
+        var drawer = Find<MaskLineDrawer>();
+        Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
+
+        // A foreground stroke across the red half, a background stroke across the blue half.
+        drawer.OnPointerDown(Pointer(50, 128, 0));
+        drawer.OnDrag(Pointer(200, 128));
+        Input.SetMouseButton(0, false);
+        drawer.OnPointerUp(Pointer(200, 128));
+        Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255));
+        drawer.OnPointerDown(Pointer(300, 128, 1));
+        drawer.OnDrag(Pointer(450, 128));
+        Input.SetMouseButton(1, false);
+        drawer.OnPointerUp(Pointer(450, 128));
+        Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2));
+
+        // The strokes reach the tool as grey levels on its 256x256 grid: 255 foreground, 0
+        // background, 100 probable background elsewhere.
+        var strokes = new Texture2D(2, 2);
+        strokes.LoadImage(File.ReadAllBytes(Path.Combine(DataPath, "temp", "mask.png")));
+        Assert.Equal(new Color32(255, 255, 255, 255), Pixel(strokes, 50, 128));
+        Assert.Equal(new Color32(0, 0, 0, 255), Pixel(strokes, 200, 128));
+        Assert.Equal(new Color32(100, 100, 100, 255), Pixel(strokes, 128, 20));
+
+        Assert.Equal(255, MaskAlpha(20, 240));
+        Assert.Equal(255, MaskAlpha(250, 10));
+        Assert.Equal(0, MaskAlpha(262, 10));
+        Assert.Equal(0, MaskAlpha(500, 240));
+        Assert.Equal(255, Pixel(Layers.ForegroundLinesTexture, 100, 128).a);
+        Assert.Equal(255, Pixel(Layers.BackgroundLinesTexture, 400, 128).a);
+        Assert.Equal(Black, Pixel(Layers.BgTexture, 100, 20));
+        Assert.Equal(Blue, Pixel(Layers.BgTexture, 400, 20));
+
+        // Each undo reloads the step's files; the next waits until it is done.
+        UndoController.Instance.Undo();
+        Assert.True(Host.RunUntil(() => !UndoController.Instance.waitFinishUndoRedo));
+        Assert.Equal(0, Pixel(Layers.BackgroundLinesTexture, 400, 128).a);
+        Assert.Equal(255, MaskAlpha(100, 20));
+        UndoController.Instance.Undo();
+        Assert.True(Host.RunUntil(() => !UndoController.Instance.waitFinishUndoRedo));
+        Assert.Equal(0, MaskAlpha(100, 20));
+        Assert.Equal(0, Pixel(Layers.ForegroundLinesTexture, 100, 128).a);
+        Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+    }
+
+    [Fact]
+    public void PointerExitWithoutAStrokeRunsNoCutOut()
+    {
+        OpenProject();
+        MaskLeftHalf();
+        var drawer = Find<MaskLineDrawer>();
+        drawer.IsActive = true;
+
+        drawer.OnPointerExit(Pointer(600, 10));
+        Host.RunFrames(20);
+
+        Assert.Equal(255, MaskAlpha(100, 20));
+        Assert.False(Directory.Exists(Path.Combine(DataPath, "temp")));
+    }
+
+    [Fact]
+    public void MissingGrabcutLeavesUndoWorking()
+    {
+        OpenProject();
+        Layers.MaskPainter.MaskAll();
+        var drawer = Find<MaskLineDrawer>();
+        drawer.IsActive = true;
+
+        // The program's folder without StreamingAssets: the tool is missing.
+        string programFolder = System.AppContext.BaseDirectory;
+        System.AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", DataPath + "/");
+        try
+        {
+            drawer.OnPointerDown(Pointer(50, 128, 0));
+            Input.SetMouseButton(0, false);
+            drawer.OnPointerUp(Pointer(50, 128));
+        }
+        finally
+        {
+            System.AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", programFolder);
+        }
+        Host.RunFrames(2);
+        Assert.Contains(Errors, e => e.Contains("grabcut.exe"));
+
+        Find<TopPanelMenu>().Undo();
+        Assert.Equal(0, MaskAlpha(100, 20));
+    }
+
+    [Fact]
+    public void SavedMasksComeBackWhenTheProjectOpensAgain()
+    {
+        OpenProject();
+        Assert.False(ProjectManager.Instance.IsProjectChanged);
+        MaskLeftHalf();
+        Find<BrushToolsPanel>().ShowHidePanel(true);
+        Layers.MaskPainter.UnMaskAll();
+        Find<TopPanelMenu>().Undo();
+        Assert.True(ProjectManager.Instance.IsProjectChanged);
+        var lines = Layers.ForegroundLinesTexture;
+        lines.SetPixels32(Enumerable.Repeat(Constants.WHITE_COLOR32, 512 * 256).ToArray());
+        lines.Apply();
+
+        ProjectManager.Instance.SaveProject();
+        Assert.False(ProjectManager.Instance.IsProjectChanged);
+        Color32[] saved = Layers.HighlightMaskPixels;
+
+        Host.LoadScene(Constants.PROJECT_GALERY);
+        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"), HashSum.Md5Sum("ProjectID_1") + ".png") });
+        Host.LoadScene(Constants.WORKING_REGION);
+        Host.RunFrames(3);
+
+        Assert.Equal(saved, Layers.HighlightMaskPixels);
+        Assert.Equal(255, MaskAlpha(100, 20));
+        Assert.Equal(255, Pixel(Layers.ForegroundLinesTexture, 400, 20).a);
+        Assert.Equal(Black, Pixel(Layers.BgTexture, 100, 20));
+        Assert.False(ProjectManager.Instance.IsProjectChanged);
+    }
+
+    [Fact]
+    public void UndoAndRedoGoStepByStepAndANewStepDropsTheRedo()
+    {
+        OpenProject();
+        var panel = LayersPanel.Instance;
+        var menu = Find<TopPanelMenu>();
+        var undo = Scenes.Get<Button>(menu, "undoButton");
+        var redo = Scenes.Get<Button>(menu, "redoButton");
+        Assert.False(undo.interactable);
+
+        panel.MaskLayerToggle.isOn = false;
+        panel.LinesLayerToggle.isOn = false;
+        Assert.True(undo.interactable);
+        Assert.False(redo.interactable);
+
+        Key("^Z");
+        Assert.True(panel.LinesLayerToggle.isOn);
+        Assert.False(panel.MaskLayerToggle.isOn);
+        Key("^Z");
+        Assert.True(panel.MaskLayerToggle.isOn);
+        Assert.False(undo.interactable);
+        Key("^Y");
+        Assert.False(panel.MaskLayerToggle.isOn);
+        Assert.True(redo.interactable);
+
+        panel.ImageLayerToggle.isOn = false;
+        Assert.False(redo.interactable);
+        redo.onClick.Invoke();
+        Assert.True(panel.LinesLayerToggle.isOn);
+        undo.onClick.Invoke();
+        Assert.True(panel.ImageLayerToggle.isOn);
+    }
+
+    [Fact]
+    public void SettingsColoursAreAppliedAndKeptInTheProject()
+    {
+        OpenProject();
+        var settings = PicAnimate.Settings.Settings.Instance;
+        var brushColours = Scenes.Get<ToggleGroup>(settings, "brushMaskToggleGroup");
+        brushColours.transform.GetChild(2).GetComponent<Toggle>().isOn = true;
+
+        Assert.Equal(new Color(0, 0, 1, 0.5f), Scenes.Get<Material>(Layers, "highlightMaskMaterial").color);
+        Assert.Equal(new Color(0, 0, 1, 0.5f), Scenes.Get<Image>(Layers.MaskPainter, "brush").color);
+        Assert.Equal(2, ProjectManager.Instance.Data.settigsData.brushMaskIndex);
+
+        // A preset sets all three groups to its option.
+        Scenes.Get<Dropdown>(settings, "colorPresetDropDown").value = 4;
+        Assert.Equal(new Color(0, 1, 1, 1), Scenes.Get<Material>(Layers, "foregroundLinesMaterial").color);
+        Assert.Equal(new Color(1, 0, 1, 1), Scenes.Get<Material>(Layers, "backgroundLinesMaterial").color);
+        Assert.Equal(3, ProjectManager.Instance.Data.settigsData.automatedMaskIndex);
+        Assert.Equal(3, ProjectManager.Instance.Data.settigsData.animationPointsIndex);
+        Assert.Equal(4, ProjectManager.Instance.Data.settigsData.colorPresetIndex);
+    }
+
+    [Fact]
+    public void HandToolDragsTheWorkspace()
+    {
+        OpenProject();
+        var move = Find<MoveTool>();
+        var trigger = Scenes.Get<EventTrigger>(move, "eventTrigger");
+        Key("H");
+        Assert.True(Scenes.Get<Toggle>(move, "moveTool").isOn);
+        Assert.False(trigger.enabled);
+
+        var workspace = Find<MoveWithMouse>();
+        var drag = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(100, 100), position = new Vector2(150, 80) };
+        ((IBeginDragHandler)workspace).OnBeginDrag(drag);
+        workspace.OnDrag(drag);
+        Assert.Equal(new Vector3(50, -20, 0), workspace.transform.localPosition);
+
+        Key("H");
+        Assert.True(trigger.enabled);
+    }
+
+    [Fact]
+    public void ColourPickerTakesHexAndTheEyedropperPicksTheCameraPicture()
+    {
+        OpenProject();
+        var picker = Find<ColorPickerPipetka>().CPC;
+        picker.transform.parent.gameObject.SetActive(true);
+        var picked = new List<Color>();
+        picker.AddListener(picked.Add);
+
+        picker.HEXText.onEndEdit.Invoke("#FF8000");
+        Host.RunFrames(2);
+        Assert.Equal(new Color(1, 128 / 255f, 0, 1), picker.GetComponent<uCPf.ColorPicker>().color);
+        Assert.Equal(new Color(1, 128 / 255f, 0, 1), picked.Last());
+        Assert.Equal("FF8000", picker.HEXText.text.TrimStart('#').ToUpper());
+
+        // The eyedropper reads the main camera's picture until the left button is pressed.
+        var camera = GameObject.Find("Main Camera").GetComponent<Camera>();
+        camera.backgroundColor = new Color(0, 1, 0, 1);
+        Find<ColorPickerPipetka>().ActivateColorPicking();
+        Host.RunFrames(1);
+        Assert.Equal(new Color(0, 1, 0, 1), picker.GetComponent<uCPf.ColorPicker>().color);
+        Input.SetMouseButton(0, true);
+        Host.RunFrames(1);
+        camera.backgroundColor = new Color(0, 0, 1, 1);
+        Find<ColorPickerPipetka>().DeactivateColorPicking();
+        Assert.Equal(new Color(0, 1, 0, 1), picker.GetComponent<uCPf.ColorPicker>().color);
+
+        picker.ExitButton.onClick.Invoke();
+        Assert.False(picker.transform.parent.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void HotKeysPickToolsAndOpenShortcutsAndToolTipsShowLate()
+    {
+        OpenProject();
+        Key("B");
+        Assert.True(Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn);
+        Assert.True(Layers.MaskPainter.IsActive);
+        Key("E");
+        Assert.True(Layers.MaskPainter.InversePointerButtons);
+        Key("Z");
+        Assert.True(Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn);
+        Assert.True(Scenes.Get<MaskLineDrawer>(Layers, "maskLineDrawer").IsActive);
+
+        // The shortcuts list swallows every key but K and Escape while open.
+        Key("K");
+        var shortcuts = Find<global::ShortcutsPanel>();
+        Assert.True(shortcuts.gameObject.activeSelf);
+        Key("B");
+        Assert.True(WorkingRegionHotKeys.SHORTCUTS_PANEL_ACTIVE);
+        Key("Escape");
+        Assert.False(shortcuts.gameObject.activeSelf);
+
+        // Hot keys are off while a value is typed, undo and redo stay on.
+        BrightnessContrastToolPanel.Instance.EnableEditMode();
+        Key("^A");
+        Assert.Equal(0, MaskAlpha(10, 10));
+        BrightnessContrastToolPanel.Instance.DisableEditMode();
+        Key("^A");
+        Assert.Equal(255, MaskAlpha(10, 10));
+
+        // Shift+O leaves for the gallery, first asking to save the change.
+        Key("#O");
+        Assert.True(Scenes.Get<GameObject>(Find<WorkingRegion>(), "saveAlertWindow").activeSelf);
+
+        var toolTip = Find<ToolTip>();
+        toolTip.ShowToolTip();
+        var content = Scenes.Get<GameObject>(toolTip, "toolTipContent");
+        Assert.False(content.activeSelf);
+        Host.RunFrames(31);
+        Assert.True(content.activeSelf);
+        toolTip.HideToolTip();
+        Assert.False(Scenes.Get<GameObject>(toolTip, "toolTip").activeSelf);
+        Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+    }
+
+    /// <summary>Adds a motion line with the animation points tool: press, drag, release.</summary>
+    private static void AddLine(float x, float y, float toX, float toY)
+    {
+        var lines = AnimationLinesController.Instance;
+        var down = (PointerEventData)Pointer(x, y, 0);
+        down.button = PointerEventData.InputButton.Left;
+        lines.OnPointerDown(down);
+        lines.OnDrag(Pointer(toX, toY));
+        Input.SetMouseButton(0, false);
+        lines.OnPointerUp(Pointer(toX, toY));
+    }
+
+    [Fact]
+    public void SelectedPointsAreDraggedAndDeleted()
+    {
+        OpenProject();
+        var points = Find<AnimationPoints>();
+        Scenes.Get<Toggle>(points, "animationPointsToggle").isOn = true;
+        Scenes.Get<Toggle>(points, "addPointsToggle").isOn = true;
+        AddLine(100, 100, 150, 100);
+        AddLine(400, 200, 450, 200);
+        Assert.Equal(2, ProjectManager.Instance.Data.lineData.lines.Count);
+
+        // A rectangle from (50, 50) to (200, 150) holds the first start point only.
+        Key("S");
+        var selection = SelectionToolPanel.Instance;
+        Assert.True(selection.IsSelectionToolActive && selection.DirectSelection);
+        selection.OnPointerDown(Pointer(50, 50, 0));
+        Pointer(200, 150);
+        Host.RunFrames(1);
+        selection.OnDrag(Pointer(200, 150));
+        Input.SetMouseButton(0, false);
+        selection.OnPointerUp(Pointer(200, 150));
+        Assert.Single(selection.SelectedPoints);
+        var first = selection.SelectedPoints[0];
+        Assert.Equal(100f / 512f, first.Line.StartPosition.x, 4);
+
+        // Dragged by (51.2, 25.6) screen pixels: a tenth of the width, a tenth of the height.
+        selection.BeginDragPoints(first);
+        selection.DragPoints(new PointerEventData(EventSystem.current) { position = new Vector2(151.2f, 125.6f), delta = new Vector2(51.2f, 25.6f) });
+        selection.EndDragPoints(null);
+        Assert.Equal(100f / 512f + 0.1f, first.Line.StartPosition.x, 4);
+        Assert.Equal(100f / 256f + 0.1f, ProjectManager.Instance.Data.lineData.lines.Find(l => l.ID == first.Line.ID).StartPosition.y, 4);
+
+        // A lasso around the second start point selects it alone.
+        Scenes.Get<Toggle>(selection, "lassoSelectionToolToggle").isOn = true;
+        var lasso = Find<LassoSelection>();
+        lasso.OnPointerDown(Pointer(380, 180, 0));
+        foreach (var (x, y) in new[] { (380, 180), (420, 180), (420, 220), (380, 220) })
+        {
+            lasso.OnDrag(Pointer(x, y));
+        }
+        Input.SetMouseButton(0, false);
+        lasso.OnPointerUp(Pointer(380, 220));
+        Assert.Single(selection.SelectedPoints);
+        Assert.Equal(400f / 512f, selection.SelectedPoints[0].Line.StartPosition.x, 4);
+
+        Key("Delete");
+        Assert.Single(ProjectManager.Instance.Data.lineData.lines);
+        Assert.Equal(first.Line.ID, ProjectManager.Instance.Data.lineData.lines[0].ID);
+        Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+    }
 }

@@ -8,15 +8,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The gallery's jobs through the handlers its buttons call, behind the licence gate.</summary>
-public class GalleryTests : SceneTest
+/// <summary>Gallery tests' setup: a fresh ProjectManager, the errors logged, images and project folders.</summary>
+public abstract class GalleryTestBase : SceneTest, System.IDisposable
 {
     protected readonly List<string> Errors = new List<string>();
 
-    public GalleryTests()
+    protected GalleryTestBase()
     {
         typeof(ProjectManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Host.Logged += OnLogged;
+        Directory.CreateDirectory(DataPath);
     }
 
     private void OnLogged(string level, string message)
@@ -24,7 +25,7 @@ public class GalleryTests : SceneTest
         if (level == "Error" || level == "Exception") Errors.Add(message);
     }
 
-    public new void Dispose()
+    void System.IDisposable.Dispose()
     {
         Host.Logged -= OnLogged;
         base.Dispose();
@@ -48,9 +49,20 @@ public class GalleryTests : SceneTest
 
     protected static CreateGalleryProjectWindow CreateWindow() => Scenes.Get<CreateGalleryProjectWindow>(ProjectsManager.Instance, "createProjectWindow");
 
-    private static string[] Shown<T>() where T : GalleryElement =>
+    protected static string[] Shown<T>() where T : GalleryElement =>
         Object.FindObjectsOfType<T>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.ElementName).OrderBy(n => n).ToArray();
 
+    protected static Texture2D Decode(string path)
+    {
+        var texture = new Texture2D(2, 2);
+        Assert.True(texture.LoadImage(File.ReadAllBytes(path)));
+        return texture;
+    }
+}
+
+/// <summary>The gallery's jobs through the handlers its buttons call, behind the licence gate.</summary>
+public class GalleryTests : GalleryTestBase
+{
     [Fact]
     public void CreateFromImageMakesTheProjectAndItsTiles()
     {
@@ -76,10 +88,189 @@ public class GalleryTests : SceneTest
         Assert.Empty(Errors);
     }
 
-    private static Texture2D Decode(string path)
+    [Fact]
+    public void GalleryHidesFolderedProjectsSortsByDateAndKeepsTheViewToggles()
     {
-        var texture = new Texture2D(2, 2);
-        Assert.True(texture.LoadImage(File.ReadAllBytes(path)));
-        return texture;
+        SaveProject(1, "Alpha", 300);
+        SaveProject(2, "Beta", 100);
+        SaveProject(3, "Gamma", 200);
+        File.WriteAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft"), JsonUtility.ToJson(new GalleryFoldersInfo { galleryFolderList = { new GalleryFolder { folderID = 0, folderName = "Trips", filesIDs = new List<int> { 3 }, createTime = "2020-01-02 10:00:00" } } }));
+        OpenGallery();
+        var explorer = ProjectsGalleryExplorer.Instance;
+        Assert.Equal(new[] { "Alpha", "Beta" }, Shown<GalleryFilePrefab>());
+        Assert.Equal(new[] { "Trips" }, Shown<GalleryFolderPrefab>());
+
+        Scenes.Get<Toggle>(explorer, "dateSortToggle").isOn = true;
+        Scenes.Get<Toggle>(explorer, "namesViewToggle").isOn = true;
+        Assert.Equal(new[] { "Beta", "Gamma", "Alpha" }, explorer.DefaultScroolRect.content.GetComponentsInChildren<GalleryFilePrefab>(true).Select(t => t.ElementName));
+        Assert.True(explorer.SimpleScroolRect.gameObject.activeSelf);
+        Assert.False(explorer.DefaultScroolRect.gameObject.activeSelf);
+
+        OpenGallery();
+        explorer = ProjectsGalleryExplorer.Instance;
+        Assert.True(Scenes.Get<Toggle>(explorer, "dateSortToggle").isOn);
+        Assert.True(explorer.SimpleScroolRect.gameObject.activeSelf);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void SampleOpensTheWindowAndBecomesAProject()
+    {
+        OpenGallery();
+        Object.FindObjectOfType<DefaultGalleryProject>().GetComponentInChildren<Toggle>().isOn = true;
+        var window = CreateWindow();
+        Assert.True(window.gameObject.activeSelf);
+        window.OnCreateButtonClick();
+
+        Assert.Equal(new[] { "Unfinished_Sunset" }, Shown<GalleryFilePrefab>());
+        Assert.True(File.Exists(Path.Combine(ProjectFolder(0), "Thumbnail.png")));
+    }
+
+    [Fact]
+    public void CreateWindowRefusesBadImagesAndAnEmptyName()
+    {
+        string small = WriteImage("small.png", 200, 100);
+        string good = WriteImage("good.jpg", 128, 128);
+        string text = Path.Combine(DataPath, "notes.txt");
+        File.WriteAllText(text, "x");
+        OpenGallery();
+        var window = CreateWindow();
+        window.gameObject.SetActive(true);
+        var message = Scenes.Get<Text>(window, "messageText");
+        var name = Scenes.Get<InputField>(window, "projectNameInputField");
+        string Try(string path, string projectName)
+        {
+            if (path != null) StandaloneFileBrowser.QueueAnswer(path);
+            window.OnBrowseButtonClick();
+            if (message.gameObject.activeSelf) return message.text;
+            name.text = projectName;
+            window.OnCreateButtonClick();
+            return message.gameObject.activeSelf ? message.text : null;
+        }
+
+        Assert.Equal(Constants.FILE_NOT_SELECTED_MESSAGE, Try(null, "A"));
+        Assert.Equal(Constants.FILE_NOT_EXSIST_MESSAGE, Try(Path.Combine(DataPath, "gone.png"), "A"));
+        Assert.Equal(Constants.FILE_INCORRECT_FILE_TYPE, Try(text, "A"));
+        Assert.Equal(Constants.FILE_INCORRECT_FILE_SIZE, Try(small, "A"));
+        Assert.Equal(Constants.CREATE_PROJECT_EMPTY_NAME, Try(good, "   "));
+        Assert.Equal(0, ProjectsManager.Instance.GetProjectsCount());
+        Assert.True(window.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void NewIdIsHighestPlusOneAndNamesAnMd5Folder()
+    {
+        var list = new GalleryProjectsLists();
+        Assert.Equal(0, list.GetIndexForNewProject());
+        list.galleryFilesList.Add(new GalleryFile { projectID = 7 });
+        list.galleryFilesList.Add(new GalleryFile { projectID = 2 });
+        Assert.Equal(8, list.GetIndexForNewProject());
+        Assert.Equal("10b25ee68f5f09eab2e2dc965aaf7bcf", HashSum.Md5Sum("ProjectID_1"));
+    }
+
+    [Fact]
+    public void OpeningATileLoadsTheEditorWithTheProject()
+    {
+        SaveProject(1, "Photo");
+        OpenGallery();
+        Object.FindObjectOfType<GalleryFilePrefab>().OnElementButtonClick();
+
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WorkingRegion>() != null));
+        Assert.Null(ProjectsManager.Instance);
+        Assert.Equal(4, ProjectManager.Instance.GetProjectTexture().width);
+        Assert.Equal("Photo", ProjectManager.Instance.GetProjectName());
+        Assert.NotNull(ProjectManager.Instance.Data);
+    }
+
+    [Fact]
+    public void RenameDeleteAndSearchInTheGallery()
+    {
+        SaveProject(1, "Beach day");
+        SaveProject(2, "Mountain");
+        OpenGallery();
+        var tiles = Object.FindObjectsOfType<GalleryFilePrefab>();
+        var window = Scenes.Get<RenameProjectFileWindow>(ProjectsGalleryExplorer.Instance, "renameProjectWindow");
+        tiles.Single(t => t.ElementID == 2).OnEditElementButtonClick();
+        var field = Scenes.Get<InputField>(window, "newProjectNameInputField");
+        field.text = "  ";
+        window.OnUpdateButtonClick();
+        Assert.True(Scenes.Get<GameObject>(window, "errorMessage").activeSelf);
+        field.text = "Hills";
+        window.OnUpdateButtonClick();
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(new[] { "Beach day", "Hills" }, ProjectsGalleryExplorer.Instance.SimpleScroolRect.content.GetComponentsInChildren<SimpleGalleryFilePrefab>(true).Select(t => t.ElementName));
+
+        var search = Object.FindObjectsOfType<InputField>().Single(f => f.name == "Search");
+        search.text = "BEACH";
+        Assert.Equal(new[] { "Beach day" }, Shown<GalleryFilePrefab>());
+        search.text = "";
+        Assert.Equal(2, Shown<GalleryFilePrefab>().Length);
+
+        tiles.Single(t => t.ElementID == 1).OnRemoveElementButtonClick();
+        var confirm = Scenes.Get<GameObject>(ProjectsManager.Instance, "confirmRemoveProjectPanel");
+        Assert.True(confirm.activeSelf);
+        confirm.GetComponentsInChildren<Button>().Single(b => b.name == "Yes").onClick.Invoke();
+        Host.RunFrames(1);
+        Assert.Equal(new[] { "Hills" }, Shown<GalleryFilePrefab>());
+        Assert.False(Directory.Exists(ProjectFolder(1)));
+
+        ProjectsGalleryExplorer.Instance.Save();
+        Assert.Contains("\"Hills\"", File.ReadAllText(Path.Combine(ProjectFolder(2), "projectData.txt")));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void FoldersCreateOpenRenameFillAndDelete()
+    {
+        SaveProject(1, "One");
+        SaveProject(2, "Two");
+        string image = WriteImage("photo.png", 200, 200);
+        OpenGallery();
+        var folders = FoldersManager.Instance;
+        var name = Scenes.Get<InputField>(folders, "folderNameInputField");
+        var panel = Scenes.Get<GameObject>(folders, "folderNamePanel");
+
+        folders.ShowFolderNamePanel();
+        name.text = "  ";
+        folders.ApplyFolderSettings();
+        Assert.True(panel.activeSelf);
+        name.text = "Trips";
+        Object.FindObjectsOfType<GalleryFilePrefab>().Single(t => t.ElementID == 1).OnElementButtonClick();
+        folders.ApplyFolderSettings();
+        Assert.False(panel.activeSelf);
+        Assert.Equal(new[] { "One" }, Shown<GalleryFilePrefab>());
+
+        folders.CreateProjectInFolder();
+        var window = CreateWindow();
+        window.gameObject.SetActive(true);
+        StandaloneFileBrowser.QueueAnswer(image);
+        window.OnBrowseButtonClick();
+        Scenes.Get<InputField>(window, "projectNameInputField").text = "Three";
+        window.OnCreateButtonClick();
+        Assert.Equal(new[] { "One", "Three" }, Shown<GalleryFilePrefab>());
+
+        folders.EditFolder();
+        name.text = "Holidays";
+        Object.FindObjectsOfType<GalleryFilePrefab>().Single(t => t.ElementID == 1).OnElementButtonClick();
+        folders.ApplyFolderSettings();
+        Assert.Equal(new[] { "Three" }, Shown<GalleryFilePrefab>());
+        folders.BackToProject();
+        Assert.Equal(new[] { "One", "Two" }, Shown<GalleryFilePrefab>());
+        Assert.Equal(new[] { "Holidays" }, Shown<GalleryFolderPrefab>());
+        folders.SearchFolder("xyz");
+        Assert.Empty(Shown<GalleryFolderPrefab>());
+        folders.SearchFolder("");
+
+        ProjectsGalleryExplorer.Instance.Save();
+        var saved = JsonUtility.FromJson<GalleryFoldersInfo>(File.ReadAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft")));
+        Assert.Equal(new[] { 3 }, saved.galleryFolderList.Single().filesIDs);
+
+        Object.FindObjectOfType<GalleryFolderPrefab>().OnRemoveElementButtonClick();
+        Scenes.Get<GameObject>(folders, "removeFolderConfirmWindow").GetComponentsInChildren<Button>().Single(b => b.name == "Yes").onClick.Invoke();
+        Host.RunFrames(1);
+        Assert.Empty(Shown<GalleryFolderPrefab>());
+        Assert.Equal(new[] { "One", "Two" }, Shown<GalleryFilePrefab>());
+        Assert.False(Directory.Exists(ProjectFolder(3)));
+        Assert.Empty(Errors);
     }
 }

@@ -62,6 +62,13 @@ namespace Stubs.Servers
 
         private static void Answer(HttpListenerContext context)
         {
+            if (context.Request.Url.AbsolutePath.StartsWith("/file.io") || context.Request.Url.AbsolutePath.StartsWith("/api.vidello.com/"))
+            {
+                // Its own status and the upload's raw bytes.
+                VidelloServer.Answer(context, new BinaryReader(context.Request.InputStream).ReadBytes((int)context.Request.ContentLength64));
+                return;
+            }
+
             string body;
             using (StreamReader reader = new StreamReader(context.Request.InputStream))
             {

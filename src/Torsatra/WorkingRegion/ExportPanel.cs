@@ -873,7 +873,8 @@ namespace Torsatra.WorkingRegion
 				string key = resolutionDropdown.options[value].text;
 				widthInput.text = resolutions[key].x.ToString();
 				heightInput.text = resolutions[key].y.ToString();
-				OnEndEditHeight(heightInput.text);
+				data.Width = Mathf.RoundToInt(resolutions[key].x);
+				data.Height = Mathf.RoundToInt(resolutions[key].y);
 				data.ExportWidth = Mathf.RoundToInt(resolutions[key].x);
 				data.ExportHeight = Mathf.RoundToInt(resolutions[key].y);
 			}

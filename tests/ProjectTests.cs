@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using SFB;
+using Torsatra;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The editor's file menu: save, Save As, rename and a new project, opened from the gallery.</summary>
+public class ProjectTests : GalleryTestBase
+{
+    private void OpenFromGallery()
+    {
+        SaveProject(1, "Photo");
+        Directory.CreateDirectory(Path.Combine(ProjectFolder(1), "Audio"));
+        File.WriteAllText(Path.Combine(ProjectFolder(1), "Audio", "track.ogg"), "ogg");
+        OpenGallery();
+        Object.FindObjectOfType<GalleryFilePrefab>().OnElementButtonClick();
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WorkingRegion>() != null));
+        Host.RunFrames(10);
+    }
+
+    private static FileMenu OpenMenu()
+    {
+        Object.FindObjectsOfType<Toggle>().Single(t => t.name == "FileToggle").isOn = true;
+        return Object.FindObjectOfType<FileMenu>();
+    }
+
+    [Fact]
+    public void CtrlSSavesThenSaveAsAndNewProjectGetTheirOwnIds()
+    {
+        OpenFromGallery();
+        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
+        Event.current = Event.KeyboardEvent("^S");
+        Host.RunFrames(1);
+        foreach (var file in new[] { "projectInfo.txt", "projectData.txt", "BackgroundLines.png", "ForegroundLines.png", "HighlightMask.png" })
+        {
+            Assert.True(File.Exists(Path.Combine(ProjectFolder(1), file)), file);
+        }
+
+        OpenMenu().SaveAs();
+        var saveAs = Object.FindObjectOfType<SaveAs>();
+        Assert.Equal("Copy of Photo", Scenes.Get<InputField>(saveAs, "projectNameInputField").text);
+        saveAs.SaveProjectCopy();
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WorkingRegion>() != null));
+        Assert.True(File.Exists(Path.Combine(ProjectFolder(2), "Audio", "track.ogg")));
+        Assert.Equal(ProjectFolder(2), Path.GetFullPath(ProjectManager.Instance.GetProjectPath()));
+
+        OpenMenu().NewProject();
+        var window = Object.FindObjectOfType<CreateGalleryProjectWindow>();
+        StandaloneFileBrowser.QueueAnswer(WriteImage("new.png", 256, 128));
+        window.OnBrowseButtonClick();
+        Scenes.Get<InputField>(window, "projectNameInputField").text = "Fresh";
+        window.OnCreateButtonClick();
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WorkingRegion>() != null));
+        Assert.Contains("\"Fresh\"", File.ReadAllText(Path.Combine(ProjectFolder(3), "projectData.txt")));
+        Assert.Contains("\"Copy of Photo\"", File.ReadAllText(Path.Combine(ProjectFolder(2), "projectData.txt")));
+        Assert.Equal(256, ProjectManager.Instance.GetProjectTexture().width);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void RenameInTheEditorRefusesABlankNameAndSavesTheNewOne()
+    {
+        OpenFromGallery();
+        OpenMenu().RenameProject();
+        var panel = Object.FindObjectOfType<RenamePanel>();
+        var field = Scenes.Get<InputField>(panel, "newProjectName");
+        field.text = " ";
+        panel.RenameProject();
+        Assert.True(Scenes.Get<GameObject>(panel, "errorMessage").activeSelf);
+        field.text = "Portrait";
+        panel.RenameProject();
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Contains("\"Portrait\"", File.ReadAllText(Path.Combine(ProjectFolder(1), "projectData.txt")));
+    }
+
+    [Fact]
+    public void SavingAfterTheWatermarkIsRemovedKeepsWorking()
+    {
+        OpenFromGallery();
+        ProjectManager.Instance.Data.watermarkData.WatermarkTexture = new Texture2D(8, 8);
+        OpenMenu().Save();
+        Assert.True(File.Exists(Path.Combine(ProjectFolder(1), "Watermark.png")));
+        ProjectManager.Instance.Data.watermarkData.WatermarkTexture = null;
+        OpenMenu().Save();
+        OpenMenu().Save();
+        Assert.False(File.Exists(Path.Combine(ProjectFolder(1), "Watermark.png")));
+        Assert.Empty(Errors);
+    }
+}
