@@ -131,7 +131,8 @@ public static partial class Scenes
         var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
         Set(animationLines, "lineRendererTemplate", LinePrefab());
         Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
-        Child(editor, "Animation").AddComponent<AnimationController>();
+        var animation = Child(editor, "Animation").AddComponent<AnimationController>();
+        Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
         Child(editor, "AnimationProperties").AddComponent<AnimationProperties>();
         Child(editor, "AnimationPoints").AddComponent<AnimationPoints>();
         Child(editor, "TypeToolPanel").AddComponent<TypeToolPanel>();

@@ -375,6 +375,8 @@ public class AnimationLinesController : MonoBehaviour
             Destroy(item.gameObject);
         }
 
+        // The destroyed lines leave the count; each line created below counts again.
+        Torsatra.AnimationPointsLimit.Singleton.ResetActivePointsCount();
         // Loaded lines are created with their saved ID; the save list itself is used as the live
         // lineData.
         this.lineData = ProjectManager.Instance.Data.lineData;
