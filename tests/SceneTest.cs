@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Stubs.Servers;
 using UnityEngine;
 using Xunit;
@@ -21,13 +22,29 @@ public abstract class SceneTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("STUBS_SERVER", Server.Url);
         Host.Reset();
+        ResetStatics();
         Scenes.Register();
     }
 
     public void Dispose()
     {
         Host.Reset();
+        ResetStatics();
         Directory.Delete(DataPath, true);
+    }
+
+    /// <summary>
+    /// The singletons that read PlayerPrefs once (licence, sign-in, products, the open project)
+    /// start again from this test's own folder.
+    /// </summary>
+    private static void ResetStatics()
+    {
+        foreach (var type in new[] { typeof(ProjectManager), typeof(Torsatra.AmemberProduct.AmemberStore), typeof(Torsatra.AmemberProduct.AmemberAuthState), typeof(Torsatra.AmemberProduct.AmemberAuthData), typeof(Torsatra.AnimationPointsLimit) })
+        {
+            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+        typeof(Torsatra.License.LicenseMigrationController).GetField("licenseData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
     }
 
     /// <summary>Writes a project folder as the gallery saves it.</summary>
