@@ -11,31 +11,9 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class AccountTests : SceneTest, IDisposable
+public class AccountTests : SceneTest
 {
     private readonly string login = "user-" + Guid.NewGuid().ToString("N");
-
-    public AccountTests()
-    {
-        ResetAccount();
-    }
-
-    /// <summary>The products signed in here must not outlive the test.</summary>
-    public new void Dispose()
-    {
-        base.Dispose();
-        ResetAccount();
-    }
-
-    private static void ResetAccount()
-    {
-        // The sign-in singletons read PlayerPrefs once: each test starts from its own.
-        foreach (var type in new[] { typeof(AmemberStore), typeof(AmemberAuthState), typeof(AmemberAuthData), typeof(AnimationPointsLimit) })
-        {
-            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
-    }
 
     [Fact]
     public void SignInIsUnpaidAndSignOutForgetsIt()

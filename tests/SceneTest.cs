@@ -39,7 +39,7 @@ public abstract class SceneTest : IDisposable
     /// </summary>
     private static void ResetStatics()
     {
-        foreach (var type in new[] { typeof(ProjectManager), typeof(Torsatra.AmemberProduct.AmemberStore), typeof(Torsatra.AmemberProduct.AmemberAuthState), typeof(Torsatra.AmemberProduct.AmemberAuthData), typeof(Torsatra.AnimationPointsLimit) })
+        foreach (var type in new[] { typeof(ProjectManager), typeof(Torsatra.AmemberProduct.AmemberStore), typeof(Torsatra.AmemberProduct.AmemberAuthState), typeof(Torsatra.AmemberProduct.AmemberAuthData), typeof(Torsatra.AnimationPointsLimit), typeof(Torsatra.Watermark.WatermarkManager) })
         {
             type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }

@@ -19,29 +19,9 @@ using Object = UnityEngine.Object;
 /// The watermark of a project opened on a real 512x256 image; "447" (Agency) only for a user a
 /// test itself gives it, signed in on the gallery first.
 /// </summary>
-public class WatermarkTests : SceneTest, IDisposable
+public class WatermarkTests : SceneTest
 {
     private readonly string login = "user-" + Guid.NewGuid().ToString("N");
-
-    public WatermarkTests()
-    {
-        ResetSingletons();
-    }
-
-    public new void Dispose()
-    {
-        base.Dispose();
-        ResetSingletons();
-    }
-
-    private static void ResetSingletons()
-    {
-        foreach (var type in new[] { typeof(AmemberStore), typeof(AmemberAuthState), typeof(AmemberAuthData), typeof(WatermarkManager), typeof(ProjectManager) })
-        {
-            type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
-    }
 
     private static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
