@@ -14,21 +14,11 @@ using Xunit;
 /// </summary>
 public class AnimationTests : SceneTest
 {
-    private static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
     private static LineData Lines => ProjectManager.Instance.Data.lineData;
 
-    private void OpenProject()
+    private void OpenProjectForLines()
     {
-        SaveProject(1, "Photo");
-        string image = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"), HashSum.Md5Sum("ProjectID_1") + ".png");
-        var texture = new Texture2D(512, 256);
-        texture.SetPixels32(Enumerable.Repeat(new Color32(255, 0, 0, 255), 512 * 256).ToArray());
-        File.WriteAllBytes(image, texture.EncodeToPNG());
-        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = image });
-        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
-        Host.LoadScene(Constants.WORKING_REGION);
-        Host.RunFrames(10);
+        OpenProject();
         var points = Find<AnimationPoints>();
         Scenes.Get<Toggle>(points, "animationPointsToggle").isOn = true;
         Scenes.Get<Toggle>(points, "addPointsToggle").isOn = true;
@@ -58,7 +48,7 @@ public class AnimationTests : SceneTest
     [Fact]
     public void DrawnLineIsSavedAndUndoneInOneStep()
     {
-        OpenProject();
+        OpenProjectForLines();
         AddLine(100, 100, 200, 150);
 
         var line = Assert.Single(Lines.lines);
@@ -76,7 +66,7 @@ public class AnimationTests : SceneTest
     [Fact]
     public void TheFreeVersionStopsAtTenLines()
     {
-        OpenProject();
+        OpenProjectForLines();
         for (int i = 0; i < 9; i++)
         {
             AddLine(20 + 40 * i, 50, 20 + 40 * i, 80);
@@ -98,7 +88,7 @@ public class AnimationTests : SceneTest
     [Fact]
     public void PlaybackMovesTheLineVertexAndStopRestores()
     {
-        OpenProject();
+        OpenProjectForLines();
         AddLine(100, 100, 200, 100);
         var animation = AnimationController.Instance;
         var mesh = MeshController.Instance;

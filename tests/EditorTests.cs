@@ -13,7 +13,7 @@ using Xunit;
 /// </summary>
 public class EditorTests : SceneTest
 {
-    protected static readonly Color32 Red = new Color32(255, 0, 0, 255), Blue = new Color32(0, 0, 255, 255), Black = new Color32(0, 0, 0, 255);
+    protected static readonly Color32 Black = new Color32(0, 0, 0, 255);
 
     protected static readonly List<string> Errors = new List<string>();
 
@@ -22,24 +22,12 @@ public class EditorTests : SceneTest
         Host.Logged += (level, message) => { if (level == "Error" || level == "Exception") Errors.Add(message); };
     }
 
-    protected static LayersController Layers => LayersController.Instance;
-
-    protected static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-    protected void OpenProject()
+    public EditorTests()
     {
-        SaveProject(1, "Photo");
-        string folder = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"));
-        string image = Path.Combine(folder, HashSum.Md5Sum("ProjectID_1") + ".png");
-        var texture = new Texture2D(512, 256);
-        texture.SetPixels32(Enumerable.Range(0, 512 * 256).Select(i => i % 512 < 256 ? Red : Blue).ToArray());
-        File.WriteAllBytes(image, texture.EncodeToPNG());
-        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = image });
-        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
         Errors.Clear();
-        Host.LoadScene(Constants.WORKING_REGION);
-        Host.RunFrames(10);
     }
+
+    protected static LayersController Layers => LayersController.Instance;
 
     /// <summary>Puts the pointer at a screen point, with the button pressed (0 left, 1 right) or none.</summary>
     protected static BaseEventData Pointer(float x, float y, int button = -1)
@@ -417,7 +405,7 @@ public class EditorTests : SceneTest
         Color32[] saved = Layers.HighlightMaskPixels;
 
         Host.LoadScene(Constants.PROJECT_GALERY);
-        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"), HashSum.Md5Sum("ProjectID_1") + ".png") });
+        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = ProjectImage(1) });
         Host.LoadScene(Constants.WORKING_REGION);
         Host.RunFrames(3);
 

@@ -18,34 +18,26 @@ public abstract class WorkingRegionTest : SceneTest, IDisposable
 
     protected readonly List<string> errors = new List<string>();
 
+    private readonly Action<string, string> log;
+
     protected WorkingRegionTest()
     {
         Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(DataPath, "tmp")).FullName);
+        log = (level, message) => { if (level == "Exception") errors.Add(message); };
+        Host.Logged += log;
     }
 
     public new void Dispose()
     {
+        Host.Logged -= log;
         Environment.SetEnvironmentVariable("TMPDIR", SystemTemp);
         base.Dispose();
     }
 
-    protected void OpenProject(int width = 64, int height = 36)
+    /// <summary>A small 64x36 project, so that exports stay quick.</summary>
+    protected new void OpenProject(int width = 64, int height = 36)
     {
-        SaveProject(1, "Photo");
-        string folder = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"));
-        string image = Path.Combine(folder, HashSum.Md5Sum("ProjectID_1") + ".png");
-        var texture = new Texture2D(width, height);
-        var pixels = new Color32[width * height];
-        for (int i = 0; i < pixels.Length; i++)
-        {
-            pixels[i] = i % width < width / 2 ? new Color32(255, 0, 0, 255) : new Color32(0, 0, 255, 255);
-        }
-        texture.SetPixels32(pixels);
-        File.WriteAllBytes(image, texture.EncodeToPNG());
-        Host.Logged += (level, message) => { if (level == "Exception") errors.Add(message); };
-        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = image });
-        Host.LoadScene(Constants.WORKING_REGION);
-        Host.RunFrames(3);
+        base.OpenProject(width, height);
     }
 
     /// <summary>Writes a mono 16-bit WAV of a 440 Hz tone.</summary>

@@ -39,8 +39,6 @@ public abstract class GalleryTestBase : SceneTest, System.IDisposable
         return path;
     }
 
-    protected string ProjectFolder(int id) => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_" + id));
-
     protected static void OpenGallery()
     {
         Host.LoadScene(Constants.PROJECT_GALERY);
@@ -81,7 +79,7 @@ public class GalleryTests : GalleryTestBase
         var file = ProjectsManager.Instance.GetGalleryProjectList().galleryFilesList.Single(p => p.projectName == "Beach");
         Assert.Equal(5, file.projectID);
         string folder = ProjectFolder(5);
-        Assert.Equal(340, Decode(Path.Combine(folder, HashSum.Md5Sum("ProjectID_5") + ".png")).width);
+        Assert.Equal(340, Decode(ProjectImage(5)).width);
         var thumbnail = Decode(Path.Combine(folder, "Thumbnail.png"));
         Assert.Equal((170, 85), (thumbnail.width, thumbnail.height));
         Assert.Equal(new[] { "Beach", "Old" }, Shown<GalleryFilePrefab>());

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Stubs.Servers;
 using UnityEngine;
@@ -14,6 +15,8 @@ using Xunit;
 public abstract class SceneTest : IDisposable
 {
     protected static readonly StubServer Server = StubServer.Start();
+
+    protected static readonly Color32 Red = new Color32(255, 0, 0, 255), Blue = new Color32(0, 0, 255, 255);
 
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "editor-tests", Guid.NewGuid().ToString("N"));
 
@@ -47,16 +50,40 @@ public abstract class SceneTest : IDisposable
         WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false;
     }
 
-    /// <summary>Writes a project folder as the gallery saves it.</summary>
-    protected void SaveProject(int id, string name, long createTime = 0)
+    protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    protected string ProjectFolder(int id) => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_" + id));
+
+    /// <summary>The image file of a saved project.</summary>
+    protected string ProjectImage(int id) => Path.Combine(ProjectFolder(id), HashSum.Md5Sum("ProjectID_" + id) + ".png");
+
+    /// <summary>Writes a project folder as the gallery saves it, with a 4x4 image unless one is given.</summary>
+    protected void SaveProject(int id, string name, long createTime = 0, Texture2D image = null)
     {
-        string folder = Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_" + id));
+        string folder = ProjectFolder(id);
         Directory.CreateDirectory(folder);
-        var image = new Texture2D(4, 4);
-        File.WriteAllBytes(Path.Combine(folder, "Thumbnail.png"), image.EncodeToPNG());
-        File.WriteAllBytes(Path.Combine(folder, HashSum.Md5Sum("ProjectID_" + id) + ".png"), image.EncodeToPNG());
+        var thumbnail = new Texture2D(4, 4);
+        File.WriteAllBytes(Path.Combine(folder, "Thumbnail.png"), thumbnail.EncodeToPNG());
+        File.WriteAllBytes(ProjectImage(id), (image ?? thumbnail).EncodeToPNG());
         var file = new GalleryFile { projectID = id, projectName = name, createTime = createTime };
         File.WriteAllText(Path.Combine(folder, "projectData.txt"), JsonUtility.ToJson(file, true));
+    }
+
+    /// <summary>
+    /// Opens project 1 in the working region, as a gallery tile does. A new project gets a
+    /// width x height image, red on its left half and blue on its right; a saved one is opened again.
+    /// </summary>
+    protected void OpenProject(int width = 512, int height = 256)
+    {
+        if (!File.Exists(ProjectImage(1)))
+        {
+            var image = new Texture2D(width, height);
+            image.SetPixels32(Enumerable.Range(0, width * height).Select(i => i % width < width / 2 ? Red : Blue).ToArray());
+            SaveProject(1, "Photo", 0, image);
+        }
+        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = ProjectImage(1) });
+        Host.LoadScene(Constants.WORKING_REGION);
+        Host.RunFrames(10);
     }
 
     /// <summary>The agreement, as once accepted, so the scene goes on to the key.</summary>

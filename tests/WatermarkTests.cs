@@ -23,8 +23,6 @@ public class WatermarkTests : SceneTest
 {
     private readonly string login = "user-" + Guid.NewGuid().ToString("N");
 
-    private static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
     private static WatermarkSubMenu Menu => Find<WatermarkSubMenu>();
 
     private static RawImage Image => Scenes.Get<RawImage>(Find<WatermarkController>(), "watermarkRawImage");
@@ -34,7 +32,7 @@ public class WatermarkTests : SceneTest
     private static int UndoSteps => Scenes.Get<IList>(UndoController.Instance, "actions").Count;
 
     /// <summary>Signs in on the gallery (with "447" until the given date, if any), then opens the project.</summary>
-    private void OpenProject(string agencyUntil)
+    private void OpenWatermarkMenu(string agencyUntil)
     {
         if (agencyUntil != null)
         {
@@ -47,20 +45,11 @@ public class WatermarkTests : SceneTest
             auth.OnAuthButtonClick();
             Assert.True(Host.RunUntil(() => AmemberAuthState.Singleton.IsLoggedIn && PlayerPrefs.HasKey("447")));
         }
-        if (!File.Exists(ProjectImage))
-        {
-            SaveProject(1, "Photo");
-            File.WriteAllBytes(ProjectImage, new Texture2D(512, 256).EncodeToPNG());
-        }
-        ProjectManager.Instance.SetGalleryFile(new GalleryFile { projectID = 1, projectName = "Photo", texturePath = ProjectImage });
-        Host.LoadScene(Constants.WORKING_REGION);
-        Host.RunFrames(5);
+        OpenProject();
         GameObject.Find("WatermarkToggle").GetComponent<Toggle>().isOn = true;
     }
 
-    private string ProjectImage => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"), HashSum.Md5Sum("ProjectID_1") + ".png");
-
-    private string WatermarkFile => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_1"), "Watermark.png");
+    private string WatermarkFile => Path.Combine(ProjectFolder(1), "Watermark.png");
 
     /// <summary>A 64x32 image file, PNG or JPEG.</summary>
     private string MakeImage(string name)
@@ -89,7 +78,7 @@ public class WatermarkTests : SceneTest
     [InlineData("2020-01-01")]
     public void WithoutAgencyLoadingIsDisabled(string agencyUntil)
     {
-        OpenProject(agencyUntil);
+        OpenWatermarkMenu(agencyUntil);
         // The dialog must not open: no answer is queued for it.
         Scenes.Get<Button>(Menu, "addReplaceButton").onClick.Invoke();
 
@@ -105,7 +94,7 @@ public class WatermarkTests : SceneTest
     [InlineData("mark.jpg")]
     public void AgencyLoadsTheImageAsWatermark(string file)
     {
-        OpenProject("2099-12-31");
+        OpenWatermarkMenu("2099-12-31");
         int steps = UndoSteps;
 
         LoadFromDialog(MakeImage(file));
@@ -138,7 +127,7 @@ public class WatermarkTests : SceneTest
     [Fact]
     public void OpacityAndContentMode()
     {
-        OpenProject("2099-12-31");
+        OpenWatermarkMenu("2099-12-31");
         LoadFromDialog(MakeImage("mark.png"));
         int steps = UndoSteps;
 
@@ -170,13 +159,13 @@ public class WatermarkTests : SceneTest
     [Fact]
     public void SavedWithTheProjectAndRemoved()
     {
-        OpenProject("2099-12-31");
+        OpenWatermarkMenu("2099-12-31");
         LoadFromDialog(MakeImage("mark.png"));
         WatermarkManager.Singleton.SetContentMode(WatermarkContentMode.CENTER);
         ProjectManager.Instance.SaveProject();
         Assert.True(File.Exists(WatermarkFile));
 
-        OpenProject(null);
+        OpenWatermarkMenu(null);
         Assert.True(Image.enabled);
         Assert.Equal((64, 32), (Image.texture.width, Image.texture.height));
         Assert.Equal(new Vector2(64f, 32f), Image.rectTransform.sizeDelta);
@@ -191,7 +180,7 @@ public class WatermarkTests : SceneTest
         ProjectManager.Instance.SaveProject();
         ProjectManager.Instance.SaveProject();
         Assert.False(File.Exists(WatermarkFile));
-        OpenProject(null);
+        OpenWatermarkMenu(null);
         Assert.False(Image.enabled);
         Assert.Null(ProjectManager.Instance.Data.watermarkData.WatermarkTexture);
     }
