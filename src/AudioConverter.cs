@@ -44,8 +44,6 @@ namespace FFMPEG
 
         private IEnumerator Convert(string sourceFilePath, string oggFilePath, UnityAction<string> ok, UnityAction<string> error)
         {
-            // ffmpeg does not make folders: a project's Audio folder is made with its first track.
-            Directory.CreateDirectory(Path.GetDirectoryName(oggFilePath));
             // -vn drops cover pictures, which would otherwise become a video stream in the Ogg file.
             var startInfo = new ProcessStartInfo();
             startInfo.FileName = FfmpegMain.InitializeFfmpegPath();

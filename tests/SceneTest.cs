@@ -57,11 +57,11 @@ public abstract class SceneTest : IDisposable
     /// <summary>The image file of a saved project.</summary>
     protected string ProjectImage(int id) => Path.Combine(ProjectFolder(id), HashSum.Md5Sum("ProjectID_" + id) + ".png");
 
-    /// <summary>Writes a project folder as the gallery saves it, with a 4x4 image unless one is given.</summary>
+    /// <summary>Writes a project folder as the gallery saves it (with its Audio folder), with a 4x4 image unless one is given.</summary>
     protected void SaveProject(int id, string name, long createTime = 0, Texture2D image = null)
     {
         string folder = ProjectFolder(id);
-        Directory.CreateDirectory(folder);
+        Directory.CreateDirectory(Path.Combine(folder, "Audio"));
         var thumbnail = new Texture2D(4, 4);
         File.WriteAllBytes(Path.Combine(folder, "Thumbnail.png"), thumbnail.EncodeToPNG());
         File.WriteAllBytes(ProjectImage(id), (image ?? thumbnail).EncodeToPNG());
