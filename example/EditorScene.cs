@@ -44,7 +44,10 @@ public static partial class Scenes
         var lineDrawer = Get<MaskLineDrawer>(layers, "maskLineDrawer");
         Set(lineDrawer, "uiPreviewImage", workingImage);
         Set(Get<CursorHelper>(lineDrawer, "cursorHelper"), "handCursor", new Texture2D(32, 32));
-        var mainCamera = Child(editor, "Main Camera").AddComponent<RenderManager>().GetComponent<Camera>();
+        var renderManager = Child(editor, "Main Camera").AddComponent<RenderManager>();
+        // The export renders what the layers camera renders: one camera, as in the scene.
+        Set(renderManager, "layersCamera", layers.LayersCamera);
+        var mainCamera = renderManager.GetComponent<Camera>();
         mainCamera.targetTexture = new RenderTexture((int)imageSize.x, (int)imageSize.y, 24);
 
         var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();

@@ -10,10 +10,6 @@ public static partial class Scenes
 {
     static partial void BuildExport(GameObject canvas)
     {
-        // The export renders what the layers camera renders: one camera, as in the scene.
-        var layers = Object.FindObjectOfType<LayersController>();
-        Set(Object.FindObjectOfType<RenderManager>(), "layersCamera", layers.LayersCamera);
-
         // The file types, in the order of ExportFileType: the panel finds one by its dropdown index.
         var fileTypes = ScriptableObject.CreateInstance<ExportFileTypes>();
         fileTypes.FileTypes = new List<ExportFileTypeData>
