@@ -62,20 +62,14 @@ namespace Stubs.Servers
 
         private static void Answer(HttpListenerContext context)
         {
-            if (context.Request.Url.AbsolutePath.StartsWith("/file.io") || context.Request.Url.AbsolutePath.StartsWith("/api.vidello.com/"))
+            string path = context.Request.Url.AbsolutePath;
+            if (path.StartsWith("/file.io") || path.StartsWith("/api.vidello.com/"))
             {
                 // Its own status and the upload's raw bytes.
                 VidelloServer.Answer(context, new BinaryReader(context.Request.InputStream).ReadBytes((int)context.Request.ContentLength64));
                 return;
             }
 
-            string body;
-            using (StreamReader reader = new StreamReader(context.Request.InputStream))
-            {
-                body = reader.ReadToEnd();
-            }
-
-            string path = context.Request.Url.AbsolutePath;
             if (path.StartsWith("/pixabay.com/"))
             {
                 // Its own status (400 for a bad key) and image bytes.
@@ -83,11 +77,13 @@ namespace Stubs.Servers
                 return;
             }
 
-            int status = 200;
             string answer = string.Empty;
             if (path.Contains("/softsale/api/"))
             {
-                answer = LicenceServer.Answer(path, body);
+                using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                {
+                    answer = LicenceServer.Answer(path, reader.ReadToEnd());
+                }
             }
             else if (path.Contains("/api/check-access/"))
             {
@@ -95,7 +91,6 @@ namespace Stubs.Servers
             }
 
             byte[] bytes = Encoding.UTF8.GetBytes(answer);
-            context.Response.StatusCode = status;
             context.Response.ContentType = "application/json";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
