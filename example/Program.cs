@@ -2,7 +2,6 @@
 // outside servers' stand-ins on loopback, registers the scene builders, loads the first scene and
 // runs frames, reading commands from its input and printing the texts of the active windows.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Stubs.Servers;
 using UnityEngine;
@@ -61,23 +60,19 @@ public static class Program
     /// <summary>The texts of each active window: a child of the canvas, or a popup.</summary>
     private static string Screen()
     {
-        var windows = new List<Transform>();
-        var texts = new Dictionary<Transform, List<string>>();
-        foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)))
+        var windows = UnityEngine.Object.FindObjectsOfType<Text>()
+            .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+            .GroupBy(t => Window(t.transform));
+        return string.Concat(windows.Select(w => "[" + w.Key.name + "] " + string.Join(" | ", w.Select(t => t.text)) + Environment.NewLine)) + "----";
+    }
+
+    private static Transform Window(Transform part)
+    {
+        while (part.parent != null && part.parent.name != "Canvas")
         {
-            Transform window = text.transform;
-            while (window.parent != null && window.parent.name != "Canvas")
-            {
-                window = window.parent;
-            }
-            if (!texts.ContainsKey(window))
-            {
-                windows.Add(window);
-                texts[window] = new List<string>();
-            }
-            texts[window].Add(text.text);
+            part = part.parent;
         }
-        return string.Concat(windows.Select(w => "[" + w.name + "] " + string.Join(" | ", texts[w]) + Environment.NewLine)) + "----";
+        return part;
     }
 
     private static void Run(string line)
