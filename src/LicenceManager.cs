@@ -1,6 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
-using Torsatra.JsonApi;
 using Torsatra.License;
 using UnityEngine;
 
@@ -39,26 +37,21 @@ public class LicenceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Posts the key and the hardware id as LicenseManager does. A licence answer counts only with
-    /// code OK and this product's scheme id.
+    /// Sends the request as LicenseManager does. A licence answer counts only with code OK and this
+    /// product's scheme id.
     /// </summary>
     private IEnumerator SendRequest(string url, string key, bool isLicenceAnswer, Action ok, MessageAction error)
     {
-        WWWForm form = new WWWForm();
-        form.AddField("key", key);
-        form.AddField("request[hardware-id]", LicenseManager.GetUniqueId());
+        LicenseResponse response = null;
+        yield return LicenseManager.DoRequest(url, key, answer => response = answer);
 
-        WWW www = new WWW(url, form);
-        yield return www;
-
-        if (!string.IsNullOrEmpty(www.error))
+        if (response.Code == LicenseResponseStatus.NETWORK_ERROR)
         {
-            Debug.Log("Licence request error: " + www.error);
+            Debug.Log("Licence request error: " + response.Message);
             error(Constants.LICENCE_WINDOW_ERROR_NO_INTERNET_CONNECTION);
             yield break;
         }
 
-        LicenseResponse response = ParseResponse(key, www.text);
         bool accepted = response.Code == LicenseResponseStatus.OK
             && (!isLicenceAnswer || Constants.LICENCE_MANAGER_SCHEME_ID.Equals(response.SchemeId));
 
@@ -77,25 +70,5 @@ public class LicenceManager : MonoBehaviour
         }
 
         ok();
-    }
-
-    /// <summary>
-    /// Reads the answer's attributes into a LicenseResponse; an answer that can't be read gives
-    /// code UNKNOWN_FORMAT.
-    /// </summary>
-    private static LicenseResponse ParseResponse(string key, string json)
-    {
-        LicenseResponse response = new LicenseResponse(key);
-        try
-        {
-            var data = (IDictionary<string, object>)MiniJSON.Json.Deserialize(json);
-            JsonApi.ParseAttributes(data, response, typeof(LicenseResponse));
-        }
-        catch (System.Exception exception)
-        {
-            response = new LicenseResponse(key, LicenseResponseStatus.UNKNOWN_FORMAT, exception.Message);
-        }
-
-        return response;
     }
 }

@@ -32,7 +32,7 @@ namespace Torsatra.License
 			StartCoroutine(DoRequest("https://license.example/in/softsale/api/check-license", key, callback));
 		}
 
-		private IEnumerator DoRequest(string url, string licenseKey, UnityAction<LicenseResponse> callback)
+		internal static IEnumerator DoRequest(string url, string licenseKey, UnityAction<LicenseResponse> callback)
         {
 			WWWForm form = new WWWForm();
 			form.AddField("key", licenseKey);
