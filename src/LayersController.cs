@@ -213,14 +213,8 @@ public class LayersController : MonoBehaviour
     private Texture2D CreateEmptyTexture(int width, int height)
     {
         Texture2D texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
-        Color32[] pixels = new Color32[width * height];
-
-        for (int i = 0; i < pixels.Length; i++)
-        {
-            pixels[i] = Constants.EMPTY_COLOR32;
-        }
-
-        texture.SetPixels32(pixels);
+        // A new array holds Constants.EMPTY_COLOR32 (all zero) in every pixel.
+        texture.SetPixels32(new Color32[width * height]);
         texture.Apply();
 
         return texture;
