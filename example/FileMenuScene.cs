@@ -10,10 +10,7 @@ public static partial class Scenes
     {
         var workingRegion = Object.FindObjectOfType<WorkingRegion>();
         var window = Get<CreateGalleryProjectWindow>(workingRegion, "createProjectWindow");
-        window.gameObject.SetActive(false);
-        Button(window.gameObject, "Browse", window.OnBrowseButtonClick);
-        Button(window.gameObject, "Create", window.OnCreateButtonClick);
-        Button(window.gameObject, "Cancel", () => window.gameObject.SetActive(false));
+        CreateWindowButtons(window);
         workingRegion.InitCreateProjectEvent();
 
         var saveAs = Child(canvas, "SaveAs", false).AddComponent<SaveAs>();

@@ -80,10 +80,7 @@ public static partial class Scenes
     private static void BuildGalleryWindows(GameObject gallery, ProjectsManager projectsManager, FoldersManager foldersManager, ProjectsGalleryExplorer explorer)
     {
         var window = Get<CreateGalleryProjectWindow>(projectsManager, "createProjectWindow");
-        window.gameObject.SetActive(false);
-        Button(window.gameObject, "Browse", window.OnBrowseButtonClick);
-        Button(window.gameObject, "Create", window.OnCreateButtonClick);
-        Button(window.gameObject, "Cancel", () => window.gameObject.SetActive(false));
+        CreateWindowButtons(window);
         projectsManager.InitCreateProjectEvent();
         Button(gallery, "NewProject", () => window.gameObject.SetActive(true));
         Button(Get<GameObject>(explorer, "newProjectPlane"), "NewProject", () => window.gameObject.SetActive(true));

@@ -60,4 +60,13 @@ public static partial class Scenes
         button.onClick.AddPersistentListener(click);
         return button;
     }
+
+    /// <summary>The create-project window of either scene: hidden, with its buttons.</summary>
+    private static void CreateWindowButtons(CreateGalleryProjectWindow window)
+    {
+        window.gameObject.SetActive(false);
+        Button(window.gameObject, "Browse", window.OnBrowseButtonClick);
+        Button(window.gameObject, "Create", window.OnCreateButtonClick);
+        Button(window.gameObject, "Cancel", () => window.gameObject.SetActive(false));
+    }
 }
