@@ -98,7 +98,7 @@ public class AccountTests : SceneTest
         AmemberServer.GiveProducts(login, "secret", products);
         var auth = LoadScene();
         SignIn(auth, "secret");
-        Assert.True(Host.RunUntil(() => AmemberAuthState.Singleton.IsLoggedIn));
+        Assert.True(Host.RunUntil(() => AmemberAuthState.Singleton.IsLoggedIn && PlayerPrefs.HasKey("446") == (expires != null)));
 
         var gates = new GameObject("Gates");
         gates.SetActive(false);
