@@ -136,9 +136,8 @@ public static partial class Scenes
         Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
         var animation = Child(editor, "Animation").AddComponent<AnimationController>();
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
-        Child(editor, "AnimationProperties").AddComponent<AnimationProperties>();
-        Child(editor, "AnimationPoints").AddComponent<AnimationPoints>();
-        Child(editor, "TypeToolPanel").AddComponent<TypeToolPanel>();
+        BuildAnimation(editor);
+        BuildText(editor);
         BuildSettings(editor);
 
         var topMenu = Child(editor, "TopPanelMenu").AddComponent<TopPanelMenu>();
@@ -186,6 +185,10 @@ public static partial class Scenes
 
         editor.SetActive(true);
     }
+
+    static partial void BuildAnimation(GameObject editor);
+
+    static partial void BuildText(GameObject editor);
 
     /// <summary>
     /// A motion line: its renderer, the start point (a toggle tagged as an animated point, shown
