@@ -19,6 +19,7 @@ public class FontList
             if (instance == null)
             {
                 instance = new FontList();
+                instance.Initilize();
             }
             return instance;
         }
