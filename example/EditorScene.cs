@@ -136,6 +136,8 @@ public static partial class Scenes
         Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
         var animation = Child(editor, "Animation").AddComponent<AnimationController>();
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
+        // A selected play toggle doesn't stop playback, as any other selected control does.
+        Get<Toggle>(animation, "playAnimationToggle").gameObject.tag = "PlayToggle";
         BuildAnimation(editor);
         BuildText(editor);
         BuildSettings(editor);
@@ -169,6 +171,7 @@ public static partial class Scenes
         Get<Button>(hotKeys, "maskAllButton").onClick.AddPersistentListener(painter.MaskAll);
         Get<Button>(hotKeys, "unmaskAllButton").onClick.AddPersistentListener(painter.UnMaskAll);
         Set(hotKeys, "zoomScroll", zoomSlider);
+        Get<Button>(hotKeys, "resetZoomButton").onClick.AddPersistentListener(zoom.OnResetButtonClick);
         Set(hotKeys, "cropToolToggle", Get<Toggle>(crop, "cropToolToggle"));
         Set(hotKeys, "cropToolPanel", Get<GameObject>(crop, "cropToolPanel"));
         Set(hotKeys, "handToolToggle", Get<Toggle>(move, "moveTool"));
@@ -178,6 +181,16 @@ public static partial class Scenes
         Set(hotKeys, "selectionToolDirectSelectionToolToggle", Get<Toggle>(selection, "directSelectionToolToggle"));
         Set(hotKeys, "selectionToolLassoSelectionToolToggle", Get<Toggle>(selection, "lassoSelectionToolToggle"));
         Set(hotKeys, "shortcutsPanel", shortcuts.gameObject);
+        Set(hotKeys, "animationPreviewToggle", Get<Toggle>(animation, "playAnimationToggle"));
+        var points = editor.GetComponentInChildren<AnimationPoints>(true);
+        Set(hotKeys, "animationPointsToggle", Get<Toggle>(points, "animationPointsToggle"));
+        Set(hotKeys, "animationPointsAddPointsToggle", points.AddPointsToggle);
+        Set(hotKeys, "animationPointsDeletePointsToggle", points.DeletePointsToggle);
+        Set(hotKeys, "animationPointsClickAndDragToggle", Get<Toggle>(points, "clickAndDragToggle"));
+        var typeTool = editor.GetComponentInChildren<TypeToolPanel>(true);
+        Set(hotKeys, "typeToolToggle", Get<Toggle>(typeTool, "typeToolToggle"));
+        Set(hotKeys, "typeToolPanel", Get<GameObject>(typeTool, "typeToolPanel"));
+        Set(hotKeys, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
         foreach (var layer in new[] { "Image", "Mask", "Points", "Mesh", "Lines", "Text" })
         {
             Set(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));

@@ -178,10 +178,10 @@ public class AnimationController : MonoBehaviour
                 {
                     newposition = VectorHelper.ConvertVector(VectorHelper.GetPosition(line.StartPosition), this.transform);
                 }
-                // Backward walks are used for reverse mode and for the second half of ping-pong;
-                // the third condition is already covered by the first.
-                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation ||
-                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathTime >= mgMap[mgMap.Count - 1] * 0.5f ||
+                // Backward walks are used for reverse mode, for the second half of ping-pong and
+                // for the first half of reversed ping-pong.
+                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode != 1 ||
+                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && pathTime >= mgMap[mgMap.Count - 1] * 0.5f ||
                     Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathTime <= mgMap[mgMap.Count - 1] * 0.5f)
                 {
                     if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
@@ -221,8 +221,8 @@ public class AnimationController : MonoBehaviour
                 }
                 else
                 {
-                    // Reversed ping-pong in its first half is handled here and shifted so that it
-                    // plays forward from the midpoint.
+                    // Reversed ping-pong in its second half is handled here and shifted so that it
+                    // plays forward from the start.
                     if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
                         pathTime = (float)(pathTime - mgMap[mgMap.Count - 1] * 0.5f);

@@ -1,11 +1,14 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Torsatra;
+using Torsatra.AmemberProduct;
 using Torsatra.UI;
 using Torsatra.WorkingRegion;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UniRx;
 using Xunit;
 
 /// <summary>
@@ -111,5 +114,128 @@ public class AnimationTests : SceneTest
         Assert.False(animation.IsAnimationPlaying);
         Assert.Empty(mesh.Vertex3D);
         Assert.True(LayersPanel.Instance.LinesLayerToggle.isOn);
+    }
+
+    /// <summary>An L: right 100 pixels, then up 50 (the same length in UV on the 512x256 image).</summary>
+    private static void DrawPath()
+    {
+        var lines = AnimationLinesController.Instance;
+        lines.OnPointerDown(Pointer(100, 100, true));
+        lines.OnDrag(Pointer(200, 100, true));
+        lines.OnDrag(Pointer(200, 150, true));
+        lines.OnPointerUp(Pointer(200, 150));
+    }
+
+    /// <summary>The delete tool draws nothing with the left button; a drag with custom paths records each point; without click-and-drag the end stays at the start.</summary>
+    [Fact]
+    public void PointOptionsSetTheDrawingModeAndSaveACustomPath()
+    {
+        OpenProjectForLines();
+        var points = AnimationPoints.Instance;
+        points.DeletePointsToggle.isOn = true;
+        AddLine(100, 100, 200, 150);
+        Assert.False(points.AddPointsToggle.isOn);
+        Assert.Empty(Lines.lines);
+
+        points.AddPointsToggle.isOn = true;
+        Scenes.Get<Toggle>(points, "customPathsToggle").isOn = true;
+        DrawPath();
+        Assert.True(ProjectManager.Instance.Data.animationPointsData.customPath);
+        Vector2[] path = { new Vector2(100f / 512f, 100f / 256f), new Vector2(200f / 512f, 100f / 256f), new Vector2(200f / 512f, 150f / 256f) };
+        Assert.Equal(path, Assert.Single(Lines.lines).customPath);
+
+        Scenes.Get<Toggle>(points, "clickAndDragToggle").isOn = false;
+        Assert.False(ProjectManager.Instance.Data.animationPointsData.clickAndDrag);
+        AddLine(300, 100, 400, 100);
+        Assert.Equal(Lines.lines[1].StartPosition, Lines.lines[1].EndPosition);
+    }
+
+    /// <summary>A preset sets mode and seconds in one undo step; a seconds drag turns the preset to Advanced; the preview FPS is kept in PlayerPrefs.</summary>
+    [Fact]
+    public void PropertiesAreSavedInOneUndoStep()
+    {
+        OpenProject();
+        var properties = AnimationProperties.Instance;
+        var data = ProjectManager.Instance.Data.animationPropertiesData;
+        Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.QuickLoop;
+        Assert.Equal((1, 3, 1.5), (data.preset, data.mode, data.seconds));
+        Assert.Single(Scenes.Get<System.Collections.IList>(UndoController.Instance, "actions"));
+        Find<TopPanelMenu>().Undo();
+        Assert.Equal((0, 0, 2.0), (data.preset, data.mode, data.seconds));
+
+        var seconds = Scenes.Get<Slider>(properties, "secondsSlider");
+        var drag = seconds.GetComponent<EventTrigger>();
+        drag.OnBeginDrag(null);
+        seconds.value = 4.34f;
+        drag.OnEndDrag(null);
+        Assert.Equal((4, 4.3), (data.preset, data.seconds));
+
+        Scenes.Get<Dropdown>(properties, "fpsDropDown").value = 1;
+        Assert.Equal((6, 1), (properties.FPS, PlayerPrefs.GetInt("previewFpsIndex")));
+    }
+
+    /// <summary>Unpaid the reverse toggle is locked off; with product 446 a click turns reverse playback on.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ReverseModeNeedsPro(bool paid)
+    {
+        OpenProject();
+        if (paid)
+        {
+            AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", System.DateTime.UtcNow.AddDays(30))));
+        }
+        var reverse = Scenes.Get<Toggle>(AnimationProperties.Instance, "reverseAnimationToggle");
+        Assert.Equal(paid, reverse.interactable);
+        // A click flips an interactable toggle, then its trigger adds the undo step.
+        reverse.isOn = reverse.isOn != reverse.interactable;
+        reverse.GetComponent<EventTrigger>().OnPointerClick(null);
+        Assert.Equal(paid, ProjectManager.Instance.Data.animationPropertiesData.isReverseAnimation);
+    }
+
+    /// <summary>
+    /// The L path's vertex at a time (a fraction of seconds): the custom path walked forward,
+    /// backward (reverse), there and back (ping-pong, with reverse starting from the end), and the
+    /// straight line start to end; expected = point from + (point to - point from) * w, points of the path A, B, C.
+    /// </summary>
+    [Theory]
+    [InlineData(true, 0, false, 0.25, 0, 1, 0.5)]
+    [InlineData(true, 0, true, 0.25, 2, 1, 0.5)]
+    [InlineData(true, 1, false, 0.625, 2, 1, 0.5)]
+    [InlineData(true, 1, true, 0.125, 2, 1, 0.5)]
+    [InlineData(true, 1, true, 0.625, 0, 1, 0.5)]
+    [InlineData(false, 1, false, 0.625, 0, 2, 0.75)]
+    [InlineData(false, 0, true, 0.25, 2, 0, 0.25)]
+    public void VertexAtATime(bool custom, int mode, bool reverse, float fraction, int from, int to, float w)
+    {
+        OpenProjectForLines();
+        Scenes.Get<Toggle>(AnimationPoints.Instance, "customPathsToggle").isOn = true;
+        DrawPath();
+        Scenes.Get<Toggle>(AnimationPoints.Instance, "customPathsToggle").isOn = custom;
+        var data = AnimationProperties.Instance.AnimationPropertiesData;
+        (data.mode, data.isReverseAnimation) = (mode, reverse);
+        var animation = AnimationController.Instance;
+        Scenes.Get<Toggle>(animation, "playAnimationToggle").isOn = true;
+
+        animation.GetFrameByTime(fraction * (float)data.seconds);
+        var points = Lines.lines[0].customPath.Select(uv => VectorHelper.ConvertVector(VectorHelper.GetPosition(uv), animation.transform)).ToArray();
+        Vector3 expected = points[from] + (points[to] - points[from]) * w;
+        Assert.Equal(expected.x, MeshController.Instance.Vertex3D[4].x, 4);
+        Assert.Equal(expected.y, MeshController.Instance.Vertex3D[4].y, 4);
+    }
+
+    /// <summary>The cross-fade weight over one period (it wraps at seconds): 1 at the ends, 0 in the middle.</summary>
+    [Theory]
+    [InlineData(AnimationEasing.Linear, 1.125f, 0.75f)]
+    [InlineData(AnimationEasing.Sine, 0.125f, 0.6173f)]
+    [InlineData(AnimationEasing.Cosine, 0.125f, 0.8536f)]
+    [InlineData((AnimationEasing)3, 0.125f, 0f)]
+    public void EasingWeight(AnimationEasing easing, float fraction, float expected)
+    {
+        OpenProject();
+        var data = AnimationProperties.Instance.AnimationPropertiesData;
+        data.easing = (int)easing;
+        var weight = typeof(AnimationController).GetMethod("Easing", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Equal(expected, (float)weight.Invoke(AnimationController.Instance, new object[] { fraction * (float)data.seconds }), 3);
     }
 }

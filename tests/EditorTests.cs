@@ -533,6 +533,14 @@ public class EditorTests : SceneTest
         Key("Z");
         Assert.True(Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn);
         Assert.True(Scenes.Get<MaskLineDrawer>(Layers, "maskLineDrawer").IsActive);
+        Key("O");
+        var points = Find<AnimationPoints>();
+        Assert.True(points.AddPointsToggle.isOn);
+        Key("P");
+        Assert.True(AnimationController.Instance.IsAnimationPlaying);
+        Key("R");
+        Assert.False(AnimationController.Instance.IsAnimationPlaying);
+        Assert.True(points.DeletePointsToggle.isOn && !points.AddPointsToggle.isOn);
 
         // The shortcuts list swallows every key but K and Escape while open.
         Key("K");
