@@ -110,7 +110,10 @@ public class ExportTests : WorkingRegionTest
     public void PngSequenceIsZippedOneEntryPerFrame()
     {
         OpenPanel(ExportFileType.PNG_SEQ);
+        Scenes.Get<Slider>(BrightnessContrastToolPanel.Instance, "brightnessSlider").value = 40;
         string zip = Export("frames");
+        // Each frame goes through the brightness and contrast material with the panel's values.
+        Assert.Equal(0.7f, Scenes.Get<Material>(RenderManager.Instance, "brightnessAndContrastMaterial").GetFloat("_Brightness"));
         using (var archive = ZipFile.OpenRead(zip + ".zip"))
         {
             Assert.Equal(21, archive.Entries.Count);
