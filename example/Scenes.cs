@@ -4,6 +4,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -62,6 +63,15 @@ public static partial class Scenes
     }
 
     /// <summary>The create-project window of either scene: hidden, with its buttons.</summary>
+    /// <summary>An event trigger entry on the object (its EventTrigger added if missing).</summary>
+    public static void Trigger(GameObject target, EventTriggerType id, UnityAction<BaseEventData> call)
+    {
+        var trigger = target.GetComponent<EventTrigger>() ?? target.AddComponent<EventTrigger>();
+        var entry = new EventTrigger.Entry { eventID = id };
+        entry.callback.AddPersistentListener(call);
+        trigger.triggers.Add(entry);
+    }
+
     private static void CreateWindowButtons(CreateGalleryProjectWindow window)
     {
         window.gameObject.SetActive(false);

@@ -72,15 +72,6 @@ public static partial class Scenes
         Trigger(template, EventTriggerType.PointerClick, text.OnPointerClick);
     }
 
-    /// <summary>An event trigger entry on the object (its EventTrigger added if missing).</summary>
-    private static void Trigger(GameObject target, EventTriggerType id, UnityAction<BaseEventData> call)
-    {
-        var trigger = target.GetComponent<EventTrigger>() ?? target.AddComponent<EventTrigger>();
-        var entry = new EventTrigger.Entry { eventID = id };
-        entry.callback.AddPersistentListener(call);
-        trigger.triggers.Add(entry);
-    }
-
     /// <summary>Sets a field to a component the builder placed, dropping the child the engine stand-in made for it.</summary>
     private static void Replace<T>(Component target, string field, T value) where T : Component
     {

@@ -45,9 +45,7 @@ public static partial class Scenes
         opacity.maxValue = 1f;
         opacity.value = 0.5f;
         opacity.onValueChanged.AddPersistentListener(v => WatermarkManager.Singleton.SetOpaque(v));
-        var release = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
-        release.callback.AddPersistentListener(_ => WatermarkManager.Singleton.SetOpaque());
-        opacity.gameObject.AddComponent<EventTrigger>().triggers.Add(release);
+        Trigger(opacity.gameObject, EventTriggerType.PointerUp, _ => WatermarkManager.Singleton.SetOpaque());
         var mode = Child(configure, "ContentMode").AddComponent<Dropdown>();
         foreach (var name in Enum.GetNames(typeof(WatermarkContentMode)))
         {
