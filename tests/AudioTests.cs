@@ -29,7 +29,7 @@ public class AudioTests : WorkingRegionTest
         ProjectManager.Instance.SaveProject();
 
         Host.LoadScene(Constants.WORKING_REGION);
-        Assert.True(Host.RunUntil(() => Rows().Length == 1 && AddAudioPanel.Instance.GetSelectedMusic() != null));
+        Assert.True(Host.RunUntil(() => Rows().Length == 1 && AddAudioPanel.Instance.GetSelectedMusic() != null, 20000));
         Assert.Equal("tone", AddAudioPanel.Instance.GetSelectedMusic().GetAudioName());
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }

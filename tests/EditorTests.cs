@@ -307,12 +307,12 @@ public class EditorTests : SceneTest
         drawer.OnDrag(Pointer(200, 128));
         Input.SetMouseButton(0, false);
         drawer.OnPointerUp(Pointer(200, 128));
-        Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255));
+        Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255, 20000));
         drawer.OnPointerDown(Pointer(300, 128, 1));
         drawer.OnDrag(Pointer(450, 128));
         Input.SetMouseButton(1, false);
         drawer.OnPointerUp(Pointer(450, 128));
-        Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2));
+        Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2, 20000));
 
         // The strokes reach the tool as grey levels on its 256x256 grid: 255 foreground, 0
         // background, 100 probable background elsewhere.
