@@ -62,7 +62,6 @@ public static partial class Scenes
         return button;
     }
 
-    /// <summary>The create-project window of either scene: hidden, with its buttons.</summary>
     /// <summary>An event trigger entry on the object (its EventTrigger added if missing).</summary>
     public static void Trigger(GameObject target, EventTriggerType id, UnityAction<BaseEventData> call)
     {
@@ -72,6 +71,7 @@ public static partial class Scenes
         trigger.triggers.Add(entry);
     }
 
+    /// <summary>The create-project window of either scene: hidden, with its buttons.</summary>
     private static void CreateWindowButtons(CreateGalleryProjectWindow window)
     {
         window.gameObject.SetActive(false);
