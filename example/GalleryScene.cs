@@ -26,6 +26,8 @@ public static partial class Scenes
         BuildLicenseGate(canvas);
         BuildAccount(canvas);
         BuildPixabay(canvas);
+        // The licence gate lies over the whole scene.
+        Object.FindObjectOfType<LicenseController>().transform.SetAsLastSibling();
     }
 
     private static void BuildGallery(GameObject canvas)
@@ -147,6 +149,13 @@ public static partial class Scenes
         var gate = Child(canvas, "License", false);
         var controller = gate.AddComponent<LicenseController>();
         Get<GameObject>(controller, "checkingLicensePanel").SetActive(false);
+        // The modal image fills the canvas, under the agreement and key windows.
+        foreach (var rect in new[] { (RectTransform)gate.transform, Get<Image>(controller, "modalImage").rectTransform })
+        {
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+        }
+        Get<Image>(controller, "modalImage").transform.SetAsFirstSibling();
         Label(Get<GameObject>(controller, "checkingLicensePanel"), "Text", "Checking license...");
 
         var agreement = Get<AgreementWnd>(controller, "agreementWindow");

@@ -2,6 +2,7 @@
 // outside servers' stand-ins on loopback, registers the scene builders, loads the first scene and
 // runs frames, reading commands from its input and printing the texts of the active windows.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Stubs.Servers;
 using UnityEngine;
@@ -57,13 +58,73 @@ public static class Program
         }
     }
 
-    /// <summary>The texts of each active window: a child of the canvas, or a popup.</summary>
-    private static string Screen()
+    /// <summary>
+    /// The texts of each active window (a child of the canvas, or a popup), then the commands that
+    /// its reachable controls take, each behind ">".
+    /// </summary>
+    public static string Screen()
     {
-        var windows = UnityEngine.Object.FindObjectsOfType<Text>()
+        var texts = UnityEngine.Object.FindObjectsOfType<Text>()
             .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
-            .GroupBy(t => Window(t.transform));
-        return string.Concat(windows.Select(w => "[" + w.Key.name + "] " + string.Join(" | ", w.Select(t => t.text)) + Environment.NewLine)) + "----";
+            .Select(t => (part: t.transform, shown: t.text));
+        var commands = UnityEngine.Object.FindObjectsOfType<Selectable>()
+            .Where(c => Verb(c) != null && Reachable(c))
+            .Select(c => (part: c.transform, shown: "> " + Verb(c) + " " + c.name));
+        var windows = texts.Concat(commands).GroupBy(t => Window(t.part));
+        return string.Concat(windows.Select(w => "[" + w.Key.name + "] " + string.Join(" | ", w.Select(t => t.shown)) + Environment.NewLine)) + "----";
+    }
+
+    private static string Verb(Selectable control) =>
+        control is Button ? "click" : control is Toggle ? "toggle" : control is InputField ? "type" : null;
+
+    /// <summary>
+    /// A control a user can use: active, interactable, and under no enabled raycast target that
+    /// fills the canvas and is drawn above it (as the licence gate's modal image).
+    /// </summary>
+    private static bool Reachable(Selectable control)
+    {
+        return control.gameObject.activeInHierarchy && control.interactable && !UnityEngine.Object.FindObjectsOfType<Graphic>()
+            .Any(cover => cover.enabled && cover.raycastTarget && cover.gameObject.activeInHierarchy && FillsCanvas(cover.transform)
+                && DrawnAbove(DrawOrder(cover.transform), DrawOrder(control.transform)));
+    }
+
+    private static bool FillsCanvas(Transform part)
+    {
+        for (; part.parent != null; part = part.parent)
+        {
+            var rect = (RectTransform)part;
+            if (rect.anchorMin != Vector2.zero || rect.anchorMax != Vector2.one)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>Where the part is drawn: its root by the order the roots were made, then its sibling index at each level.</summary>
+    private static List<int> DrawOrder(Transform part)
+    {
+        var order = new List<int>();
+        for (; part.parent != null; part = part.parent)
+        {
+            Transform parent = part.parent;
+            order.Insert(0, Enumerable.Range(0, parent.childCount).First(i => parent.GetChild(i) == part));
+        }
+        order.Insert(0, part.gameObject.GetInstanceID());
+        return order;
+    }
+
+    private static bool DrawnAbove(List<int> cover, List<int> control)
+    {
+        for (int i = 0; i < cover.Count && i < control.Count; i++)
+        {
+            if (cover[i] != control[i])
+            {
+                return cover[i] > control[i];
+            }
+        }
+        // A graphic inside the control, or one holding it, passes the pointer on to it.
+        return false;
     }
 
     private static Transform Window(Transform part)
@@ -75,7 +136,7 @@ public static class Program
         return part;
     }
 
-    private static void Run(string line)
+    public static void Run(string line)
     {
         string[] words = line.Split(' ', 3);
         switch (words[0])
@@ -105,12 +166,12 @@ public static class Program
         }
     }
 
-    private static T Find<T>(string name) where T : Component
+    private static T Find<T>(string name) where T : Selectable
     {
-        T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
+        T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name && Reachable(c));
         if (found == null)
         {
-            Console.WriteLine("no active " + typeof(T).Name + " named " + name);
+            Console.WriteLine("no " + typeof(T).Name + " named " + name + " that a user can reach");
         }
         return found;
     }

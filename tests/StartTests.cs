@@ -17,11 +17,13 @@ public class StartTests : SceneTest
 
         var agreement = Object.FindObjectOfType<AgreementWnd>();
         Assert.True(agreement.gameObject.activeInHierarchy);
-        var next = Scenes.Get<Button>(agreement, "nextBtn");
-        Assert.False(next.interactable);
+        Program.Run("click nextBtn");
+        Host.RunFrames(1);
+        Assert.True(agreement.gameObject.activeInHierarchy);
+        Assert.Equal(0, PlayerPrefs.GetInt("NegotioationStatus", 0));
 
-        Scenes.Get<Toggle>(agreement, "agreeToggle").isOn = true;
-        next.onClick.Invoke();
+        Program.Run("toggle agreeToggle");
+        Program.Run("click nextBtn");
         Host.RunFrames(1);
 
         Assert.False(agreement.gameObject.activeInHierarchy);
@@ -52,10 +54,9 @@ public class StartTests : SceneTest
         Host.LoadScene(Constants.PROJECT_GALERY);
         Host.RunFrames(2);
 
-        var keyWindow = Object.FindObjectOfType<InputKeyWnd>();
-        Assert.True(keyWindow.gameObject.activeInHierarchy);
-        Scenes.Get<InputField>(keyWindow, "keyText").text = "ABCD-1234";
-        keyWindow.OnNextClick();
+        Assert.Contains("> type keyText", Program.Screen());
+        Program.Run("type keyText ABCD-1234");
+        Program.Run("click Activate");
 
         Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DialogWindow>() != null));
         var popup = Object.FindObjectOfType<DialogWindow>();
@@ -63,5 +64,14 @@ public class StartTests : SceneTest
         Assert.Equal("License", Scenes.Get<Text>(popup, "titleText").text);
         Assert.False(LicenseInfo.IsLicenseValidAndActive());
         Assert.True(Scenes.Get<Image>(Object.FindObjectOfType<LicenseController>(), "modalImage").enabled);
+
+        // The gallery behind the modal image takes no command; the popup's buttons do.
+        Program.Run("click NewProject");
+        Program.Run("toggle m_ProjectToggle");
+        Host.RunFrames(2);
+        Assert.False(Scenes.Get<CreateGalleryProjectWindow>(ProjectsManager.Instance, "createProjectWindow").gameObject.activeSelf);
+        Assert.Contains("> click secondButton", Program.Screen());
+        Program.Run("click secondButton");
+        Assert.True(Host.QuitRequested);
     }
 }
