@@ -107,17 +107,44 @@ public class PixabayTests : SceneTest
         var key = Scenes.Get<InputField>(dialog, "apiKeyField");
         Assert.Equal("wrong-key", key.text);
         key.text = "good-key";
-        dialog.OnFirstButtonClick();
+        SceneButton(dialog, "OK").onClick.Invoke();
 
         Assert.True(Host.RunUntil(() => Cells(view).Length == 2));
         Assert.Equal("good-key", PlayerPrefs.GetString("pixabay-key"));
 
-        view.ChangeKeyClick();
+        SceneButton(view, "ChangeKey").onClick.Invoke();
         Host.RunFrames(1);
         dialog = Object.FindObjectOfType<PixabayEnterKeyDialogWindow>();
         Scenes.Get<InputField>(dialog, "apiKeyField").text = "other-key";
-        dialog.OnFirstButtonClick();
-        Assert.Equal("other-key", PlayerPrefs.GetString("pixabay-key"));
+        string opened = null;
+        Action<string, string> log = (level, message) => opened = message;
+        Host.Logged += log;
+        SceneButton(dialog, "linkButtonText").onClick.Invoke();
+        Host.Logged -= log;
+        Assert.Equal("Application.OpenURL: " + PixabayManager.API_KEY_LINK, opened);
+        SceneButton(dialog, "Cancel").onClick.Invoke();
+        Host.RunFrames(1);
+        Assert.Null(Object.FindObjectOfType<PixabayEnterKeyDialogWindow>());
+        Assert.Equal("good-key", PlayerPrefs.GetString("pixabay-key"));
+    }
+
+    [Fact]
+    public void ASecondSearchShowsItsCellsInTheAnswersOrder()
+    {
+        var view = OpenSearch("good-key");
+        Search(view, "flower");
+        Assert.True(Host.RunUntil(() => Cells(view).Length == 1));
+        Search(view, "red");
+        Assert.True(Host.RunUntil(() => Cells(view).Length == 2));
+        Assert.Equal(new[] { "2", "3" }, Cells(view).Select(c => c.name));
+
+        File.SetLastWriteTimeUtc(Path.Combine(images, "red-car-transportation.jpg"), DateTime.UtcNow.AddDays(-1));
+        var filter = Scenes.Get<GameObject>(view, "filterView");
+        filter.SetActive(true);
+        var order = Scenes.Get<Dropdown>(filter.GetComponent<ImageFilterView>(), "orderDropdown");
+        order.value = order.options.FindIndex(o => o.text == "latest");
+        Search(view, "red");
+        Assert.True(Host.RunUntil(() => Cells(view).Select(c => c.name).SequenceEqual(new[] { "3", "2" })));
     }
 
     [Fact]
@@ -198,8 +225,11 @@ public class PixabayTests : SceneTest
     private static void Search(SearchImageView view, string query)
     {
         Scenes.Get<InputField>(view, "queryField").text = query;
-        view.SearchClick();
+        SceneButton(view, "Search").onClick.Invoke();
     }
+
+    private static Button SceneButton(Component parent, string name) =>
+        parent.GetComponentsInChildren<Button>(true).Single(b => b.name == name);
 
     private static PixabayCellView[] Cells(SearchImageView view) =>
         Scenes.Get<Transform>(view, "content").GetComponentsInChildren<PixabayCellView>();

@@ -215,8 +215,8 @@ namespace Torsatra.Pixabay
         {
             // The sequence is materialised once because both steps enumerate it.
             var list = dataList.ToList();
-            // Removal runs before adding, so surviving cells keep their loaded thumbnails. New
-            // cells are appended after the kept ones.
+            // Removal runs before adding, so surviving cells keep their loaded thumbnails. AddItems
+            // puts kept and new cells in the result's order.
             RemoveRedundantItems(list);
             AddItems(list);
         }
@@ -255,6 +255,8 @@ namespace Torsatra.Pixabay
                 // If Ids repeat within one result, only the first of them gets a cell.
                 if (cellList.Any(element => element.CellData.Id == id))
                 {
+                    // A kept cell moves to the end, where new cells go, so cells follow the result.
+                    ((Component)cellList.First(element => element.CellData.Id == id)).transform.SetAsLastSibling();
                     continue;
                 }
 

@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
 using Torsatra.Pixabay;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Torsatra.UI
 {
@@ -33,6 +36,17 @@ namespace Torsatra.UI
             GameObject window = new GameObject(typeof(T).Name);
             window.SetActive(false);
             return window.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A text on the window reading the label, and a button on it that runs the handler.
+        /// </summary>
+        private static void AddButton(Component window, string label, UnityAction click)
+        {
+            Text text = new GameObject(label).AddComponent<Text>();
+            text.transform.SetParent(window.transform, false);
+            text.text = label;
+            text.gameObject.AddComponent<Button>().onClick.AddListener(click);
         }
 
         private abstract class Builder : IDialogWindowConstructor
@@ -124,6 +138,11 @@ namespace Torsatra.UI
                 view.SetApiKey(apiKey);
                 view.OnDefineButtonClickDelegate = onDefine;
                 view.OnSecondButtonClickDelegate = onCancel;
+                // The window has handlers but no buttons: OK and Cancel are added, and its link
+                // text, which ShowWindow fills with the key page's address, becomes the link button.
+                AddButton(view, "OK", view.OnFirstButtonClick);
+                AddButton(view, "Cancel", view.OnSecondButtonClick);
+                view.GetComponentsInChildren<Text>(true).First(text => text.name == "linkButtonText").gameObject.AddComponent<Button>().onClick.AddListener(view.OnApiKeyLinkClick);
                 view.ShowWindow();
                 return view;
             }
