@@ -1,7 +1,7 @@
 // The Pixabay parts of both scenes: the search window (PixabayWindow over SearchImageView, its filter
 // panel, the cell prefab with its size options) and the settings panel's Pixabay button, which
-// PixabayDeluxeUnlock shows only with product "446". The button sits in the new-project window,
-// which takes an image downloaded from Pixabay; without one in the scene it sits on the canvas.
+// PixabayDeluxeUnlock shows only with product "446". The button sits in the new-project window
+// (without one in the scene, on the canvas); a download is saved to the file the user picks, no more.
 using System;
 using System.Linq;
 using Torsatra.Pixabay;
