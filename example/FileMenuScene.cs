@@ -1,6 +1,10 @@
-// The working region's file menu: Save (and Ctrl+S), Save As, Rename, and New project through the
-// create window, whose event WorkingRegion joins to ProjectManager.AddNewProject.
+// The working region's file menu: Projects (through the save alert when there are changes), Save
+// (and Ctrl+S), Save As, Rename, Export As (the export panel), Watermark (the watermark menu's toggle),
+// and New project through the create window, whose event WorkingRegion joins to
+// ProjectManager.AddNewProject.
+using System.Linq;
 using Torsatra;
+using Torsatra.WorkingRegion;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +16,13 @@ public static partial class Scenes
         var window = Get<CreateGalleryProjectWindow>(workingRegion, "createProjectWindow");
         CreateWindowButtons(window);
         workingRegion.InitCreateProjectEvent();
+
+        // The save alert: save and leave, leave without saving, or stay.
+        var alert = Get<GameObject>(workingRegion, "saveAlertWindow");
+        Label(alert, "Text", "Save changes to the project?");
+        Button(alert, "Save", workingRegion.SaveAndCloseProject);
+        Button(alert, "DontSave", workingRegion.ExitOrBackToProjectGallery);
+        Button(alert, "Cancel", () => alert.SetActive(false)).onClick.AddPersistentListener(workingRegion.ResetShowAlertState);
 
         var saveAs = Child(canvas, "SaveAs", false).AddComponent<SaveAs>();
         Button(saveAs.gameObject, "Save", saveAs.SaveProjectCopy);
@@ -27,12 +38,16 @@ public static partial class Scenes
         Set(menu, "createNewProjectPanel", window.gameObject);
         Set(menu, "saveAsPanel", saveAs.gameObject);
         Set(menu, "renameProjectPanel", rename.gameObject);
+        Set(menu, "exportPanel", canvas.GetComponentInChildren<ExportPanel>(true));
         Set(menu, "shortcutsPanel", Object.FindObjectOfType<ShortcutsPanel>()?.gameObject ?? Get<GameObject>(menu, "shortcutsPanel"));
         Set(menu, "fileToggle", Child(canvas, "FileToggle").AddComponent<Toggle>()).onValueChanged.AddPersistentListener(menu.ShowHidePanel);
+        Button(menuObject, "Projects", menu.GoToProjects).onClick.AddPersistentListener(workingRegion.CheckProject);
         Button(menuObject, "NewProject", menu.NewProject);
         Button(menuObject, "Save", menu.Save);
         Button(menuObject, "SaveAs", menu.SaveAs);
         Button(menuObject, "Rename", menu.RenameProject);
+        Button(menuObject, "ExportAs", menu.ExportAs);
+        Button(menuObject, "Watermark", menu.OnWatermart).onClick.AddPersistentListener(() => canvas.GetComponentsInChildren<Toggle>(true).First(t => t.name == "WatermarkToggle").isOn = true);
         Button(menuObject, "Shortcuts", menu.Shortcuts);
 
         // The hot keys' buttons: Ctrl+S saves, Shift+N opens the create window.

@@ -1,4 +1,5 @@
-// The "ProjectsGallery" scene: the licence gate, the loader and the project gallery.
+// The "ProjectsGallery" scene: the frame rate and window settings, the licence gate, the loader and
+// the project gallery with its support button.
 using PicAnimate.ProjectGallery;
 using Torsatra.License.LicenseWindow;
 using UnityEngine;
@@ -20,6 +21,11 @@ public static partial class Scenes
             loaderObject.SetActive(true);
         }
 
+        // The first scene sets the frame rate and the windowed mode as it wakes.
+        var settings = new GameObject("QualityManager");
+        settings.AddComponent<QualityManager>();
+        settings.AddComponent<Torsatra.WindowModification>();
+
         var canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();
         BuildGallery(canvas);
@@ -39,9 +45,14 @@ public static partial class Scenes
         Set(projectsManager, "simpleProjectPrefab", TilePrefab<SimpleGalleryFilePrefab>("SimpleGalleryFilePrefab"));
         Set(foldersManager, "defaultFolderPrefab", TilePrefab<GalleryFolderPrefab>("GalleryFolderPrefab"));
         Set(foldersManager, "simpleFolderPrefab", TilePrefab<SimpleGalleryFolderPrefab>("SimpleGalleryFolderPrefab"));
-        Set(projectsManager, "defaultProjectContentTransform", Get<ScrollRect>(explorer, "defaultScroolRect").content = Child(Get<ScrollRect>(explorer, "defaultScroolRect").gameObject, "Content").transform as RectTransform);
+        // The images view's content holds a grid of folder tiles above a grid of project tiles; its
+        // GridContentManager fits their columns to its width.
+        var content = Get<ScrollRect>(explorer, "defaultScroolRect").content = Child(Get<ScrollRect>(explorer, "defaultScroolRect").gameObject, "Content").transform as RectTransform;
+        var grids = content.gameObject.AddComponent<GridContentManager>();
+        Set(grids, "contentTransform", content);
+        Set(foldersManager, "defaultFolderContentTransform", Get<GridLayoutGroup>(grids, "foldersGridLayout").transform);
+        Set(projectsManager, "defaultProjectContentTransform", Get<GridLayoutGroup>(grids, "filesGaridLayout").transform);
         Set(projectsManager, "simpleProjectContentTransform", Get<ScrollRect>(explorer, "simpleScroolRect").content = Child(Get<ScrollRect>(explorer, "simpleScroolRect").gameObject, "Content").transform as RectTransform);
-        Set(foldersManager, "defaultFolderContentTransform", Get<Transform>(projectsManager, "defaultProjectContentTransform"));
         Set(foldersManager, "simpleFolderContentTransform", Get<Transform>(projectsManager, "simpleProjectContentTransform"));
 
         // Panels the gallery shows on demand start hidden.
@@ -73,6 +84,8 @@ public static partial class Scenes
         Get<ScrollRect>(explorer, "simpleScroolRect").gameObject.SetActive(false);
 
         BuildGalleryWindows(gallery, projectsManager, foldersManager, explorer);
+        var support = Child(gallery, "Support").AddComponent<Support>();
+        Button(support.gameObject, "Support", support.OpenSupportLink);
         gallery.SetActive(true);
     }
 

@@ -430,7 +430,7 @@ public class FoldersManager : MonoBehaviour {
 		}
 	}
 
-	private void UpdateFolderDescription(GalleryFolder galleryFolder) {
+	public void UpdateFolderDescription(GalleryFolder galleryFolder) {
 		GalleryFolderPrefab defaultFolderPrefab = defaultFolderPrefabsList.Find(x => x.ElementID == galleryFolder.folderID);
 		if (defaultFolderPrefab != null) {
 			defaultFolderPrefab.RenameElement(galleryFolder.folderName);

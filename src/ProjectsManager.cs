@@ -206,6 +206,14 @@ public class ProjectsManager : MonoBehaviour
             Destroy(projectSimplePrefab.gameObject);
         }
 
+        // The project leaves each folder that holds it, and the folder tile shows the new count. A
+        // new list, so a folder that is removing its projects goes on through its own.
+        foreach (var galleryFolder in FoldersManager.Instance.GetFoldersInfo().galleryFolderList)
+        {
+            galleryFolder.filesIDs = galleryFolder.filesIDs.FindAll(x => x != selectedProjectID);
+            FoldersManager.Instance.UpdateFolderDescription(galleryFolder);
+        }
+
         // Disk removal is requested even when no list entry or prefab was found.
         ProjectsGalleryExplorer.Instance.RemoveProjectFromDisk(selectedProjectID);
 

@@ -45,6 +45,9 @@ public abstract class GalleryTestBase : SceneTest, System.IDisposable
         Host.RunFrames(2);
     }
 
+    /// <summary>Clicks the button of that name under the object.</summary>
+    protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
+
     protected static CreateGalleryProjectWindow CreateWindow() => Scenes.Get<CreateGalleryProjectWindow>(ProjectsManager.Instance, "createProjectWindow");
 
     protected static string[] Shown<T>() where T : GalleryElement =>
@@ -214,6 +217,47 @@ public class GalleryTests : GalleryTestBase
 
         ProjectsGalleryExplorer.Instance.Save();
         Assert.Contains("\"Hills\"", File.ReadAllText(Path.Combine(ProjectFolder(2), "projectData.txt")));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void FirstSceneSetsFrameRateWindowAndGridColumnsAndItsSupportButtonOpensTheLink()
+    {
+        var logged = new List<string>();
+        System.Action<string, string> log = (level, message) => logged.Add(message);
+        Host.Logged += log;
+        Screen.fullScreen = true;
+        OpenGallery();
+        Assert.Equal(12, Application.targetFrameRate);
+        Assert.False(Screen.fullScreen);
+
+        var content = ProjectsGalleryExplorer.Instance.DefaultScroolRect.content;
+        content.sizeDelta = new Vector2(600, 400);
+        Assert.Equal(new[] { 3, 3 }, content.GetComponentsInChildren<GridLayoutGroup>().Select(g => g.constraintCount));
+
+        Click(Object.FindObjectOfType<Support>().gameObject, "Support");
+        Host.Logged -= log;
+        Assert.Contains("Application.OpenURL: https://support.example/support/solutions/13000002313", logged);
+    }
+
+    [Fact]
+    public void DeletingAProjectInAFolderTakesItOutOfTheFolder()
+    {
+        SaveProject(1, "One");
+        SaveProject(2, "Two");
+        File.WriteAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft"), JsonUtility.ToJson(new GalleryFoldersInfo { galleryFolderList = { new GalleryFolder { folderID = 0, folderName = "Trips", filesIDs = new List<int> { 1, 2 }, createTime = "2020-01-02 10:00:00" } } }));
+        OpenGallery();
+        var folder = Object.FindObjectOfType<GalleryFolderPrefab>();
+        folder.GetComponentInChildren<Button>().onClick.Invoke();
+        Click(Object.FindObjectsOfType<GalleryFilePrefab>().Single(t => t.ElementID == 2).gameObject, "Remove");
+        Click(Scenes.Get<GameObject>(ProjectsManager.Instance, "confirmRemoveProjectPanel"), "Yes");
+        Host.RunFrames(1);
+
+        Assert.Equal(new[] { "One" }, Shown<GalleryFilePrefab>());
+        Assert.Equal("1 PROJECT(s)", Scenes.Get<Text>(folder, "elementsCount").text);
+        Application.Quit();
+        var saved = JsonUtility.FromJson<GalleryFoldersInfo>(File.ReadAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft")));
+        Assert.Equal(new[] { 1 }, saved.galleryFolderList.Single().filesIDs);
         Assert.Empty(Errors);
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The editor's file menu: save, Save As, rename and a new project, opened from the gallery.</summary>
+/// <summary>The editor's file menu: projects, save, Save As, rename, a new project, export and watermark, opened from the gallery.</summary>
 public class ProjectTests : GalleryTestBase
 {
     private void OpenFromGallery()
@@ -86,6 +86,52 @@ public class ProjectTests : GalleryTestBase
         OpenMenu().Save();
         OpenMenu().Save();
         Assert.False(File.Exists(Path.Combine(ProjectFolder(1), "Watermark.png")));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ProjectsEntryAsksToSaveFirstAndTheAlertSavesLeavesOrStays()
+    {
+        OpenFromGallery();
+        var alert = Scenes.Get<GameObject>(Object.FindObjectOfType<WorkingRegion>(), "saveAlertWindow");
+        Scenes.Get<Button>(Object.FindObjectOfType<WorkingRegionHotKeys>(), "maskAllButton").onClick.Invoke();
+        Application.Quit();
+        Assert.False(Host.QuitRequested);
+        Assert.True(alert.activeSelf);
+        Click(alert, "Cancel");
+        Assert.False(alert.activeSelf);
+
+        // Having stayed, the next leave asks again and goes to the gallery, not out of the program.
+        Click(OpenMenu().gameObject, "Projects");
+        Assert.True(alert.activeSelf);
+        Click(alert, "DontSave");
+        Assert.True(Host.RunUntil(() => ProjectsManager.Instance != null));
+        Assert.False(Host.QuitRequested);
+        Assert.False(File.Exists(Path.Combine(ProjectFolder(1), "HighlightMask.png")));
+
+        Object.FindObjectOfType<GalleryFilePrefab>().GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<WorkingRegion>() != null));
+        Host.RunFrames(2);
+        Scenes.Get<Button>(Object.FindObjectOfType<WorkingRegionHotKeys>(), "maskAllButton").onClick.Invoke();
+        Click(OpenMenu().gameObject, "Projects");
+        Click(Scenes.Get<GameObject>(Object.FindObjectOfType<WorkingRegion>(), "saveAlertWindow"), "Save");
+        Assert.True(Host.RunUntil(() => ProjectsManager.Instance != null));
+        Assert.True(File.Exists(Path.Combine(ProjectFolder(1), "HighlightMask.png")));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void ExportAsAndWatermarkEntriesOpenTheirPanels()
+    {
+        OpenFromGallery();
+        Click(OpenMenu().gameObject, "ExportAs");
+        var export = Object.FindObjectOfType<Torsatra.WorkingRegion.ExportPanel>();
+        Assert.Equal("Canvas", export.transform.parent.name);
+        Assert.True(Scenes.Get<GameObject>(export, "panel").activeSelf);
+        Assert.Null(Object.FindObjectOfType<FileMenu>());
+
+        Click(OpenMenu().gameObject, "Watermark");
+        Assert.NotNull(Object.FindObjectOfType<Torsatra.Watermark.WatermarkSubMenu>());
         Assert.Empty(Errors);
     }
 }

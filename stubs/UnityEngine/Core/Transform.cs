@@ -128,7 +128,17 @@ namespace UnityEngine
         public Vector2 anchorMin { get => anchorMinValue; set => anchorMinValue = value; }
         public Vector2 anchorMax { get => anchorMaxValue; set => anchorMaxValue = value; }
         public Vector2 pivot { get => pivotValue; set => pivotValue = value; }
-        public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
+        /// <summary>A change of size tells the object's components (OnRectTransformDimensionsChange), as Unity does.</summary>
+        public Vector2 sizeDelta
+        {
+            get => sizeDeltaValue;
+            set
+            {
+                if (sizeDeltaValue == value) return;
+                sizeDeltaValue = value;
+                Messages.Deliver(gameObject, "OnRectTransformDimensionsChange", null);
+            }
+        }
 
         /// <summary>The pivot's position relative to the anchors' reference point.</summary>
         public Vector2 anchoredPosition
