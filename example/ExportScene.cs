@@ -64,6 +64,7 @@ public static partial class Scenes
         Get<Toggle>(audio, "addAudioToggle").onValueChanged.AddPersistentListener(audio.ShowHidePanel);
         Get<GameObject>(audio, "errorMessagePanel").SetActive(false);
         var audioWindow = Get<GameObject>(audio, "addAudioPanel");
+        audioWindow.SetActive(false);
         Button(audioWindow, "Browse", audio.OnBrowseButton);
         Button(audioWindow, "Close", audio.OnCloseAddAudionPanel);
         var playSelected = Child(audioWindow, "PlaySelected").AddComponent<Toggle>();
@@ -75,13 +76,14 @@ public static partial class Scenes
         Child(canvas, "VidelloManager").AddComponent<VidelloManager>();
     }
 
-    /// <summary>A track row: its play toggle previews, its add toggle chooses it for the export.</summary>
+    /// <summary>A track row: its play toggle previews, its add toggle chooses it for the export, its delete button removes it.</summary>
     private static GameObject MusicElementPrefab()
     {
         var prefab = Host.Prefab("MusicElement");
         var element = prefab.AddComponent<MusicElement>();
         Get<Toggle>(element, "playToggle").onValueChanged.AddPersistentListener(element.OnPlay);
         Get<Toggle>(element, "addAudioToProjectToggle").onValueChanged.AddPersistentListener(element.OnAddAudio);
+        Button(prefab, "Delete", element.RemoveAudio);
         return prefab;
     }
 }

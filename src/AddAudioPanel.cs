@@ -111,7 +111,7 @@ public class AddAudioPanel : MonoBehaviour
     {
         if (addedAudio)
         {
-            addedAudio.RemoveAudio();
+            addAudioToProjectToggleGroup.SetAllTogglesOff();
             addedAudio = null;
         }
 

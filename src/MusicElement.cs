@@ -157,8 +157,13 @@ public class MusicElement : MonoBehaviour
         AddAudioPanel.Instance.SetAudio(this);
     }
 
+    /// <summary>
+    /// This also asks AudioManager to remove the file at PathToFile, not just to deselect it.
+    /// </summary>
     public void RemoveAudio()
     {
+        AudioManager.Instance.RemoveIfExists(PathToFile);
+
         addAudioToProjectToggle.isOn = false;
         AddAudioPanel.Instance.SetAudio(null);
     }

@@ -35,25 +35,35 @@ public class AudioTests : WorkingRegionTest
     }
 
     [Fact]
-    public void UndoingTheChoiceKeepsTheTrackAndDeletingRemovesIt()
+    public void UndoingTheChoiceKeepsTheTrackAndItsDeleteButtonRemovesIt()
     {
         OpenProject();
+        // The panel starts closed; its toggle's first click opens it.
+        var window = Scenes.Get<GameObject>(AddAudioPanel.Instance, "addAudioPanel");
+        Assert.False(window.activeSelf);
+        Scenes.Get<Toggle>(AddAudioPanel.Instance, "addAudioToggle").isOn = true;
+        Assert.True(window.activeSelf);
         MusicElement row = AddTrack(1f);
+        var choose = Scenes.Get<Toggle>(row, "addAudioToProjectToggle");
         // The undo step is taken before the choice (nothing in the project's code takes it).
         AddAudioPanel.Instance.AddUndoEvent();
-        Scenes.Get<Toggle>(row, "addAudioToProjectToggle").isOn = true;
+        choose.isOn = true;
 
         UndoController.Instance.Undo();
         Host.RunFrames(2);
         Assert.Null(AddAudioPanel.Instance.GetSelectedMusic());
+        Assert.False(choose.isOn);
         Assert.True(File.Exists(row.PathToFile));
         Assert.Single(Rows());
 
+        choose.isOn = true;
         string path = row.PathToFile;
-        AudioManager.Instance.RemoveIfExists(path);
+        row.GetComponentsInChildren<Button>().Single(b => b.name == "Delete").onClick.Invoke();
         Host.RunFrames(2);
         Assert.False(File.Exists(path));
         Assert.Empty(Rows());
+        Assert.Null(AddAudioPanel.Instance.GetSelectedMusic());
+        Assert.Equal("", ProjectManager.Instance.Data.addAudioData.audioName);
     }
 
     [Fact]

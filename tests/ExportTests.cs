@@ -198,24 +198,29 @@ public class ExportTests : WorkingRegionTest
     }
 
     [Fact]
-    public void ResolutionPresetsSetTheFrameAndExportSize()
+    public void APresetAfterARefusedCustomSizeExportsItsSizeWithThePictureBetweenBars()
     {
-        OpenPanel(ExportFileType.MP4);
-        var resolution = Field<Dropdown>("resolutionDropdown");
-        var sizes = new List<string>();
-        for (int i = 1; i < resolution.options.Count; i++)
-        {
-            resolution.value = i;
-            sizes.Add($"{resolution.options[i].text} {Data.Width}x{Data.Height} {Data.ExportWidth}x{Data.ExportHeight}");
-        }
-        Assert.Equal(new[] { "Facebook Header 820x312 820x312", "720p 1280x720 1280x720", "720p Portrait 720x1280 720x1280", "720p Square 720x720 720x720" }, sizes);
+        OpenPanel(ExportFileType.MP4, 1920);
+        Field<Button>("exportButton").onClick.Invoke();
+        Assert.NotNull(Popup());
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<Torsatra.UI.MessageWindow>().gameObject);
+        Field<Dropdown>("resolutionDropdown").value = 3;
+        string video = Export("portrait.mp4");
+        Assert.Null(Popup());
+        Assert.Equal("720,1280", Probe(video, "stream=width,height"));
+        // The 64x36 picture fills the width, 405 rows in the middle, with black bars above and below.
+        string frame = Path.Combine(DataPath, "frame.png");
+        Process.Start("ffmpeg", $"-v error -i \"{video}\" -frames:v 1 \"{frame}\"").WaitForExit();
+        var image = new Texture2D(2, 2);
+        image.LoadImage(File.ReadAllBytes(frame));
+        Assert.Equal(new[] { false, true, true, false }, new[] { 420, 450, 830, 860 }.Select(y => image.GetPixel(360, y).b > 0.1f));
     }
 
     [Fact]
     public void CropPresetPortrait720pExports720x1280()
     {
         OpenProject(90, 160);
-        CropMasking.Instance.CropPreset = Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX;
+        Scenes.Get<Dropdown>(Find<CropToolPanel>(), "selectPresetDropDown").value = Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX;
         GameObject.Find("Canvas").GetComponentInChildren<Torsatra.FileMenu>(true).ExportAs();
         Assert.Equal((720, 1280, 720, 1280), (Data.Width, Data.Height, Data.ExportWidth, Data.ExportHeight));
     }

@@ -791,7 +791,7 @@ namespace Torsatra.WorkingRegion
 				break;
 			case 5:
 				widthInput.text = "720";
-				heightInput.text = "1080";
+				heightInput.text = "1280";
 				break;
 			case 6:
 				widthInput.text = "1920";
@@ -873,8 +873,11 @@ namespace Torsatra.WorkingRegion
 				string key = resolutionDropdown.options[value].text;
 				widthInput.text = resolutions[key].x.ToString();
 				heightInput.text = resolutions[key].y.ToString();
-				data.Width = Mathf.RoundToInt(resolutions[key].x);
-				data.Height = Mathf.RoundToInt(resolutions[key].y);
+				OnEndEditHeight(heightInput.text);
+				// The picture keeps its aspect, fitted inside the preset, which the export pads it to.
+				float fit = Math.Min(resolutions[key].x / data.Width, resolutions[key].y / data.Height);
+				data.Width = Mathf.RoundToInt(data.Width * fit);
+				data.Height = Mathf.RoundToInt(data.Height * fit);
 				data.ExportWidth = Mathf.RoundToInt(resolutions[key].x);
 				data.ExportHeight = Mathf.RoundToInt(resolutions[key].y);
 			}
