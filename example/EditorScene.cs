@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using Torsatra.WorkingRegion;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -132,8 +133,24 @@ public static partial class Scenes
         Child(Get<GameObject>(Child(editor, "ToolTip").AddComponent<ToolTip>(), "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
         Child(editor, "Mesh").AddComponent<MeshController>();
         var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
-        Set(animationLines, "lineRendererTemplate", LinePrefab());
+        Replace(animationLines, "lineRendererTemplate", LinePrefab(selection));
         Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
+        // The working image's press, drag and release reach every image tool; each acts only while its tool is on.
+        var lasso = workingImage.GetComponentInChildren<LassoSelection>(true);
+        foreach (var (down, drag, up) in new (UnityAction<BaseEventData>, UnityAction<BaseEventData>, UnityAction<BaseEventData>)[]
+        {
+            (painter.OnPointerDown, painter.OnDrag, painter.OnPointerUp),
+            (lineDrawer.OnPointerDown, lineDrawer.OnDrag, lineDrawer.OnPointerUp),
+            (animationLines.OnPointerDown, animationLines.OnDrag, animationLines.OnPointerUp),
+            (selection.OnPointerDown, selection.OnDrag, selection.OnPointerUp),
+            (lasso.OnPointerDown, lasso.OnDrag, lasso.OnPointerUp),
+        })
+        {
+            Trigger(workingImage.gameObject, EventTriggerType.PointerDown, down);
+            Trigger(workingImage.gameObject, EventTriggerType.Drag, drag);
+            Trigger(workingImage.gameObject, EventTriggerType.PointerUp, up);
+        }
+        Trigger(workingImage.gameObject, EventTriggerType.PointerExit, lineDrawer.OnPointerExit);
         var animation = Child(editor, "Animation").AddComponent<AnimationController>();
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
         // A selected play toggle doesn't stop playback, as any other selected control does.
@@ -205,15 +222,19 @@ public static partial class Scenes
 
     /// <summary>
     /// A motion line: its renderer, the start point (a toggle tagged as an animated point, shown
-    /// selected when on) and the end point.
+    /// selected when on; dragged with the selected points, pressed to delete) and the end point.
     /// </summary>
-    private static LineController LinePrefab()
+    private static LineController LinePrefab(SelectionToolPanel selection)
     {
         var prefab = Host.Prefab("Line");
         var line = prefab.AddComponent<LineController>();
         var startPoint = Get<Toggle>(line, "startPoint");
         startPoint.gameObject.tag = Constants.START_ANIMATION_POINT;
         startPoint.targetGraphic = startPoint.gameObject.AddComponent<Image>();
+        Trigger(startPoint.gameObject, EventTriggerType.PointerDown, line.OnPointerDown);
+        Trigger(startPoint.gameObject, EventTriggerType.BeginDrag, line.OnBeginDrag);
+        Trigger(startPoint.gameObject, EventTriggerType.Drag, data => selection.DragPoints((PointerEventData)data));
+        Trigger(startPoint.gameObject, EventTriggerType.EndDrag, data => selection.EndDragPoints((PointerEventData)data));
         return line;
     }
 

@@ -97,6 +97,31 @@ public class LineController : MonoBehaviour
         }
     }
 
+    // * Start point's pointer events
+    /// <summary>
+    /// A press with the button the points tool does not add with (left with the delete tool, right
+    /// with the add tool) deletes the line, one undo step.
+    /// </summary>
+    public void OnPointerDown(BaseEventData data)
+    {
+        var points = Torsatra.WorkingRegion.AnimationPoints.Instance;
+        var button = ((PointerEventData)data).button;
+        if (points.AnimationPointsActive && ((points.DeletePointsToggle.isOn && button == PointerEventData.InputButton.Left) || (points.AddPointsToggle.isOn && button == PointerEventData.InputButton.Right)))
+        {
+            AnimationLinesController.Instance.UpdateUndoData();
+            this.TryDelete();
+            AnimationLinesController.Instance.RegisterUndoRedo();
+        }
+    }
+
+    /// <summary>
+    /// Dragging the start point drags the selected points with it.
+    /// </summary>
+    public void OnBeginDrag(BaseEventData data)
+    {
+        SelectionToolPanel.Instance.BeginDragPoints(this);
+    }
+
     // * Message receivers (SendMessage / BroadcastMessage)
     public void SelectOrDeselectPoints(bool state)
     {

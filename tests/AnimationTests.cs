@@ -27,19 +27,21 @@ public class AnimationTests : SceneTest
         Scenes.Get<Toggle>(points, "addPointsToggle").isOn = true;
     }
 
-    private static BaseEventData Pointer(float x, float y, bool pressed = false)
+    private static PointerEventData Pointer(float x, float y, bool pressed = false)
     {
         Input.mousePosition = new Vector3(x, y, 0);
         Input.SetMouseButton(0, pressed);
         return new PointerEventData(EventSystem.current) { position = new Vector2(x, y), button = PointerEventData.InputButton.Left };
     }
 
+    /// <summary>The working image's EventTrigger, where the event system delivers a press on the image.</summary>
+    private static EventTrigger Image => Object.FindObjectOfType<WorkingImageController>().GetComponent<EventTrigger>();
+
     private static void AddLine(float x, float y, float toX, float toY)
     {
-        var lines = AnimationLinesController.Instance;
-        lines.OnPointerDown(Pointer(x, y, true));
-        lines.OnDrag(Pointer(toX, toY, true));
-        lines.OnPointerUp(Pointer(toX, toY));
+        Image.OnPointerDown(Pointer(x, y, true));
+        Image.OnDrag(Pointer(toX, toY, true));
+        Image.OnPointerUp(Pointer(toX, toY));
     }
 
     private static string Popup()
@@ -119,14 +121,13 @@ public class AnimationTests : SceneTest
     /// <summary>An L: right 100 pixels, then up 50 (the same length in UV on the 512x256 image).</summary>
     private static void DrawPath()
     {
-        var lines = AnimationLinesController.Instance;
-        lines.OnPointerDown(Pointer(100, 100, true));
-        lines.OnDrag(Pointer(200, 100, true));
-        lines.OnDrag(Pointer(200, 150, true));
-        lines.OnPointerUp(Pointer(200, 150));
+        Image.OnPointerDown(Pointer(100, 100, true));
+        Image.OnDrag(Pointer(200, 100, true));
+        Image.OnDrag(Pointer(200, 150, true));
+        Image.OnPointerUp(Pointer(200, 150));
     }
 
-    /// <summary>The delete tool draws nothing with the left button; a drag with custom paths records each point; without click-and-drag the end stays at the start.</summary>
+    /// <summary>The delete tool draws nothing with the left button; a drag with custom paths records each point; without click-and-drag the end stays at the start; with the add tool a right press on a start point deletes its line, one undo step.</summary>
     [Fact]
     public void PointOptionsSetTheDrawingModeAndSaveACustomPath()
     {
@@ -148,6 +149,15 @@ public class AnimationTests : SceneTest
         Assert.False(ProjectManager.Instance.Data.animationPointsData.clickAndDrag);
         AddLine(300, 100, 400, 100);
         Assert.Equal(Lines.lines[1].StartPosition, Lines.lines[1].EndPosition);
+
+        var press = Pointer(300, 100);
+        press.button = PointerEventData.InputButton.Right;
+        var line = Object.FindObjectsOfType<LineController>().Single(l => l.Line.ID == Lines.lines[1].ID);
+        line.GetComponentInChildren<Toggle>().GetComponent<EventTrigger>().OnPointerDown(press);
+        Assert.Single(Lines.lines);
+        Find<TopPanelMenu>().Undo();
+        Host.RunFrames(1);
+        Assert.Equal(2, Lines.lines.Count);
     }
 
     /// <summary>A preset sets mode and seconds in one undo step; a seconds drag turns the preset to Advanced; the preview FPS is kept in PlayerPrefs.</summary>

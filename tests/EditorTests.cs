@@ -29,8 +29,11 @@ public class EditorTests : SceneTest
 
     protected static LayersController Layers => LayersController.Instance;
 
+    /// <summary>The working image's EventTrigger, where the event system delivers a press on the image.</summary>
+    protected static EventTrigger Image => Find<WorkingImageController>().GetComponent<EventTrigger>();
+
     /// <summary>Puts the pointer at a screen point, with the button pressed (0 left, 1 right) or none.</summary>
-    protected static BaseEventData Pointer(float x, float y, int button = -1)
+    protected static PointerEventData Pointer(float x, float y, int button = -1)
     {
         Input.mousePosition = new Vector3(x, y, 0);
         if (button >= 0)
@@ -71,18 +74,17 @@ public class EditorTests : SceneTest
     public void BrushStrokePaintsTheMaskAndUndoClearsIt()
     {
         OpenProject();
-        Find<BrushToolsPanel>().ShowHidePanel(true);
+        Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn = true;
         var painter = Layers.MaskPainter;
-        painter.IsActive = true;
         painter.Radius = 10;
         painter.OnBrushTypeChanged((int)BrushType.Square);
         Pointer(100, 100);
         Host.RunFrames(1);
 
-        painter.OnPointerDown(Pointer(100, 100, 0));
-        painter.OnDrag(Pointer(300, 100));
+        Image.OnPointerDown(Pointer(100, 100, 0));
+        Image.OnDrag(Pointer(300, 100));
         Input.SetMouseButton(0, false);
-        painter.OnPointerUp(Pointer(300, 100));
+        Image.OnPointerUp(Pointer(300, 100));
 
         // The on-screen brush of 21 pixels is a square of radius 11 in the image.
         Assert.Equal(255, MaskAlpha(200, 100));
@@ -104,17 +106,16 @@ public class EditorTests : SceneTest
     public void RightButtonErasesAndTheBrushIsClippedAtTheImageEdge()
     {
         OpenProject();
-        Find<BrushToolsPanel>().ShowHidePanel(true);
+        Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn = true;
         var painter = Layers.MaskPainter;
         painter.MaskAll();
-        painter.IsActive = true;
         painter.Radius = 10;
         Pointer(2, 2);
         Host.RunFrames(1);
 
-        painter.OnPointerDown(Pointer(2, 2, 1));
+        Image.OnPointerDown(Pointer(2, 2, 1));
         Input.SetMouseButton(1, false);
-        painter.OnPointerUp(Pointer(2, 2));
+        Image.OnPointerUp(Pointer(2, 2));
 
         // A circle of radius 11 around (2, 2): cut at the corner, nothing wrapped to the far side.
         Assert.Equal(0, MaskAlpha(0, 0));
@@ -303,15 +304,15 @@ public class EditorTests : SceneTest
         Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
         // A foreground stroke across the red half, a background stroke across the blue half.
-        drawer.OnPointerDown(Pointer(50, 128, 0));
-        drawer.OnDrag(Pointer(200, 128));
+        Image.OnPointerDown(Pointer(50, 128, 0));
+        Image.OnDrag(Pointer(200, 128));
         Input.SetMouseButton(0, false);
-        drawer.OnPointerUp(Pointer(200, 128));
+        Image.OnPointerUp(Pointer(200, 128));
         Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255, 20000));
-        drawer.OnPointerDown(Pointer(300, 128, 1));
-        drawer.OnDrag(Pointer(450, 128));
+        Image.OnPointerDown(Pointer(300, 128, 1));
+        Image.OnDrag(Pointer(450, 128));
         Input.SetMouseButton(1, false);
-        drawer.OnPointerUp(Pointer(450, 128));
+        Image.OnPointerUp(Pointer(450, 128));
         Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2, 20000));
 
         // The strokes reach the tool as grey levels on its 256x256 grid: 255 foreground, 0
@@ -348,10 +349,9 @@ public class EditorTests : SceneTest
     {
         OpenProject();
         MaskLeftHalf();
-        var drawer = Find<MaskLineDrawer>();
-        drawer.IsActive = true;
+        Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
-        drawer.OnPointerExit(Pointer(600, 10));
+        Image.OnPointerExit(Pointer(600, 10));
         Host.RunFrames(20);
 
         Assert.Equal(255, MaskAlpha(100, 20));
@@ -363,17 +363,16 @@ public class EditorTests : SceneTest
     {
         OpenProject();
         Layers.MaskPainter.MaskAll();
-        var drawer = Find<MaskLineDrawer>();
-        drawer.IsActive = true;
+        Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
         // The program's folder without StreamingAssets: the tool is missing.
         string programFolder = System.AppContext.BaseDirectory;
         System.AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", DataPath + "/");
         try
         {
-            drawer.OnPointerDown(Pointer(50, 128, 0));
+            Image.OnPointerDown(Pointer(50, 128, 0));
             Input.SetMouseButton(0, false);
-            drawer.OnPointerUp(Pointer(50, 128));
+            Image.OnPointerUp(Pointer(50, 128));
         }
         finally
         {
@@ -577,13 +576,10 @@ public class EditorTests : SceneTest
     /// <summary>Adds a motion line with the animation points tool: press, drag, release.</summary>
     private static void AddLine(float x, float y, float toX, float toY)
     {
-        var lines = AnimationLinesController.Instance;
-        var down = (PointerEventData)Pointer(x, y, 0);
-        down.button = PointerEventData.InputButton.Left;
-        lines.OnPointerDown(down);
-        lines.OnDrag(Pointer(toX, toY));
+        Image.OnPointerDown(Pointer(x, y, 0));
+        Image.OnDrag(Pointer(toX, toY));
         Input.SetMouseButton(0, false);
-        lines.OnPointerUp(Pointer(toX, toY));
+        Image.OnPointerUp(Pointer(toX, toY));
     }
 
     [Fact]
@@ -601,33 +597,33 @@ public class EditorTests : SceneTest
         Key("S");
         var selection = SelectionToolPanel.Instance;
         Assert.True(selection.IsSelectionToolActive && selection.DirectSelection);
-        selection.OnPointerDown(Pointer(50, 50, 0));
+        Image.OnPointerDown(Pointer(50, 50, 0));
         Pointer(200, 150);
         Host.RunFrames(1);
-        selection.OnDrag(Pointer(200, 150));
+        Image.OnDrag(Pointer(200, 150));
         Input.SetMouseButton(0, false);
-        selection.OnPointerUp(Pointer(200, 150));
+        Image.OnPointerUp(Pointer(200, 150));
         Assert.Single(selection.SelectedPoints);
         var first = selection.SelectedPoints[0];
         Assert.Equal(100f / 512f, first.Line.StartPosition.x, 4);
 
         // Dragged by (51.2, 25.6) screen pixels: a tenth of the width, a tenth of the height.
-        selection.BeginDragPoints(first);
-        selection.DragPoints(new PointerEventData(EventSystem.current) { position = new Vector2(151.2f, 125.6f), delta = new Vector2(51.2f, 25.6f) });
-        selection.EndDragPoints(null);
+        var point = first.GetComponentInChildren<Toggle>().GetComponent<EventTrigger>();
+        point.OnBeginDrag(Pointer(100, 100));
+        point.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(151.2f, 125.6f), delta = new Vector2(51.2f, 25.6f) });
+        point.OnEndDrag(null);
         Assert.Equal(100f / 512f + 0.1f, first.Line.StartPosition.x, 4);
         Assert.Equal(100f / 256f + 0.1f, ProjectManager.Instance.Data.lineData.lines.Find(l => l.ID == first.Line.ID).StartPosition.y, 4);
 
         // A lasso around the second start point selects it alone.
         Scenes.Get<Toggle>(selection, "lassoSelectionToolToggle").isOn = true;
-        var lasso = Find<LassoSelection>();
-        lasso.OnPointerDown(Pointer(380, 180, 0));
+        Image.OnPointerDown(Pointer(380, 180, 0));
         foreach (var (x, y) in new[] { (380, 180), (420, 180), (420, 220), (380, 220) })
         {
-            lasso.OnDrag(Pointer(x, y));
+            Image.OnDrag(Pointer(x, y));
         }
         Input.SetMouseButton(0, false);
-        lasso.OnPointerUp(Pointer(380, 220));
+        Image.OnPointerUp(Pointer(380, 220));
         Assert.Single(selection.SelectedPoints);
         Assert.Equal(400f / 512f, selection.SelectedPoints[0].Line.StartPosition.x, 4);
 
