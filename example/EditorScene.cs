@@ -54,6 +54,7 @@ public static partial class Scenes
         var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(brushPanel.ShowHidePanel);
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(v => painter.IsActive = v);
+        Get<GameObject>(brushPanel, "brushToolsPanel").SetActive(false);
         Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(brushPanel.OnBrushSizeValueChange);
         Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(v => painter.Radius = v);
         Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(brushPanel.OnDropDownValueChange);
@@ -61,6 +62,7 @@ public static partial class Scenes
         var autoMaskPanel = Child(editor, "AutomatedMaskToolPanel").AddComponent<AutomatedMaskToolPanel>();
         Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(autoMaskPanel.ShowHidePanel);
         Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(v => lineDrawer.IsActive = v);
+        Get<GameObject>(autoMaskPanel, "automatedMaskToolPanel").SetActive(false);
 
         var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
         Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
@@ -212,6 +214,29 @@ public static partial class Scenes
         {
             Set(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));
         }
+
+        // One tool at a time: the panels' toggles are one group, the top menu's another; the hand
+        // tool, the settings and playback turn the tools off.
+        var toggles = editor.GetComponent<ToggleController>();
+        var panelToggles = Get<ToggleGroup>(toggles, "workingRegionPanelsToggles");
+        panelToggles.allowSwitchOff = true;
+        foreach (var toggle in new[] { Get<Toggle>(brushPanel, "brushToolsToggle"), Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle"),
+            Get<Toggle>(brightness, "brightnessContrastToggle"), Get<Toggle>(crop, "cropToolToggle"), Get<Toggle>(selection, "selectionToolToggle"),
+            Get<Toggle>(points, "animationPointsToggle"), Get<Toggle>(editor.GetComponentInChildren<AnimationProperties>(true), "animationPropertiesToggle"),
+            Get<Toggle>(typeTool, "typeToolToggle") })
+        {
+            toggle.group = panelToggles;
+        }
+        Get<ToggleGroup>(toggles, "topAndBottomMenuToggles").allowSwitchOff = true;
+        Replace(toggles, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
+        Replace(toggles, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
+        Replace(toggles, "moveToggle", Get<Toggle>(move, "moveTool"));
+        Set(toggles, "featherPreviewPanel", Get<GameObject>(feather, "featherPreviewPanel"));
+        Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(toggles.SetMoveToggleState);
+        Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(toggles.SetPlayMode);
+        var settingsToggle = Get<Toggle>(editor.GetComponentInChildren<PicAnimate.Settings.Settings>(true), "settingsToggle");
+        settingsToggle.group = Get<ToggleGroup>(toggles, "topAndBottomMenuToggles");
+        settingsToggle.onValueChanged.AddPersistentListener(toggles.SetSettingsToggleState);
 
         editor.SetActive(true);
     }

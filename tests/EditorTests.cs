@@ -75,6 +75,7 @@ public class EditorTests : SceneTest
     {
         OpenProject();
         Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn = true;
+        Assert.True(Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
         var painter = Layers.MaskPainter;
         painter.Radius = 10;
         painter.OnBrushTypeChanged((int)BrushType.Square);
@@ -529,14 +530,17 @@ public class EditorTests : SceneTest
         Assert.True(Layers.MaskPainter.IsActive);
         Key("E");
         Assert.True(Layers.MaskPainter.InversePointerButtons);
+        // One tool at a time: the cut-out tool turns the brush and its panel off.
         Key("Z");
         Assert.True(Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn);
         Assert.True(Scenes.Get<MaskLineDrawer>(Layers, "maskLineDrawer").IsActive);
+        Assert.False(Layers.MaskPainter.IsActive || Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
         Key("O");
         var points = Find<AnimationPoints>();
         Assert.True(points.AddPointsToggle.isOn);
         Key("P");
         Assert.True(AnimationController.Instance.IsAnimationPlaying);
+        Assert.False(Scenes.Get<Toggle>(points, "animationPointsToggle").isOn);
         Key("R");
         Assert.False(AnimationController.Instance.IsAnimationPlaying);
         Assert.True(points.DeletePointsToggle.isOn && !points.AddPointsToggle.isOn);
