@@ -160,7 +160,7 @@ public class AnimationTests : SceneTest
         Assert.Equal(2, Lines.lines.Count);
     }
 
-    /// <summary>A preset sets mode and seconds in one undo step; a seconds drag turns the preset to Advanced; the preview FPS is kept in PlayerPrefs.</summary>
+    /// <summary>A preset sets mode and seconds in one undo step; a seconds drag turns the preset to Advanced; the preview FPS is kept in PlayerPrefs for the next opening.</summary>
     [Fact]
     public void PropertiesAreSavedInOneUndoStep()
     {
@@ -180,8 +180,10 @@ public class AnimationTests : SceneTest
         drag.OnEndDrag(null);
         Assert.Equal((4, 4.3), (data.preset, data.seconds));
 
-        Scenes.Get<Dropdown>(properties, "fpsDropDown").value = 1;
-        Assert.Equal((6, 1), (properties.FPS, PlayerPrefs.GetInt("previewFpsIndex")));
+        Scenes.Get<Dropdown>(properties, "fpsDropDown").value = 0;
+        Assert.Equal(0, PlayerPrefs.GetInt("previewFpsIndex"));
+        OpenProject();
+        Assert.Equal(3, AnimationProperties.Instance.FPS);
     }
 
     /// <summary>Unpaid the reverse toggle is locked off; with product 446 a click turns reverse playback on.</summary>

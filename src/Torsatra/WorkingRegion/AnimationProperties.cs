@@ -418,7 +418,7 @@ namespace Torsatra.WorkingRegion
                 easingDropDown.value = animationPropertiesData.easing;
                 easingDropDown.RefreshShownValue();
                 // Falls back to the current index when nothing is stored in PlayerPrefs.
-                fpsDropDown.value = PlayerPrefs.GetInt("previewFpsIndex", previewFpsIndex);
+                fpsDropDown.value = previewFpsIndex = PlayerPrefs.GetInt("previewFpsIndex", previewFpsIndex);
                 fpsDropDown.RefreshShownValue();
 
                 // Setting the slider may fire SecondsSliderHandler, which writes a rounded value
