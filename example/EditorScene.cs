@@ -69,6 +69,16 @@ public static partial class Scenes
         Get<Slider>(feather, "foregroundSlider").onValueChanged.AddPersistentListener(v => feather.BlurValue = v);
         Get<Toggle>(feather, "backgroundToggle").onValueChanged.AddPersistentListener(feather.OnBackgroundToggle);
         Get<Toggle>(feather, "foregroundToggle").onValueChanged.AddPersistentListener(feather.OnForeGroundToggle);
+        // A slider drag is one undo step, saved and applied at its end; the window is dragged by its body.
+        foreach (var slider in new[] { "backgroundSlider", "foregroundSlider" })
+        {
+            Trigger(Get<Slider>(feather, slider).gameObject, EventTriggerType.BeginDrag, feather.OnBeginDragSlider);
+            Trigger(Get<Slider>(feather, slider).gameObject, EventTriggerType.EndDrag, feather.OnEndDragSlider);
+        }
+        Get<Toggle>(feather, "blackColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnBlackColorSelect(); });
+        Get<Toggle>(feather, "whiteColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnWhiteColorSelect(); });
+        Get<Toggle>(feather, "grayColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnGrayColorSelect(); });
+        Trigger(Get<GameObject>(feather, "featherPreviewPanel"), EventTriggerType.Drag, feather.OnDragWindow);
         Get<GameObject>(feather, "featherPreviewPanel").SetActive(false);
 
         var brightness = Child(editor, "BrightnessContrastToolPanel").AddComponent<BrightnessContrastToolPanel>();
@@ -77,6 +87,13 @@ public static partial class Scenes
         Get<InputField>(brightness, "brightnessValueText").onEndEdit.AddPersistentListener(brightness.OnBrightnessTextValueChange);
         Get<InputField>(brightness, "contrastValueText").onEndEdit.AddPersistentListener(brightness.OnContrastTextValueChange);
         Get<Toggle>(brightness, "brightnessContrastToggle").onValueChanged.AddPersistentListener(brightness.ShowHidePanel);
+        // A slider's release is saved as one undo step; hot keys are off while a value is typed.
+        Trigger(Get<Slider>(brightness, "brightnessSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
+        Trigger(Get<Slider>(brightness, "contrastSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
+        EditMode(Get<InputField>(brightness, "brightnessValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
+        EditMode(Get<InputField>(brightness, "contrastValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
+        Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Reset", brightness.OnResetButtonClick);
+        Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Close", brightness.OnCloseBrightnessContrastPanel);
         Get<GameObject>(brightness, "brightnessContrastPanel").SetActive(false);
 
         Child(editor, "CropMasking").AddComponent<CropMasking>();
@@ -90,6 +107,10 @@ public static partial class Scenes
         Get<InputField>(crop, "customHeight").onEndEdit.AddPersistentListener(crop.OnCustomHeightValueChange);
         Get<Toggle>(crop, "hideCropContainerToggle").onValueChanged.AddPersistentListener(v => crop.IsHideMaskContainer = v);
         Get<Toggle>(crop, "cropToolToggle").onValueChanged.AddPersistentListener(crop.ShowHidePanel);
+        EditMode(Get<InputField>(crop, "customWidth"), crop.EnableEditMode, crop.DisableEditMode);
+        EditMode(Get<InputField>(crop, "customHeight"), crop.EnableEditMode, crop.DisableEditMode);
+        Button(Get<GameObject>(crop, "cropToolPanel"), "Reset", crop.OnResetButtonClick);
+        Button(Get<GameObject>(crop, "cropToolPanel"), "Close", crop.OnCloseCropToolPanel);
         Get<GameObject>(crop, "cropToolPanel").SetActive(false);
 
         var zoom = Child(editor, "ZoomToolPanel").AddComponent<ZoomToolPanel>();
@@ -110,6 +131,20 @@ public static partial class Scenes
         Get<Toggle>(layersPanel, "meshLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnMeshLayerToggle);
         Get<Toggle>(layersPanel, "linesLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnLinesLayerToggle);
         Get<Toggle>(layersPanel, "textLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnTextLayerToggle);
+        // A layer's button only turns its layer on.
+        foreach (var (name, click) in new (string, UnityAction)[]
+        {
+            ("ImageLayerButton", layersPanel.OnImageLayerButton),
+            ("MaskLayerButton", () => layersPanel.OnMaskLayerButton(true)),
+            ("PointsLayerButton", () => layersPanel.OnPointsLayerButton(true)),
+            ("LinesLayerButton", () => layersPanel.OnLinesLayerButton(true)),
+            ("TextLayerButton", () => layersPanel.OnTextLayerButton(true)),
+            ("Close", layersPanel.OnCloseLayersPanel),
+        })
+        {
+            Button(layersPanel.gameObject, name, click);
+        }
+        layersPanel.MeshLayerButton.AddComponent<Button>().onClick.AddPersistentListener(() => layersPanel.OnMeshLayerButton(true));
 
         var selection = Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
         Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.ShowHidePanel);
@@ -131,8 +166,14 @@ public static partial class Scenes
         pickerObject.AddComponent<uCPf.ColorPicker>();
         var picker = pickerObject.AddComponent<ColorPickerController>();
         picker.HEXText.onEndEdit.AddPersistentListener(picker.SetHEX);
-        Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>().CPC = picker;
-        Child(Get<GameObject>(Child(editor, "ToolTip").AddComponent<ToolTip>(), "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
+        var pipetka = Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>();
+        pipetka.CPC = picker;
+        Button(pickerWindow, "Eyedropper", pipetka.ActivateColorPicking);
+        // The brush tool's tip shows while the pointer is over its toggle.
+        var toolTip = Child(editor, "ToolTip").AddComponent<ToolTip>();
+        Child(Get<GameObject>(toolTip, "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
+        Trigger(Get<Toggle>(brushPanel, "brushToolsToggle").gameObject, EventTriggerType.PointerEnter, _ => toolTip.ShowToolTip());
+        Trigger(Get<Toggle>(brushPanel, "brushToolsToggle").gameObject, EventTriggerType.PointerExit, _ => toolTip.HideToolTip());
         Child(editor, "Mesh").AddComponent<MeshController>();
         var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
         Replace(animationLines, "lineRendererTemplate", LinePrefab(selection));
@@ -155,6 +196,8 @@ public static partial class Scenes
         Trigger(workingImage.gameObject, EventTriggerType.PointerExit, lineDrawer.OnPointerExit);
         var animation = Child(editor, "Animation").AddComponent<AnimationController>();
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
+        var playButton = Get<Toggle>(animation, "playAnimationToggle").gameObject.AddComponent<PlayButton>();
+        Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(playButton.OnPlayToggle);
         // A selected play toggle doesn't stop playback, as any other selected control does.
         Get<Toggle>(animation, "playAnimationToggle").gameObject.tag = "PlayToggle";
         BuildAnimation(editor);
@@ -243,6 +286,13 @@ public static partial class Scenes
 
     static partial void BuildAnimation(GameObject editor);
 
+    /// <summary>A value field's select and deselect turn its panel's edit mode on and off.</summary>
+    private static void EditMode(InputField field, UnityAction enable, UnityAction disable)
+    {
+        Trigger(field.gameObject, EventTriggerType.Select, _ => enable());
+        Trigger(field.gameObject, EventTriggerType.Deselect, _ => disable());
+    }
+
     static partial void BuildText(GameObject editor);
 
     /// <summary>
@@ -281,6 +331,8 @@ public static partial class Scenes
                 var toggle = Child(toggleGroup.gameObject, "Option" + i).AddComponent<Toggle>();
                 toggle.group = toggleGroup;
                 toggle.onValueChanged.AddPersistentListener(on => { if (on) click(index); });
+                // A colour picked by hand turns the preset to Custom.
+                Trigger(toggle.gameObject, EventTriggerType.PointerClick, _ => settings.SetCustomMode());
             }
         }
         Get<Toggle>(settings, "previewTracksToggle").onValueChanged.AddPersistentListener(settings.OnPreviewTracks);

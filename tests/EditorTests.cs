@@ -157,9 +157,9 @@ public class EditorTests : SceneTest
         var feather = Find<FeatherPreviewPanel>();
         var slider = Scenes.Get<Slider>(feather, "backgroundSlider");
 
-        feather.OnBeginDragSlider(null);
+        slider.GetComponent<EventTrigger>().OnBeginDrag(null);
         slider.value = 4;
-        feather.OnEndDragSlider(null);
+        slider.GetComponent<EventTrigger>().OnEndDrag(null);
 
         // Radius 4 at 512 pixels: the edge at x = 256 fades over 252..260.
         Assert.Equal(Black, Pixel(Layers.BgTexture, 250, 100));
@@ -167,9 +167,10 @@ public class EditorTests : SceneTest
         Assert.Equal(Blue, Pixel(Layers.BgTexture, 261, 100));
         Assert.Equal(4, ProjectManager.Instance.Data.featherPreviewData.backgroundSliderValue);
 
-        feather.OnBeginDragSlider(null);
-        Scenes.Get<Slider>(feather, "foregroundSlider").value = 2;
-        feather.OnEndDragSlider(null);
+        var blur = Scenes.Get<Slider>(feather, "foregroundSlider");
+        blur.GetComponent<EventTrigger>().OnBeginDrag(null);
+        blur.value = 2;
+        blur.GetComponent<EventTrigger>().OnEndDrag(null);
         Assert.Equal(255 * 2 / 5, Pixel(Layers.FgTexture, 256, 100).a);
         Assert.Equal(2, ProjectManager.Instance.Data.featherPreviewData.foregroundSliderValue);
 
@@ -187,7 +188,7 @@ public class EditorTests : SceneTest
         var panel = BrightnessContrastToolPanel.Instance;
         Scenes.Get<Slider>(panel, "brightnessSlider").value = 40;
         Scenes.Get<Slider>(panel, "contrastSlider").value = -20;
-        panel.AddUndoEvent();
+        Scenes.Get<Slider>(panel, "contrastSlider").GetComponent<EventTrigger>().OnPointerUp(null);
 
         Assert.Equal(0.7f, panel.BrightnessValue);
         Assert.Equal(0.4f, panel.ContrastValue);
@@ -240,7 +241,7 @@ public class EditorTests : SceneTest
         Assert.Equal(1f, CropMasking.Instance.UVRect.width, 4);
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
 
-        crop.OnResetButtonClick();
+        Scenes.Get<GameObject>(crop, "cropToolPanel").GetComponentsInChildren<Button>(true).Single(b => b.name == "Reset").onClick.Invoke();
         Assert.Equal(0, CropMasking.Instance.CropPreset);
         Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
 
@@ -508,7 +509,7 @@ public class EditorTests : SceneTest
         // The eyedropper reads the main camera's picture until the left button is pressed.
         var camera = GameObject.Find("Main Camera").GetComponent<Camera>();
         camera.backgroundColor = new Color(0, 1, 0, 1);
-        Find<ColorPickerPipetka>().ActivateColorPicking();
+        picker.transform.parent.GetComponentsInChildren<Button>(true).Single(b => b.name == "Eyedropper").onClick.Invoke();
         Host.RunFrames(1);
         Assert.Equal(new Color(0, 1, 0, 1), picker.GetComponent<uCPf.ColorPicker>().color);
         Input.SetMouseButton(0, true);
@@ -555,10 +556,11 @@ public class EditorTests : SceneTest
         Assert.False(shortcuts.gameObject.activeSelf);
 
         // Hot keys are off while a value is typed, undo and redo stay on.
-        BrightnessContrastToolPanel.Instance.EnableEditMode();
+        var field = Scenes.Get<InputField>(BrightnessContrastToolPanel.Instance, "brightnessValueText").GetComponent<EventTrigger>();
+        field.OnSelect(null);
         Key("^A");
         Assert.Equal(0, MaskAlpha(10, 10));
-        BrightnessContrastToolPanel.Instance.DisableEditMode();
+        field.OnDeselect(null);
         Key("^A");
         Assert.Equal(255, MaskAlpha(10, 10));
 
@@ -567,12 +569,13 @@ public class EditorTests : SceneTest
         Assert.True(Scenes.Get<GameObject>(Find<WorkingRegion>(), "saveAlertWindow").activeSelf);
 
         var toolTip = Find<ToolTip>();
-        toolTip.ShowToolTip();
+        var brush = Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").GetComponent<EventTrigger>();
+        brush.OnPointerEnter(null);
         var content = Scenes.Get<GameObject>(toolTip, "toolTipContent");
         Assert.False(content.activeSelf);
         Host.RunFrames(31);
         Assert.True(content.activeSelf);
-        toolTip.HideToolTip();
+        brush.OnPointerExit(null);
         Assert.False(Scenes.Get<GameObject>(toolTip, "toolTip").activeSelf);
         Assert.True(Errors.Count == 0, string.Join("\n", Errors));
     }

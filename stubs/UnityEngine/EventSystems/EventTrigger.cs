@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventTrigger: a list of (event type, callback) entries that the pointer methods invoke.
+// Stand-in for UnityEngine.EventSystems.EventTrigger: a list of (event type, callback) entries that the pointer and selection methods invoke.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -50,5 +50,7 @@ namespace UnityEngine.EventSystems
         public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
         public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
         public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
+        public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
+        public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
     }
 }
