@@ -96,7 +96,7 @@ public static partial class Scenes
         Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Close", brightness.OnCloseBrightnessContrastPanel);
         Get<GameObject>(brightness, "brightnessContrastPanel").SetActive(false);
 
-        Child(editor, "CropMasking").AddComponent<CropMasking>();
+        var cropMasking = Child(editor, "CropMasking").AddComponent<CropMasking>();
         var crop = Child(editor, "CropToolPanel").AddComponent<CropToolPanel>();
         Get<Dropdown>(crop, "selectPresetDropDown").onValueChanged.AddPersistentListener(crop.OnSelectPreset);
         foreach (var field in new[] { "customWidth", "customHeight" })
@@ -111,6 +111,14 @@ public static partial class Scenes
         EditMode(Get<InputField>(crop, "customHeight"), crop.EnableEditMode, crop.DisableEditMode);
         Button(Get<GameObject>(crop, "cropToolPanel"), "Reset", crop.OnResetButtonClick);
         Button(Get<GameObject>(crop, "cropToolPanel"), "Close", crop.OnCloseCropToolPanel);
+        // The crop frame is moved by its body and sized by its corners; a release is one undo step, saved.
+        foreach (var (name, side) in new[] { ("Frame", Vector2.zero), ("BottomLeft", new Vector2(-1, -1)), ("BottomRight", new Vector2(1, -1)), ("TopLeft", new Vector2(-1, 1)), ("TopRight", Vector2.one) })
+        {
+            var handle = Child(cropMasking.gameObject, name);
+            handle.AddComponent<Image>();
+            Trigger(handle, EventTriggerType.Drag, data => cropMasking.DragHandle(side, (PointerEventData)data));
+            Trigger(handle, EventTriggerType.PointerUp, _ => crop.ResizeCropMask());
+        }
         Get<GameObject>(crop, "cropToolPanel").SetActive(false);
 
         var zoom = Child(editor, "ZoomToolPanel").AddComponent<ZoomToolPanel>();

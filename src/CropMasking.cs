@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The crop frame over the working image. Its rectangle is kept in the image's UV units (0..1,
@@ -21,6 +22,10 @@ public class CropMasking : MonoBehaviour
     /// Width over height in pixels, e.g. 1280 / 720 for 720p.
     /// </summary>
     private float aspectRatio = 1f;
+    /// <summary>
+    /// The smallest side a handle leaves the frame, in UV units.
+    /// </summary>
+    private const float MIN_SIZE = 0.01f;
     private MaskControls controls;
 
     public static CropMasking Instance { get => instance; }
@@ -87,6 +92,45 @@ public class CropMasking : MonoBehaviour
         {
             FitToAspectRatio();
         }
+    }
+
+    /// <summary>
+    /// Drags a handle by the pointer's movement since the last event. side is (0, 0) for the frame
+    /// itself, which moves within the image; else -1 or 1 in x and y name the left or right and the
+    /// bottom or top side the handle moves (0: neither), within the image. With IsSaveAspectRatio the
+    /// height follows the width (for a top or bottom handle the width follows the height) and the
+    /// sides across from the handle stay.
+    /// </summary>
+    public void DragHandle(Vector2 side, PointerEventData data)
+    {
+        Vector3 delta = VectorHelper.GetUV(data.position) - VectorHelper.GetUV(data.position - data.delta);
+        if (side == Vector2.zero)
+        {
+            UVRect = new Rect(Mathf.Clamp(uvRect.x + delta.x, 0f, 1f - uvRect.width), Mathf.Clamp(uvRect.y + delta.y, 0f, 1f - uvRect.height), uvRect.width, uvRect.height);
+            return;
+        }
+
+        float xMin = uvRect.xMin, yMin = uvRect.yMin, xMax = uvRect.xMax, yMax = uvRect.yMax;
+        if (side.x < 0) xMin = Mathf.Clamp(xMin + delta.x, 0f, xMax - MIN_SIZE);
+        if (side.x > 0) xMax = Mathf.Clamp(xMax + delta.x, xMin + MIN_SIZE, 1f);
+        if (side.y < 0) yMin = Mathf.Clamp(yMin + delta.y, 0f, yMax - MIN_SIZE);
+        if (side.y > 0) yMax = Mathf.Clamp(yMax + delta.y, yMin + MIN_SIZE, 1f);
+
+        if (isSaveAspectRatio)
+        {
+            Texture2D image = LayersController.Instance.OriginalTexture;
+            float uvRatio = aspectRatio * image.height / image.width;
+            float roomX = side.x < 0 ? xMax : 1f - xMin;
+            float roomY = side.y < 0 ? yMax : 1f - yMin;
+            float width = System.Math.Min(System.Math.Min(side.x != 0 ? xMax - xMin : (yMax - yMin) * uvRatio, roomX), roomY * uvRatio);
+            float height = width / uvRatio;
+            xMin = side.x < 0 ? xMax - width : xMin;
+            yMin = side.y < 0 ? yMax - height : yMin;
+            xMax = xMin + width;
+            yMax = yMin + height;
+        }
+
+        UVRect = Rect.MinMaxRect(xMin, yMin, xMax, yMax);
     }
 
     public void UpdateSavedMaskData()

@@ -251,6 +251,40 @@ public class EditorTests : SceneTest
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
     }
 
+    /// <summary>Drags a crop frame handle by a screen delta ending at (x, y), then releases it.</summary>
+    private static void DragCropHandle(string name, float x, float y, float dx, float dy)
+    {
+        var handle = CropMasking.Instance.GetComponentsInChildren<EventTrigger>().Single(t => t.name == name);
+        handle.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(x, y), delta = new Vector2(dx, dy) });
+        handle.OnPointerUp(null);
+    }
+
+    [Fact]
+    public void CropFrameHandlesSizeAndMoveItInOneUndoStepEach()
+    {
+        OpenProject();
+        Scenes.Get<Toggle>(Find<CropToolPanel>(), "cropToolToggle").isOn = true;
+        var presets = Scenes.Get<Dropdown>(Find<CropToolPanel>(), "selectPresetDropDown");
+        presets.value = 0;
+
+        // Free Hand Crop: the top right corner in by a quarter of each side; the frame moves within the image only.
+        DragCropHandle("TopRight", 384, 192, -128, -64);
+        Assert.Equal(new Rect(0, 0, 0.75f, 0.75f), CropMasking.Instance.UVRect);
+        Assert.Equal(0.75f, ProjectManager.Instance.Data.cropMaskData.MaskNormalizedWidth);
+        DragCropHandle("Frame", 500, 100, 200, 0);
+        Assert.Equal(new Rect(0.25f, 0, 0.75f, 0.75f), CropMasking.Instance.UVRect);
+
+        // Square 720x720 keeps 1:1 (half the width of the 2:1 image): the height follows the width, the top right stays.
+        presets.value = 10;
+        DragCropHandle("BottomLeft", 192, 0, 64, 0);
+        Assert.Equal(new Rect(0.375f, 0.25f, 0.375f, 0.75f), CropMasking.Instance.UVRect);
+        Assert.Equal(0.375f, ProjectManager.Instance.Data.cropToolData.CropRect.x);
+
+        UndoController.Instance.Undo();
+        Host.RunFrames(1);
+        Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), CropMasking.Instance.UVRect);
+    }
+
     [Fact]
     public void ZoomScalesTheImageFromSliderAndKeys()
     {
