@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using Torsatra.WorkingRegion;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -53,6 +54,7 @@ public static partial class Scenes
         var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(brushPanel.ShowHidePanel);
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(v => painter.IsActive = v);
+        Get<GameObject>(brushPanel, "brushToolsPanel").SetActive(false);
         Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(brushPanel.OnBrushSizeValueChange);
         Get<Slider>(brushPanel, "brushSizeSlider").onValueChanged.AddPersistentListener(v => painter.Radius = v);
         Get<Dropdown>(brushPanel, "brushShapeDropDown").onValueChanged.AddPersistentListener(brushPanel.OnDropDownValueChange);
@@ -60,12 +62,23 @@ public static partial class Scenes
         var autoMaskPanel = Child(editor, "AutomatedMaskToolPanel").AddComponent<AutomatedMaskToolPanel>();
         Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(autoMaskPanel.ShowHidePanel);
         Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle").onValueChanged.AddPersistentListener(v => lineDrawer.IsActive = v);
+        Get<GameObject>(autoMaskPanel, "automatedMaskToolPanel").SetActive(false);
 
         var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
         Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
         Get<Slider>(feather, "foregroundSlider").onValueChanged.AddPersistentListener(v => feather.BlurValue = v);
         Get<Toggle>(feather, "backgroundToggle").onValueChanged.AddPersistentListener(feather.OnBackgroundToggle);
         Get<Toggle>(feather, "foregroundToggle").onValueChanged.AddPersistentListener(feather.OnForeGroundToggle);
+        // A slider drag is one undo step, saved and applied at its end; the window is dragged by its body.
+        foreach (var slider in new[] { "backgroundSlider", "foregroundSlider" })
+        {
+            Trigger(Get<Slider>(feather, slider).gameObject, EventTriggerType.BeginDrag, feather.OnBeginDragSlider);
+            Trigger(Get<Slider>(feather, slider).gameObject, EventTriggerType.EndDrag, feather.OnEndDragSlider);
+        }
+        Get<Toggle>(feather, "blackColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnBlackColorSelect(); });
+        Get<Toggle>(feather, "whiteColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnWhiteColorSelect(); });
+        Get<Toggle>(feather, "grayColorToggle").onValueChanged.AddPersistentListener(on => { if (on) feather.OnGrayColorSelect(); });
+        Trigger(Get<GameObject>(feather, "featherPreviewPanel"), EventTriggerType.Drag, feather.OnDragWindow);
         Get<GameObject>(feather, "featherPreviewPanel").SetActive(false);
 
         var brightness = Child(editor, "BrightnessContrastToolPanel").AddComponent<BrightnessContrastToolPanel>();
@@ -74,9 +87,16 @@ public static partial class Scenes
         Get<InputField>(brightness, "brightnessValueText").onEndEdit.AddPersistentListener(brightness.OnBrightnessTextValueChange);
         Get<InputField>(brightness, "contrastValueText").onEndEdit.AddPersistentListener(brightness.OnContrastTextValueChange);
         Get<Toggle>(brightness, "brightnessContrastToggle").onValueChanged.AddPersistentListener(brightness.ShowHidePanel);
+        // A slider's release is saved as one undo step; hot keys are off while a value is typed.
+        Trigger(Get<Slider>(brightness, "brightnessSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
+        Trigger(Get<Slider>(brightness, "contrastSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
+        EditMode(Get<InputField>(brightness, "brightnessValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
+        EditMode(Get<InputField>(brightness, "contrastValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
+        Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Reset", brightness.OnResetButtonClick);
+        Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Close", brightness.OnCloseBrightnessContrastPanel);
         Get<GameObject>(brightness, "brightnessContrastPanel").SetActive(false);
 
-        Child(editor, "CropMasking").AddComponent<CropMasking>();
+        var cropMasking = Child(editor, "CropMasking").AddComponent<CropMasking>();
         var crop = Child(editor, "CropToolPanel").AddComponent<CropToolPanel>();
         Get<Dropdown>(crop, "selectPresetDropDown").onValueChanged.AddPersistentListener(crop.OnSelectPreset);
         foreach (var field in new[] { "customWidth", "customHeight" })
@@ -87,6 +107,18 @@ public static partial class Scenes
         Get<InputField>(crop, "customHeight").onEndEdit.AddPersistentListener(crop.OnCustomHeightValueChange);
         Get<Toggle>(crop, "hideCropContainerToggle").onValueChanged.AddPersistentListener(v => crop.IsHideMaskContainer = v);
         Get<Toggle>(crop, "cropToolToggle").onValueChanged.AddPersistentListener(crop.ShowHidePanel);
+        EditMode(Get<InputField>(crop, "customWidth"), crop.EnableEditMode, crop.DisableEditMode);
+        EditMode(Get<InputField>(crop, "customHeight"), crop.EnableEditMode, crop.DisableEditMode);
+        Button(Get<GameObject>(crop, "cropToolPanel"), "Reset", crop.OnResetButtonClick);
+        Button(Get<GameObject>(crop, "cropToolPanel"), "Close", crop.OnCloseCropToolPanel);
+        // The crop frame is moved by its body and sized by its corners; a release is one undo step, saved.
+        foreach (var (name, side) in new[] { ("Frame", Vector2.zero), ("BottomLeft", new Vector2(-1, -1)), ("BottomRight", new Vector2(1, -1)), ("TopLeft", new Vector2(-1, 1)), ("TopRight", Vector2.one) })
+        {
+            var handle = Child(cropMasking.gameObject, name);
+            handle.AddComponent<Image>();
+            Trigger(handle, EventTriggerType.Drag, data => cropMasking.DragHandle(side, (PointerEventData)data));
+            Trigger(handle, EventTriggerType.PointerUp, _ => crop.ResizeCropMask());
+        }
         Get<GameObject>(crop, "cropToolPanel").SetActive(false);
 
         var zoom = Child(editor, "ZoomToolPanel").AddComponent<ZoomToolPanel>();
@@ -107,6 +139,20 @@ public static partial class Scenes
         Get<Toggle>(layersPanel, "meshLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnMeshLayerToggle);
         Get<Toggle>(layersPanel, "linesLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnLinesLayerToggle);
         Get<Toggle>(layersPanel, "textLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnTextLayerToggle);
+        // A layer's button only turns its layer on.
+        foreach (var (name, click) in new (string, UnityAction)[]
+        {
+            ("ImageLayerButton", layersPanel.OnImageLayerButton),
+            ("MaskLayerButton", () => layersPanel.OnMaskLayerButton(true)),
+            ("PointsLayerButton", () => layersPanel.OnPointsLayerButton(true)),
+            ("LinesLayerButton", () => layersPanel.OnLinesLayerButton(true)),
+            ("TextLayerButton", () => layersPanel.OnTextLayerButton(true)),
+            ("Close", layersPanel.OnCloseLayersPanel),
+        })
+        {
+            Button(layersPanel.gameObject, name, click);
+        }
+        layersPanel.MeshLayerButton.AddComponent<Button>().onClick.AddPersistentListener(() => layersPanel.OnMeshLayerButton(true));
 
         var selection = Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
         Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.ShowHidePanel);
@@ -128,14 +174,38 @@ public static partial class Scenes
         pickerObject.AddComponent<uCPf.ColorPicker>();
         var picker = pickerObject.AddComponent<ColorPickerController>();
         picker.HEXText.onEndEdit.AddPersistentListener(picker.SetHEX);
-        Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>().CPC = picker;
-        Child(Get<GameObject>(Child(editor, "ToolTip").AddComponent<ToolTip>(), "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
+        var pipetka = Child(editor, "ColorPickerPipetka").AddComponent<ColorPickerPipetka>();
+        pipetka.CPC = picker;
+        Button(pickerWindow, "Eyedropper", pipetka.ActivateColorPicking);
+        // The brush tool's tip shows while the pointer is over its toggle.
+        var toolTip = Child(editor, "ToolTip").AddComponent<ToolTip>();
+        Child(Get<GameObject>(toolTip, "toolTip"), "Text").AddComponent<Text>().text = "Brush tool (B)";
+        Trigger(Get<Toggle>(brushPanel, "brushToolsToggle").gameObject, EventTriggerType.PointerEnter, _ => toolTip.ShowToolTip());
+        Trigger(Get<Toggle>(brushPanel, "brushToolsToggle").gameObject, EventTriggerType.PointerExit, _ => toolTip.HideToolTip());
         Child(editor, "Mesh").AddComponent<MeshController>();
         var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
-        Set(animationLines, "lineRendererTemplate", LinePrefab());
+        Replace(animationLines, "lineRendererTemplate", LinePrefab(selection));
         Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
+        // The working image's press, drag and release reach every image tool; each acts only while its tool is on.
+        var lasso = workingImage.GetComponentInChildren<LassoSelection>(true);
+        foreach (var (down, drag, up) in new (UnityAction<BaseEventData>, UnityAction<BaseEventData>, UnityAction<BaseEventData>)[]
+        {
+            (painter.OnPointerDown, painter.OnDrag, painter.OnPointerUp),
+            (lineDrawer.OnPointerDown, lineDrawer.OnDrag, lineDrawer.OnPointerUp),
+            (animationLines.OnPointerDown, animationLines.OnDrag, animationLines.OnPointerUp),
+            (selection.OnPointerDown, selection.OnDrag, selection.OnPointerUp),
+            (lasso.OnPointerDown, lasso.OnDrag, lasso.OnPointerUp),
+        })
+        {
+            Trigger(workingImage.gameObject, EventTriggerType.PointerDown, down);
+            Trigger(workingImage.gameObject, EventTriggerType.Drag, drag);
+            Trigger(workingImage.gameObject, EventTriggerType.PointerUp, up);
+        }
+        Trigger(workingImage.gameObject, EventTriggerType.PointerExit, lineDrawer.OnPointerExit);
         var animation = Child(editor, "Animation").AddComponent<AnimationController>();
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(_ => animation.PlayAnimationHandler());
+        var playButton = Get<Toggle>(animation, "playAnimationToggle").gameObject.AddComponent<PlayButton>();
+        Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(playButton.OnPlayToggle);
         // A selected play toggle doesn't stop playback, as any other selected control does.
         Get<Toggle>(animation, "playAnimationToggle").gameObject.tag = "PlayToggle";
         BuildAnimation(editor);
@@ -196,24 +266,58 @@ public static partial class Scenes
             Set(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));
         }
 
+        // One tool at a time: the panels' toggles are one group, the top menu's another; the hand
+        // tool, the settings and playback turn the tools off.
+        var toggles = editor.GetComponent<ToggleController>();
+        var panelToggles = Get<ToggleGroup>(toggles, "workingRegionPanelsToggles");
+        panelToggles.allowSwitchOff = true;
+        foreach (var toggle in new[] { Get<Toggle>(brushPanel, "brushToolsToggle"), Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle"),
+            Get<Toggle>(brightness, "brightnessContrastToggle"), Get<Toggle>(crop, "cropToolToggle"), Get<Toggle>(selection, "selectionToolToggle"),
+            Get<Toggle>(points, "animationPointsToggle"), Get<Toggle>(editor.GetComponentInChildren<AnimationProperties>(true), "animationPropertiesToggle"),
+            Get<Toggle>(typeTool, "typeToolToggle") })
+        {
+            toggle.group = panelToggles;
+        }
+        Get<ToggleGroup>(toggles, "topAndBottomMenuToggles").allowSwitchOff = true;
+        Replace(toggles, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
+        Replace(toggles, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
+        Replace(toggles, "moveToggle", Get<Toggle>(move, "moveTool"));
+        Set(toggles, "featherPreviewPanel", Get<GameObject>(feather, "featherPreviewPanel"));
+        Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(toggles.SetMoveToggleState);
+        Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(toggles.SetPlayMode);
+        var settingsToggle = Get<Toggle>(editor.GetComponentInChildren<PicAnimate.Settings.Settings>(true), "settingsToggle");
+        settingsToggle.group = Get<ToggleGroup>(toggles, "topAndBottomMenuToggles");
+        settingsToggle.onValueChanged.AddPersistentListener(toggles.SetSettingsToggleState);
+
         editor.SetActive(true);
     }
 
     static partial void BuildAnimation(GameObject editor);
 
+    /// <summary>A value field's select and deselect turn its panel's edit mode on and off.</summary>
+    private static void EditMode(InputField field, UnityAction enable, UnityAction disable)
+    {
+        Trigger(field.gameObject, EventTriggerType.Select, _ => enable());
+        Trigger(field.gameObject, EventTriggerType.Deselect, _ => disable());
+    }
+
     static partial void BuildText(GameObject editor);
 
     /// <summary>
     /// A motion line: its renderer, the start point (a toggle tagged as an animated point, shown
-    /// selected when on) and the end point.
+    /// selected when on; dragged with the selected points, pressed to delete) and the end point.
     /// </summary>
-    private static LineController LinePrefab()
+    private static LineController LinePrefab(SelectionToolPanel selection)
     {
         var prefab = Host.Prefab("Line");
         var line = prefab.AddComponent<LineController>();
         var startPoint = Get<Toggle>(line, "startPoint");
         startPoint.gameObject.tag = Constants.START_ANIMATION_POINT;
         startPoint.targetGraphic = startPoint.gameObject.AddComponent<Image>();
+        Trigger(startPoint.gameObject, EventTriggerType.PointerDown, line.OnPointerDown);
+        Trigger(startPoint.gameObject, EventTriggerType.BeginDrag, line.OnBeginDrag);
+        Trigger(startPoint.gameObject, EventTriggerType.Drag, data => selection.DragPoints((PointerEventData)data));
+        Trigger(startPoint.gameObject, EventTriggerType.EndDrag, data => selection.EndDragPoints((PointerEventData)data));
         return line;
     }
 
@@ -235,6 +339,8 @@ public static partial class Scenes
                 var toggle = Child(toggleGroup.gameObject, "Option" + i).AddComponent<Toggle>();
                 toggle.group = toggleGroup;
                 toggle.onValueChanged.AddPersistentListener(on => { if (on) click(index); });
+                // A colour picked by hand turns the preset to Custom.
+                Trigger(toggle.gameObject, EventTriggerType.PointerClick, _ => settings.SetCustomMode());
             }
         }
         Get<Toggle>(settings, "previewTracksToggle").onValueChanged.AddPersistentListener(settings.OnPreviewTracks);

@@ -29,8 +29,11 @@ public class EditorTests : SceneTest
 
     protected static LayersController Layers => LayersController.Instance;
 
+    /// <summary>The working image's EventTrigger, where the event system delivers a press on the image.</summary>
+    protected static EventTrigger Image => Find<WorkingImageController>().GetComponent<EventTrigger>();
+
     /// <summary>Puts the pointer at a screen point, with the button pressed (0 left, 1 right) or none.</summary>
-    protected static BaseEventData Pointer(float x, float y, int button = -1)
+    protected static PointerEventData Pointer(float x, float y, int button = -1)
     {
         Input.mousePosition = new Vector3(x, y, 0);
         if (button >= 0)
@@ -71,18 +74,18 @@ public class EditorTests : SceneTest
     public void BrushStrokePaintsTheMaskAndUndoClearsIt()
     {
         OpenProject();
-        Find<BrushToolsPanel>().ShowHidePanel(true);
+        Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn = true;
+        Assert.True(Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
         var painter = Layers.MaskPainter;
-        painter.IsActive = true;
         painter.Radius = 10;
         painter.OnBrushTypeChanged((int)BrushType.Square);
         Pointer(100, 100);
         Host.RunFrames(1);
 
-        painter.OnPointerDown(Pointer(100, 100, 0));
-        painter.OnDrag(Pointer(300, 100));
+        Image.OnPointerDown(Pointer(100, 100, 0));
+        Image.OnDrag(Pointer(300, 100));
         Input.SetMouseButton(0, false);
-        painter.OnPointerUp(Pointer(300, 100));
+        Image.OnPointerUp(Pointer(300, 100));
 
         // The on-screen brush of 21 pixels is a square of radius 11 in the image.
         Assert.Equal(255, MaskAlpha(200, 100));
@@ -104,17 +107,16 @@ public class EditorTests : SceneTest
     public void RightButtonErasesAndTheBrushIsClippedAtTheImageEdge()
     {
         OpenProject();
-        Find<BrushToolsPanel>().ShowHidePanel(true);
+        Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").isOn = true;
         var painter = Layers.MaskPainter;
         painter.MaskAll();
-        painter.IsActive = true;
         painter.Radius = 10;
         Pointer(2, 2);
         Host.RunFrames(1);
 
-        painter.OnPointerDown(Pointer(2, 2, 1));
+        Image.OnPointerDown(Pointer(2, 2, 1));
         Input.SetMouseButton(1, false);
-        painter.OnPointerUp(Pointer(2, 2));
+        Image.OnPointerUp(Pointer(2, 2));
 
         // A circle of radius 11 around (2, 2): cut at the corner, nothing wrapped to the far side.
         Assert.Equal(0, MaskAlpha(0, 0));
@@ -155,9 +157,9 @@ public class EditorTests : SceneTest
         var feather = Find<FeatherPreviewPanel>();
         var slider = Scenes.Get<Slider>(feather, "backgroundSlider");
 
-        feather.OnBeginDragSlider(null);
+        slider.GetComponent<EventTrigger>().OnBeginDrag(null);
         slider.value = 4;
-        feather.OnEndDragSlider(null);
+        slider.GetComponent<EventTrigger>().OnEndDrag(null);
 
         // Radius 4 at 512 pixels: the edge at x = 256 fades over 252..260.
         Assert.Equal(Black, Pixel(Layers.BgTexture, 250, 100));
@@ -165,9 +167,10 @@ public class EditorTests : SceneTest
         Assert.Equal(Blue, Pixel(Layers.BgTexture, 261, 100));
         Assert.Equal(4, ProjectManager.Instance.Data.featherPreviewData.backgroundSliderValue);
 
-        feather.OnBeginDragSlider(null);
-        Scenes.Get<Slider>(feather, "foregroundSlider").value = 2;
-        feather.OnEndDragSlider(null);
+        var blur = Scenes.Get<Slider>(feather, "foregroundSlider");
+        blur.GetComponent<EventTrigger>().OnBeginDrag(null);
+        blur.value = 2;
+        blur.GetComponent<EventTrigger>().OnEndDrag(null);
         Assert.Equal(255 * 2 / 5, Pixel(Layers.FgTexture, 256, 100).a);
         Assert.Equal(2, ProjectManager.Instance.Data.featherPreviewData.foregroundSliderValue);
 
@@ -185,7 +188,7 @@ public class EditorTests : SceneTest
         var panel = BrightnessContrastToolPanel.Instance;
         Scenes.Get<Slider>(panel, "brightnessSlider").value = 40;
         Scenes.Get<Slider>(panel, "contrastSlider").value = -20;
-        panel.AddUndoEvent();
+        Scenes.Get<Slider>(panel, "contrastSlider").GetComponent<EventTrigger>().OnPointerUp(null);
 
         Assert.Equal(0.7f, panel.BrightnessValue);
         Assert.Equal(0.4f, panel.ContrastValue);
@@ -238,7 +241,7 @@ public class EditorTests : SceneTest
         Assert.Equal(1f, CropMasking.Instance.UVRect.width, 4);
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
 
-        crop.OnResetButtonClick();
+        Scenes.Get<GameObject>(crop, "cropToolPanel").GetComponentsInChildren<Button>(true).Single(b => b.name == "Reset").onClick.Invoke();
         Assert.Equal(0, CropMasking.Instance.CropPreset);
         Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
 
@@ -246,6 +249,40 @@ public class EditorTests : SceneTest
         Host.RunFrames(1);
         Assert.Equal(12, presets.value);
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
+    }
+
+    /// <summary>Drags a crop frame handle by a screen delta ending at (x, y), then releases it.</summary>
+    private static void DragCropHandle(string name, float x, float y, float dx, float dy)
+    {
+        var handle = CropMasking.Instance.GetComponentsInChildren<EventTrigger>().Single(t => t.name == name);
+        handle.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(x, y), delta = new Vector2(dx, dy) });
+        handle.OnPointerUp(null);
+    }
+
+    [Fact]
+    public void CropFrameHandlesSizeAndMoveItInOneUndoStepEach()
+    {
+        OpenProject();
+        Scenes.Get<Toggle>(Find<CropToolPanel>(), "cropToolToggle").isOn = true;
+        var presets = Scenes.Get<Dropdown>(Find<CropToolPanel>(), "selectPresetDropDown");
+        presets.value = 0;
+
+        // Free Hand Crop: the top right corner in by a quarter of each side; the frame moves within the image only.
+        DragCropHandle("TopRight", 384, 192, -128, -64);
+        Assert.Equal(new Rect(0, 0, 0.75f, 0.75f), CropMasking.Instance.UVRect);
+        Assert.Equal(0.75f, ProjectManager.Instance.Data.cropMaskData.MaskNormalizedWidth);
+        DragCropHandle("Frame", 500, 100, 200, 0);
+        Assert.Equal(new Rect(0.25f, 0, 0.75f, 0.75f), CropMasking.Instance.UVRect);
+
+        // Square 720x720 keeps 1:1 (half the width of the 2:1 image): the height follows the width, the top right stays.
+        presets.value = 10;
+        DragCropHandle("BottomLeft", 192, 0, 64, 0);
+        Assert.Equal(new Rect(0.375f, 0.25f, 0.375f, 0.75f), CropMasking.Instance.UVRect);
+        Assert.Equal(0.375f, ProjectManager.Instance.Data.cropToolData.CropRect.x);
+
+        UndoController.Instance.Undo();
+        Host.RunFrames(1);
+        Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), CropMasking.Instance.UVRect);
     }
 
     [Fact]
@@ -303,15 +340,15 @@ public class EditorTests : SceneTest
         Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
         // A foreground stroke across the red half, a background stroke across the blue half.
-        drawer.OnPointerDown(Pointer(50, 128, 0));
-        drawer.OnDrag(Pointer(200, 128));
+        Image.OnPointerDown(Pointer(50, 128, 0));
+        Image.OnDrag(Pointer(200, 128));
         Input.SetMouseButton(0, false);
-        drawer.OnPointerUp(Pointer(200, 128));
+        Image.OnPointerUp(Pointer(200, 128));
         Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255, 20000));
-        drawer.OnPointerDown(Pointer(300, 128, 1));
-        drawer.OnDrag(Pointer(450, 128));
+        Image.OnPointerDown(Pointer(300, 128, 1));
+        Image.OnDrag(Pointer(450, 128));
         Input.SetMouseButton(1, false);
-        drawer.OnPointerUp(Pointer(450, 128));
+        Image.OnPointerUp(Pointer(450, 128));
         Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2, 20000));
 
         // The strokes reach the tool as grey levels on its 256x256 grid: 255 foreground, 0
@@ -348,10 +385,9 @@ public class EditorTests : SceneTest
     {
         OpenProject();
         MaskLeftHalf();
-        var drawer = Find<MaskLineDrawer>();
-        drawer.IsActive = true;
+        Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
-        drawer.OnPointerExit(Pointer(600, 10));
+        Image.OnPointerExit(Pointer(600, 10));
         Host.RunFrames(20);
 
         Assert.Equal(255, MaskAlpha(100, 20));
@@ -363,17 +399,16 @@ public class EditorTests : SceneTest
     {
         OpenProject();
         Layers.MaskPainter.MaskAll();
-        var drawer = Find<MaskLineDrawer>();
-        drawer.IsActive = true;
+        Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
         // The program's folder without StreamingAssets: the tool is missing.
         string programFolder = System.AppContext.BaseDirectory;
         System.AppContext.SetData("APP_CONTEXT_BASE_DIRECTORY", DataPath + "/");
         try
         {
-            drawer.OnPointerDown(Pointer(50, 128, 0));
+            Image.OnPointerDown(Pointer(50, 128, 0));
             Input.SetMouseButton(0, false);
-            drawer.OnPointerUp(Pointer(50, 128));
+            Image.OnPointerUp(Pointer(50, 128));
         }
         finally
         {
@@ -508,7 +543,7 @@ public class EditorTests : SceneTest
         // The eyedropper reads the main camera's picture until the left button is pressed.
         var camera = GameObject.Find("Main Camera").GetComponent<Camera>();
         camera.backgroundColor = new Color(0, 1, 0, 1);
-        Find<ColorPickerPipetka>().ActivateColorPicking();
+        picker.transform.parent.GetComponentsInChildren<Button>(true).Single(b => b.name == "Eyedropper").onClick.Invoke();
         Host.RunFrames(1);
         Assert.Equal(new Color(0, 1, 0, 1), picker.GetComponent<uCPf.ColorPicker>().color);
         Input.SetMouseButton(0, true);
@@ -530,14 +565,17 @@ public class EditorTests : SceneTest
         Assert.True(Layers.MaskPainter.IsActive);
         Key("E");
         Assert.True(Layers.MaskPainter.InversePointerButtons);
+        // One tool at a time: the cut-out tool turns the brush and its panel off.
         Key("Z");
         Assert.True(Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn);
         Assert.True(Scenes.Get<MaskLineDrawer>(Layers, "maskLineDrawer").IsActive);
+        Assert.False(Layers.MaskPainter.IsActive || Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
         Key("O");
         var points = Find<AnimationPoints>();
         Assert.True(points.AddPointsToggle.isOn);
         Key("P");
         Assert.True(AnimationController.Instance.IsAnimationPlaying);
+        Assert.False(Scenes.Get<Toggle>(points, "animationPointsToggle").isOn);
         Key("R");
         Assert.False(AnimationController.Instance.IsAnimationPlaying);
         Assert.True(points.DeletePointsToggle.isOn && !points.AddPointsToggle.isOn);
@@ -552,10 +590,11 @@ public class EditorTests : SceneTest
         Assert.False(shortcuts.gameObject.activeSelf);
 
         // Hot keys are off while a value is typed, undo and redo stay on.
-        BrightnessContrastToolPanel.Instance.EnableEditMode();
+        var field = Scenes.Get<InputField>(BrightnessContrastToolPanel.Instance, "brightnessValueText").GetComponent<EventTrigger>();
+        field.OnSelect(null);
         Key("^A");
         Assert.Equal(0, MaskAlpha(10, 10));
-        BrightnessContrastToolPanel.Instance.DisableEditMode();
+        field.OnDeselect(null);
         Key("^A");
         Assert.Equal(255, MaskAlpha(10, 10));
 
@@ -564,12 +603,13 @@ public class EditorTests : SceneTest
         Assert.True(Scenes.Get<GameObject>(Find<WorkingRegion>(), "saveAlertWindow").activeSelf);
 
         var toolTip = Find<ToolTip>();
-        toolTip.ShowToolTip();
+        var brush = Scenes.Get<Toggle>(Find<BrushToolsPanel>(), "brushToolsToggle").GetComponent<EventTrigger>();
+        brush.OnPointerEnter(null);
         var content = Scenes.Get<GameObject>(toolTip, "toolTipContent");
         Assert.False(content.activeSelf);
         Host.RunFrames(31);
         Assert.True(content.activeSelf);
-        toolTip.HideToolTip();
+        brush.OnPointerExit(null);
         Assert.False(Scenes.Get<GameObject>(toolTip, "toolTip").activeSelf);
         Assert.True(Errors.Count == 0, string.Join("\n", Errors));
     }
@@ -577,13 +617,10 @@ public class EditorTests : SceneTest
     /// <summary>Adds a motion line with the animation points tool: press, drag, release.</summary>
     private static void AddLine(float x, float y, float toX, float toY)
     {
-        var lines = AnimationLinesController.Instance;
-        var down = (PointerEventData)Pointer(x, y, 0);
-        down.button = PointerEventData.InputButton.Left;
-        lines.OnPointerDown(down);
-        lines.OnDrag(Pointer(toX, toY));
+        Image.OnPointerDown(Pointer(x, y, 0));
+        Image.OnDrag(Pointer(toX, toY));
         Input.SetMouseButton(0, false);
-        lines.OnPointerUp(Pointer(toX, toY));
+        Image.OnPointerUp(Pointer(toX, toY));
     }
 
     [Fact]
@@ -601,33 +638,33 @@ public class EditorTests : SceneTest
         Key("S");
         var selection = SelectionToolPanel.Instance;
         Assert.True(selection.IsSelectionToolActive && selection.DirectSelection);
-        selection.OnPointerDown(Pointer(50, 50, 0));
+        Image.OnPointerDown(Pointer(50, 50, 0));
         Pointer(200, 150);
         Host.RunFrames(1);
-        selection.OnDrag(Pointer(200, 150));
+        Image.OnDrag(Pointer(200, 150));
         Input.SetMouseButton(0, false);
-        selection.OnPointerUp(Pointer(200, 150));
+        Image.OnPointerUp(Pointer(200, 150));
         Assert.Single(selection.SelectedPoints);
         var first = selection.SelectedPoints[0];
         Assert.Equal(100f / 512f, first.Line.StartPosition.x, 4);
 
         // Dragged by (51.2, 25.6) screen pixels: a tenth of the width, a tenth of the height.
-        selection.BeginDragPoints(first);
-        selection.DragPoints(new PointerEventData(EventSystem.current) { position = new Vector2(151.2f, 125.6f), delta = new Vector2(51.2f, 25.6f) });
-        selection.EndDragPoints(null);
+        var point = first.GetComponentInChildren<Toggle>().GetComponent<EventTrigger>();
+        point.OnBeginDrag(Pointer(100, 100));
+        point.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(151.2f, 125.6f), delta = new Vector2(51.2f, 25.6f) });
+        point.OnEndDrag(null);
         Assert.Equal(100f / 512f + 0.1f, first.Line.StartPosition.x, 4);
         Assert.Equal(100f / 256f + 0.1f, ProjectManager.Instance.Data.lineData.lines.Find(l => l.ID == first.Line.ID).StartPosition.y, 4);
 
         // A lasso around the second start point selects it alone.
         Scenes.Get<Toggle>(selection, "lassoSelectionToolToggle").isOn = true;
-        var lasso = Find<LassoSelection>();
-        lasso.OnPointerDown(Pointer(380, 180, 0));
+        Image.OnPointerDown(Pointer(380, 180, 0));
         foreach (var (x, y) in new[] { (380, 180), (420, 180), (420, 220), (380, 220) })
         {
-            lasso.OnDrag(Pointer(x, y));
+            Image.OnDrag(Pointer(x, y));
         }
         Input.SetMouseButton(0, false);
-        lasso.OnPointerUp(Pointer(380, 220));
+        Image.OnPointerUp(Pointer(380, 220));
         Assert.Single(selection.SelectedPoints);
         Assert.Equal(400f / 512f, selection.SelectedPoints[0].Line.StartPosition.x, 4);
 
