@@ -40,7 +40,11 @@ public static partial class Scenes
         Set(menu, "renameProjectPanel", rename.gameObject);
         Set(menu, "exportPanel", canvas.GetComponentInChildren<ExportPanel>(true));
         Set(menu, "shortcutsPanel", Object.FindObjectOfType<ShortcutsPanel>()?.gameObject ?? Get<GameObject>(menu, "shortcutsPanel"));
-        Set(menu, "fileToggle", Child(canvas, "FileToggle").AddComponent<Toggle>()).onValueChanged.AddPersistentListener(menu.ShowHidePanel);
+        var fileToggle = Set(menu, "fileToggle", Child(canvas, "FileToggle").AddComponent<Toggle>());
+        fileToggle.onValueChanged.AddPersistentListener(menu.ShowHidePanel);
+        // The file menu is one of the top menus: opening it closes the tool panels.
+        fileToggle.group = Get<ToggleGroup>(ToggleController.Instance, "topAndBottomMenuToggles");
+        fileToggle.onValueChanged.AddPersistentListener(ToggleController.Instance.SetFileToggleState);
         Button(menuObject, "Projects", menu.GoToProjects).onClick.AddPersistentListener(workingRegion.CheckProject);
         Button(menuObject, "NewProject", menu.NewProject);
         Button(menuObject, "Save", menu.Save);

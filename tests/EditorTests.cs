@@ -570,6 +570,10 @@ public class EditorTests : SceneTest
         Assert.True(Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn);
         Assert.True(Scenes.Get<MaskLineDrawer>(Layers, "maskLineDrawer").IsActive);
         Assert.False(Layers.MaskPainter.IsActive || Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
+        // The file menu, a top menu, closes the tool panels.
+        Scenes.Get<Toggle>(BrightnessContrastToolPanel.Instance, "brightnessContrastToggle").isOn = true;
+        GameObject.Find("FileToggle").GetComponent<Toggle>().isOn = true;
+        Assert.False(Scenes.Get<GameObject>(BrightnessContrastToolPanel.Instance, "brightnessContrastPanel").activeSelf);
         Key("O");
         var points = Find<AnimationPoints>();
         Assert.True(points.AddPointsToggle.isOn);
