@@ -56,7 +56,19 @@ namespace Stubs.Servers
                     return;
                 }
 
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Answer(context);
+                    }
+                    catch (Exception)
+                    {
+                        // A request it can't answer (a late one for a folder already gone) drops
+                        // its connection, as a failing server would, and the program goes on.
+                        context.Response.Abort();
+                    }
+                });
             }
         }
 
