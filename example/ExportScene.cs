@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using Torsatra.WorkingRegion;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -83,6 +84,10 @@ public static partial class Scenes
         var element = prefab.AddComponent<MusicElement>();
         Get<Toggle>(element, "playToggle").onValueChanged.AddPersistentListener(element.OnPlay);
         Get<Toggle>(element, "addAudioToProjectToggle").onValueChanged.AddPersistentListener(element.OnAddAudio);
+        // A press on the add toggle takes the undo step before the choice changes.
+        var press = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+        press.callback.AddPersistentListener(element.AddUndoEvent);
+        Get<Toggle>(element, "addAudioToProjectToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(press);
         Button(prefab, "Delete", element.RemoveAudio);
         return prefab;
     }

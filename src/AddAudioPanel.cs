@@ -111,7 +111,10 @@ public class AddAudioPanel : MonoBehaviour
     {
         if (addedAudio)
         {
+            // Deselecting clears the name in the data, so the name to select is kept across it.
+            string audioName = addAudioData.audioName;
             addAudioToProjectToggleGroup.SetAllTogglesOff();
+            addAudioData.audioName = audioName;
             addedAudio = null;
         }
 
@@ -242,6 +245,7 @@ public class AddAudioPanel : MonoBehaviour
             musicElement.SetAudioClip(audioClip);
             musicElement.SetAudioPath(trackPath);
             musicElement.SetToggleGroups(playAudioToggleGroup, addAudioToProjectToggleGroup);
+            musicElement.UndoEvent.AddListener(AddUndoEvent);
         }
 
         // Restores the saved selection when the track with the saved name loads.

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using SFB;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -45,8 +46,8 @@ public class AudioTests : WorkingRegionTest
         Assert.True(window.activeSelf);
         MusicElement row = AddTrack(1f);
         var choose = Scenes.Get<Toggle>(row, "addAudioToProjectToggle");
-        // The undo step is taken before the choice (nothing in the project's code takes it).
-        AddAudioPanel.Instance.AddUndoEvent();
+        // A click: the press takes the undo step, then the toggle turns on.
+        choose.GetComponent<EventTrigger>().OnPointerDown(null);
         choose.isOn = true;
 
         UndoController.Instance.Undo();
@@ -55,13 +56,27 @@ public class AudioTests : WorkingRegionTest
         Assert.False(choose.isOn);
         Assert.True(File.Exists(row.PathToFile));
         Assert.Single(Rows());
+        UndoController.Instance.Redo();
+        Host.RunFrames(2);
+        Assert.Same(row, AddAudioPanel.Instance.GetSelectedMusic());
+        Assert.Equal("tone", ProjectManager.Instance.Data.addAudioData.audioName);
 
-        choose.isOn = true;
+        // Another track chosen over it: undo chooses the first again.
+        StandaloneFileBrowser.QueueAnswer(WriteTone("other.wav", 1f));
+        AddAudioPanel.Instance.OnBrowseButton();
+        Assert.True(Host.RunUntil(() => Rows().Length == 2 && Rows().All(r => r.Information.duration > 0), 20000));
+        var other = Scenes.Get<Toggle>(Rows().Single(r => r != row), "addAudioToProjectToggle");
+        other.GetComponent<EventTrigger>().OnPointerDown(null);
+        other.isOn = true;
+        UndoController.Instance.Undo();
+        Host.RunFrames(2);
+        Assert.Same(row, AddAudioPanel.Instance.GetSelectedMusic());
+
         string path = row.PathToFile;
         row.GetComponentsInChildren<Button>().Single(b => b.name == "Delete").onClick.Invoke();
         Host.RunFrames(2);
         Assert.False(File.Exists(path));
-        Assert.Empty(Rows());
+        Assert.Single(Rows());
         Assert.Null(AddAudioPanel.Instance.GetSelectedMusic());
         Assert.Equal("", ProjectManager.Instance.Data.addAudioData.audioName);
     }

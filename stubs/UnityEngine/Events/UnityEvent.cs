@@ -64,10 +64,16 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         /// <summary>Stand-in only: a listener as the scene file would hold it.</summary>
         public void AddPersistentListener(UnityAction<T0> call) => AddCall(call, true);
+        /// <summary>Stand-in only: a scene listener that takes no argument, as the scene file may hold one.</summary>
+        public void AddPersistentListener(UnityAction call) => AddCall(call, true);
 
         public void Invoke(T0 arg0)
         {
-            foreach (var call in Calls()) ((UnityAction<T0>)call)(arg0);
+            foreach (var call in Calls())
+            {
+                if (call is UnityAction<T0> withArgument) withArgument(arg0);
+                else ((UnityAction)call)();
+            }
         }
     }
 
