@@ -73,7 +73,7 @@ public class AudioTests : WorkingRegionTest
         Assert.Same(row, AddAudioPanel.Instance.GetSelectedMusic());
 
         string path = row.PathToFile;
-        row.GetComponentsInChildren<Button>().Single(b => b.name == "Delete").onClick.Invoke();
+        Click(row.gameObject, "Delete");
         Host.RunFrames(2);
         Assert.False(File.Exists(path));
         Assert.Single(Rows());

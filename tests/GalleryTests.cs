@@ -45,9 +45,6 @@ public abstract class GalleryTestBase : SceneTest, System.IDisposable
         Host.RunFrames(2);
     }
 
-    /// <summary>Clicks the button of that name under the object.</summary>
-    protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
-
     protected static CreateGalleryProjectWindow CreateWindow() => Scenes.Get<CreateGalleryProjectWindow>(ProjectsManager.Instance, "createProjectWindow");
 
     protected static string[] Shown<T>() where T : GalleryElement =>

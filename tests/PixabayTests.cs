@@ -107,22 +107,22 @@ public class PixabayTests : SceneTest
         var key = Scenes.Get<InputField>(dialog, "apiKeyField");
         Assert.Equal("wrong-key", key.text);
         key.text = "good-key";
-        SceneButton(dialog, "OK").onClick.Invoke();
+        Click(dialog.gameObject, "OK");
 
         Assert.True(Host.RunUntil(() => Cells(view).Length == 2));
         Assert.Equal("good-key", PlayerPrefs.GetString("pixabay-key"));
 
-        SceneButton(view, "ChangeKey").onClick.Invoke();
+        Click(view.gameObject, "ChangeKey");
         Host.RunFrames(1);
         dialog = Object.FindObjectOfType<PixabayEnterKeyDialogWindow>();
         Scenes.Get<InputField>(dialog, "apiKeyField").text = "other-key";
         string opened = null;
         Action<string, string> log = (level, message) => opened = message;
         Host.Logged += log;
-        SceneButton(dialog, "linkButtonText").onClick.Invoke();
+        Click(dialog.gameObject, "linkButtonText");
         Host.Logged -= log;
         Assert.Equal("Application.OpenURL: " + PixabayManager.API_KEY_LINK, opened);
-        SceneButton(dialog, "Cancel").onClick.Invoke();
+        Click(dialog.gameObject, "Cancel");
         Host.RunFrames(1);
         Assert.Null(Object.FindObjectOfType<PixabayEnterKeyDialogWindow>());
         Assert.Equal("good-key", PlayerPrefs.GetString("pixabay-key"));
@@ -225,11 +225,8 @@ public class PixabayTests : SceneTest
     private static void Search(SearchImageView view, string query)
     {
         Scenes.Get<InputField>(view, "queryField").text = query;
-        SceneButton(view, "Search").onClick.Invoke();
+        Click(view.gameObject, "Search");
     }
-
-    private static Button SceneButton(Component parent, string name) =>
-        parent.GetComponentsInChildren<Button>(true).Single(b => b.name == name);
 
     private static PixabayCellView[] Cells(SearchImageView view) =>
         Scenes.Get<Transform>(view, "content").GetComponentsInChildren<PixabayCellView>();

@@ -52,6 +52,9 @@ public abstract class SceneTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+    /// <summary>Clicks the button of that name under the object.</summary>
+    protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == name).onClick.Invoke();
+
     protected string ProjectFolder(int id) => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_" + id));
 
     /// <summary>The image file of a saved project.</summary>
