@@ -85,9 +85,7 @@ public static partial class Scenes
         Get<Toggle>(element, "playToggle").onValueChanged.AddPersistentListener(element.OnPlay);
         Get<Toggle>(element, "addAudioToProjectToggle").onValueChanged.AddPersistentListener(element.OnAddAudio);
         // A press on the add toggle takes the undo step before the choice changes.
-        var press = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
-        press.callback.AddPersistentListener(element.AddUndoEvent);
-        Get<Toggle>(element, "addAudioToProjectToggle").gameObject.AddComponent<EventTrigger>().triggers.Add(press);
+        Trigger(Get<Toggle>(element, "addAudioToProjectToggle").gameObject, EventTriggerType.PointerDown, element.AddUndoEvent);
         Button(prefab, "Delete", element.RemoveAudio);
         return prefab;
     }

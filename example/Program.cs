@@ -67,8 +67,9 @@ public static class Program
         var texts = UnityEngine.Object.FindObjectsOfType<Text>()
             .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
             .Select(t => (part: t.transform, shown: t.text));
+        var covers = Covers();
         var commands = UnityEngine.Object.FindObjectsOfType<Selectable>()
-            .Where(c => Verb(c) != null && Reachable(c))
+            .Where(c => Verb(c) != null && Reachable(c, covers))
             .Select(c => (part: c.transform, shown: "> " + Verb(c) + " " + c.name));
         var windows = texts.Concat(commands).GroupBy(t => Window(t.part));
         return string.Concat(windows.Select(w => "[" + w.Key.name + "] " + string.Join(" | ", w.Select(t => t.shown)) + Environment.NewLine)) + "----";
@@ -77,15 +78,18 @@ public static class Program
     private static string Verb(Selectable control) =>
         control is Button ? "click" : control is Toggle ? "toggle" : control is InputField ? "type" : null;
 
-    /// <summary>
-    /// A control a user can use: active, interactable, and under no enabled raycast target that
-    /// fills the canvas and is drawn above it (as the licence gate's modal image).
-    /// </summary>
-    private static bool Reachable(Selectable control)
+    /// <summary>Where the enabled raycast targets that fill the canvas (as the licence gate's modal image) are drawn.</summary>
+    private static List<List<int>> Covers()
     {
-        return control.gameObject.activeInHierarchy && control.interactable && !UnityEngine.Object.FindObjectsOfType<Graphic>()
-            .Any(cover => cover.enabled && cover.raycastTarget && cover.gameObject.activeInHierarchy && FillsCanvas(cover.transform)
-                && DrawnAbove(DrawOrder(cover.transform), DrawOrder(control.transform)));
+        return UnityEngine.Object.FindObjectsOfType<Graphic>()
+            .Where(cover => cover.enabled && cover.raycastTarget && cover.gameObject.activeInHierarchy && FillsCanvas(cover.transform))
+            .Select(cover => DrawOrder(cover.transform)).ToList();
+    }
+
+    /// <summary>A control a user can use: active, interactable, and under none of the covers.</summary>
+    private static bool Reachable(Selectable control, List<List<int>> covers)
+    {
+        return control.gameObject.activeInHierarchy && control.interactable && !covers.Any(cover => DrawnAbove(cover, DrawOrder(control.transform)));
     }
 
     private static bool FillsCanvas(Transform part)
@@ -168,7 +172,8 @@ public static class Program
 
     private static T Find<T>(string name) where T : Selectable
     {
-        T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name && Reachable(c));
+        var covers = Covers();
+        T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name && Reachable(c, covers));
         if (found == null)
         {
             Console.WriteLine("no " + typeof(T).Name + " named " + name + " that a user can reach");

@@ -63,12 +63,18 @@ public static partial class Scenes
     }
 
     /// <summary>An event trigger entry on the object (its EventTrigger added if missing).</summary>
-    public static void Trigger(GameObject target, EventTriggerType id, UnityAction<BaseEventData> call)
+    public static void Trigger(GameObject target, EventTriggerType id, UnityAction<BaseEventData> call) => Entry(target, id).AddPersistentListener(call);
+
+    /// <summary>The same with a listener that takes no argument (a prefab's own method, which Instantiate rebinds into the copy).</summary>
+    public static void Trigger(GameObject target, EventTriggerType id, UnityAction call) => Entry(target, id).AddPersistentListener(call);
+
+    /// <summary>A new entry on the object's EventTrigger (added if missing): its callback.</summary>
+    private static EventTrigger.TriggerEvent Entry(GameObject target, EventTriggerType id)
     {
         var trigger = target.GetComponent<EventTrigger>() ?? target.AddComponent<EventTrigger>();
         var entry = new EventTrigger.Entry { eventID = id };
-        entry.callback.AddPersistentListener(call);
         trigger.triggers.Add(entry);
+        return entry.callback;
     }
 
     /// <summary>The create-project window of either scene: hidden, with its buttons.</summary>
