@@ -39,6 +39,24 @@ public static partial class Scenes
         return (T)info.GetValue(target);
     }
 
+    /// <summary>Sets a field to an object the builder placed, dropping the one the engine stand-in made for it.</summary>
+    public static void Replace<T>(Component target, string field, T value) where T : Object
+    {
+        var made = Get<Object>(target, field);
+        Object.DestroyImmediate(made as GameObject ?? ((Component)made).gameObject);
+        Set(target, field, value);
+    }
+
+    /// <summary>Moves the objects of the owner's fields into the panel that its code shows and hides with them.</summary>
+    public static void Into(GameObject panel, Component owner, params string[] fields)
+    {
+        foreach (var field in fields)
+        {
+            var made = Get<Object>(owner, field);
+            (made as GameObject ?? ((Component)made).gameObject).transform.SetParent(panel.transform, false);
+        }
+    }
+
     public static GameObject Child(GameObject parent, string name, bool active = true)
     {
         var child = new GameObject(name);

@@ -71,11 +71,4 @@ public static partial class Scenes
         Trigger(template, EventTriggerType.EndDrag, text.OnEndDrag);
         Trigger(template, EventTriggerType.PointerClick, text.OnPointerClick);
     }
-
-    /// <summary>Sets a field to a component the builder placed, dropping the child the engine stand-in made for it.</summary>
-    private static void Replace<T>(Component target, string field, T value) where T : Component
-    {
-        Object.DestroyImmediate(Get<Component>(target, field).gameObject);
-        Set(target, field, value);
-    }
 }
