@@ -41,17 +41,18 @@ public static partial class Scenes
 
         var layers = Child(editor, "Layers").AddComponent<LayersController>();
         var painter = Get<MaskPainter>(layers, "maskPainter");
-        Set(painter, "uiPreviewImage", workingImage);
+        Replace(painter, "uiPreviewImage", workingImage);
         var lineDrawer = Get<MaskLineDrawer>(layers, "maskLineDrawer");
-        Set(lineDrawer, "uiPreviewImage", workingImage);
+        Replace(lineDrawer, "uiPreviewImage", workingImage);
         Set(Get<CursorHelper>(lineDrawer, "cursorHelper"), "handCursor", new Texture2D(32, 32));
         var renderManager = Child(editor, "Main Camera").AddComponent<RenderManager>();
         // The export renders what the layers camera renders: one camera, as in the scene.
-        Set(renderManager, "layersCamera", layers.LayersCamera);
+        Replace(renderManager, "layersCamera", layers.LayersCamera);
         var mainCamera = renderManager.GetComponent<Camera>();
         mainCamera.targetTexture = new RenderTexture((int)imageSize.x, (int)imageSize.y, 24);
 
         var brushPanel = Child(editor, "BrushToolsPanel").AddComponent<BrushToolsPanel>();
+        Into(Get<GameObject>(brushPanel, "brushToolsPanel"), brushPanel, "brushSizeSlider", "brushShapeDropDown");
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(brushPanel.ShowHidePanel);
         Get<Toggle>(brushPanel, "brushToolsToggle").onValueChanged.AddPersistentListener(v => painter.IsActive = v);
         Get<GameObject>(brushPanel, "brushToolsPanel").SetActive(false);
@@ -65,6 +66,11 @@ public static partial class Scenes
         Get<GameObject>(autoMaskPanel, "automatedMaskToolPanel").SetActive(false);
 
         var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
+        Into(Get<GameObject>(feather, "featherPreviewPanel"), feather, "viewBackground", "viewImage", "backgroundToggle", "backgroundSlider",
+            "foregroundToggle", "foregroundSlider", "blackColorToggle", "whiteColorToggle", "grayColorToggle");
+        // Background and foreground are one choice, the background's on when the panel first opens.
+        Get<Toggle>(feather, "backgroundToggle").isOn = true;
+        OneChoice(Get<Toggle>(feather, "backgroundToggle"), Get<Toggle>(feather, "foregroundToggle"), false);
         Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
         Get<Slider>(feather, "foregroundSlider").onValueChanged.AddPersistentListener(v => feather.BlurValue = v);
         Get<Toggle>(feather, "backgroundToggle").onValueChanged.AddPersistentListener(feather.OnBackgroundToggle);
@@ -82,14 +88,17 @@ public static partial class Scenes
         Get<GameObject>(feather, "featherPreviewPanel").SetActive(false);
 
         var brightness = Child(editor, "BrightnessContrastToolPanel").AddComponent<BrightnessContrastToolPanel>();
+        Into(Get<GameObject>(brightness, "brightnessContrastPanel"), brightness, "brightnessValueText", "brightnessSlider", "contrastValueText", "contrastSlider", "preview");
         Get<Slider>(brightness, "brightnessSlider").onValueChanged.AddPersistentListener(brightness.OnBrightnessSliderValueChange);
         Get<Slider>(brightness, "contrastSlider").onValueChanged.AddPersistentListener(brightness.OnContrastSliderValueChange);
         Get<InputField>(brightness, "brightnessValueText").onEndEdit.AddPersistentListener(brightness.OnBrightnessTextValueChange);
         Get<InputField>(brightness, "contrastValueText").onEndEdit.AddPersistentListener(brightness.OnContrastTextValueChange);
         Get<Toggle>(brightness, "brightnessContrastToggle").onValueChanged.AddPersistentListener(brightness.ShowHidePanel);
-        // A slider's release is saved as one undo step; hot keys are off while a value is typed.
+        // A slider's release or a typed value is saved as one undo step; hot keys are off while a value is typed.
         Trigger(Get<Slider>(brightness, "brightnessSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
         Trigger(Get<Slider>(brightness, "contrastSlider").gameObject, EventTriggerType.PointerUp, _ => brightness.AddUndoEvent());
+        Get<InputField>(brightness, "brightnessValueText").onEndEdit.AddPersistentListener(_ => brightness.AddUndoEvent());
+        Get<InputField>(brightness, "contrastValueText").onEndEdit.AddPersistentListener(_ => brightness.AddUndoEvent());
         EditMode(Get<InputField>(brightness, "brightnessValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
         EditMode(Get<InputField>(brightness, "contrastValueText"), brightness.EnableEditMode, brightness.DisableEditMode);
         Button(Get<GameObject>(brightness, "brightnessContrastPanel"), "Reset", brightness.OnResetButtonClick);
@@ -98,6 +107,8 @@ public static partial class Scenes
 
         var cropMasking = Child(editor, "CropMasking").AddComponent<CropMasking>();
         var crop = Child(editor, "CropToolPanel").AddComponent<CropToolPanel>();
+        Into(Get<GameObject>(crop, "cropToolPanel"), crop, "customRatioInputFields", "selectPresetDropDown", "hideCropContainerToggle");
+        Into(Get<GameObject>(crop, "customRatioInputFields"), crop, "customWidth", "customHeight");
         Get<Dropdown>(crop, "selectPresetDropDown").onValueChanged.AddPersistentListener(crop.OnSelectPreset);
         foreach (var field in new[] { "customWidth", "customHeight" })
         {
@@ -114,7 +125,7 @@ public static partial class Scenes
         // The crop frame is moved by its body and sized by its corners; a release is one undo step, saved.
         foreach (var (name, side) in new[] { ("Frame", Vector2.zero), ("BottomLeft", new Vector2(-1, -1)), ("BottomRight", new Vector2(1, -1)), ("TopLeft", new Vector2(-1, 1)), ("TopRight", Vector2.one) })
         {
-            var handle = Child(cropMasking.gameObject, name);
+            var handle = Child(Get<GameObject>(cropMasking, "maskContainer"), name);
             handle.AddComponent<Image>();
             Trigger(handle, EventTriggerType.Drag, data => cropMasking.DragHandle(side, (PointerEventData)data));
             Trigger(handle, EventTriggerType.PointerUp, _ => crop.ResizeCropMask());
@@ -122,7 +133,8 @@ public static partial class Scenes
         Get<GameObject>(crop, "cropToolPanel").SetActive(false);
 
         var zoom = Child(editor, "ZoomToolPanel").AddComponent<ZoomToolPanel>();
-        Set(zoom, "objectToZoom", workspace.transform as RectTransform);
+        Into(Get<GameObject>(zoom, "zoomPanel"), zoom, "zoomSlider", "zoomValueText");
+        Replace(zoom, "objectToZoom", workspace.transform as RectTransform);
         var zoomSlider = Get<Slider>(zoom, "zoomSlider");
         zoomSlider.minValue = 50;
         zoomSlider.maxValue = 1000;
@@ -132,6 +144,14 @@ public static partial class Scenes
         Get<GameObject>(zoom, "zoomPanel").SetActive(false);
 
         var layersPanel = Child(editor, "LayersPanel").AddComponent<LayersPanel>();
+        // The layers toggle shows and hides the panel that holds the layers' toggles, icons and buttons; it starts closed.
+        var layersWindow = Child(layersPanel.gameObject, "Panel", false);
+        Get<Toggle>(layersPanel, "layersToggle").onValueChanged.AddPersistentListener(layersWindow.SetActive);
+        foreach (var layer in new[] { "image", "mask", "points", "mesh", "lines", "text" })
+        {
+            Into(layersWindow, layersPanel, layer + "LayerToggle", layer + "LayerDisableIcon", layer + "LayerEnableIcon");
+        }
+        Into(layersWindow, layersPanel, "meshLayerButton");
         Set(layersPanel, "objectsToShowHide", new List<GameObject> { layers.OriginGameObject });
         Get<Toggle>(layersPanel, "imageLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnImageLayerToggle);
         Get<Toggle>(layersPanel, "maskLayerToggle").onValueChanged.AddPersistentListener(layersPanel.OnMaskLayerToggle);
@@ -150,21 +170,24 @@ public static partial class Scenes
             ("Close", layersPanel.OnCloseLayersPanel),
         })
         {
-            Button(layersPanel.gameObject, name, click);
+            Button(layersWindow, name, click);
         }
         layersPanel.MeshLayerButton.AddComponent<Button>().onClick.AddPersistentListener(() => layersPanel.OnMeshLayerButton(true));
 
         var selection = Child(editor, "SelectionToolPanel").AddComponent<SelectionToolPanel>();
+        Into(Get<GameObject>(selection, "selectionToolPanel"), selection, "directSelectionToolToggle", "lassoSelectionToolToggle");
+        OneChoice(Get<Toggle>(selection, "directSelectionToolToggle"), Get<Toggle>(selection, "lassoSelectionToolToggle"));
         Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.ShowHidePanel);
         Get<Toggle>(selection, "selectionToolToggle").onValueChanged.AddPersistentListener(selection.UpdateToggleState);
         Get<Toggle>(selection, "directSelectionToolToggle").onValueChanged.AddPersistentListener(selection.OnDirectSelectionTool);
         Get<Toggle>(selection, "lassoSelectionToolToggle").onValueChanged.AddPersistentListener(selection.OnLassoSelectionTool);
+        Get<GameObject>(selection, "selectionToolPanel").SetActive(false);
         Set(Child(workingImage.gameObject, "Lasso").AddComponent<LassoSelection>(), "pointsList", new List<Vector3>());
 
         // The hand tool: its toggle turns the image tools' pointer events off and shows the hand
         // cursor; the workspace is then dragged.
         var move = Child(editor, "MoveTool").AddComponent<MoveTool>();
-        Set(move, "eventTrigger", workingImage.gameObject.AddComponent<EventTrigger>());
+        Replace(move, "eventTrigger", workingImage.gameObject.AddComponent<EventTrigger>());
         Set(Child(move.gameObject, "Cursor").AddComponent<CursorHelper>(), "handCursor", new Texture2D(32, 32));
         Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(move.OnValueChanged);
 
@@ -185,7 +208,7 @@ public static partial class Scenes
         Child(editor, "Mesh").AddComponent<MeshController>();
         var animationLines = Child(editor, "AnimationLines").AddComponent<AnimationLinesController>();
         Replace(animationLines, "lineRendererTemplate", LinePrefab(selection));
-        Set(animationLines, "mainWorkingImage", workingImage.rectTransform);
+        Replace(animationLines, "mainWorkingImage", workingImage.rectTransform);
         // The working image's press, drag and release reach every image tool; each acts only while its tool is on.
         var lasso = workingImage.GetComponentInChildren<LassoSelection>(true);
         foreach (var (down, drag, up) in new (UnityAction<BaseEventData>, UnityAction<BaseEventData>, UnityAction<BaseEventData>)[]
@@ -223,47 +246,52 @@ public static partial class Scenes
 
         // The hot keys press the same toggles and buttons as the pointer does.
         var hotKeys = Child(editor, "HotKeys").AddComponent<WorkingRegionHotKeys>();
-        Set(hotKeys, "undoButton", Get<Button>(topMenu, "undoButton"));
-        Set(hotKeys, "redoButton", Get<Button>(topMenu, "redoButton"));
-        Set(hotKeys, "brushToolToggle", Get<Toggle>(brushPanel, "brushToolsToggle"));
-        Set(hotKeys, "automatedMaskToolToggle", Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle"));
-        // Area to mask: the left button strokes the foreground; area to animate: the background.
+        Replace(hotKeys, "undoButton", Get<Button>(topMenu, "undoButton"));
+        Replace(hotKeys, "redoButton", Get<Button>(topMenu, "redoButton"));
+        Replace(hotKeys, "brushToolToggle", Get<Toggle>(brushPanel, "brushToolsToggle"));
+        Replace(hotKeys, "automatedMaskToolToggle", Get<Toggle>(autoMaskPanel, "automatedMaskToolToggle"));
+        // Area to mask: the left button strokes the foreground; area to animate: the background. Each pair is one choice in its panel.
+        Into(Get<GameObject>(autoMaskPanel, "automatedMaskToolPanel"), hotKeys, "automatedMaskToolAreaToMaskToggle", "automatedMaskToolAreaToAnimateToggle");
+        OneChoice(Get<Toggle>(hotKeys, "automatedMaskToolAreaToMaskToggle"), Get<Toggle>(hotKeys, "automatedMaskToolAreaToAnimateToggle"));
         Get<Toggle>(hotKeys, "automatedMaskToolAreaToMaskToggle").onValueChanged.AddPersistentListener(autoMaskPanel.OnAreaToMask);
         Get<Toggle>(hotKeys, "automatedMaskToolAreaToMaskToggle").onValueChanged.AddPersistentListener(v => { if (v) lineDrawer.InversePointerButtons = false; });
         Get<Toggle>(hotKeys, "automatedMaskToolAreaToAnimateToggle").onValueChanged.AddPersistentListener(autoMaskPanel.OnAreaToAnimate);
         Get<Toggle>(hotKeys, "automatedMaskToolAreaToAnimateToggle").onValueChanged.AddPersistentListener(v => { if (v) lineDrawer.InversePointerButtons = true; });
         // The mask brush paints with the left button, the eraser erases with it.
+        Into(Get<GameObject>(brushPanel, "brushToolsPanel"), hotKeys, "brushToolMaskBrushToggle", "brushToolEraserBrushToggle");
+        OneChoice(Get<Toggle>(hotKeys, "brushToolMaskBrushToggle"), Get<Toggle>(hotKeys, "brushToolEraserBrushToggle"));
         Get<Toggle>(hotKeys, "brushToolMaskBrushToggle").onValueChanged.AddPersistentListener(brushPanel.OnMaskBrush);
         Get<Toggle>(hotKeys, "brushToolMaskBrushToggle").onValueChanged.AddPersistentListener(v => { if (v) painter.InversePointerButtons = false; });
         Get<Toggle>(hotKeys, "brushToolEraserBrushToggle").onValueChanged.AddPersistentListener(brushPanel.OnEraserBrush);
         Get<Toggle>(hotKeys, "brushToolEraserBrushToggle").onValueChanged.AddPersistentListener(v => { if (v) painter.InversePointerButtons = true; });
-        Set(hotKeys, "brushSizeSlider", Get<Slider>(brushPanel, "brushSizeSlider"));
+        Replace(hotKeys, "brushSizeSlider", Get<Slider>(brushPanel, "brushSizeSlider"));
         Get<Button>(hotKeys, "maskAllButton").onClick.AddPersistentListener(painter.MaskAll);
         Get<Button>(hotKeys, "unmaskAllButton").onClick.AddPersistentListener(painter.UnMaskAll);
-        Set(hotKeys, "zoomScroll", zoomSlider);
+        Replace(hotKeys, "zoomScroll", zoomSlider);
+        Into(Get<GameObject>(zoom, "zoomPanel"), hotKeys, "resetZoomButton");
         Get<Button>(hotKeys, "resetZoomButton").onClick.AddPersistentListener(zoom.OnResetButtonClick);
-        Set(hotKeys, "cropToolToggle", Get<Toggle>(crop, "cropToolToggle"));
-        Set(hotKeys, "cropToolPanel", Get<GameObject>(crop, "cropToolPanel"));
-        Set(hotKeys, "handToolToggle", Get<Toggle>(move, "moveTool"));
+        Replace(hotKeys, "cropToolToggle", Get<Toggle>(crop, "cropToolToggle"));
+        Replace(hotKeys, "cropToolPanel", Get<GameObject>(crop, "cropToolPanel"));
+        Replace(hotKeys, "handToolToggle", Get<Toggle>(move, "moveTool"));
         Get<Button>(hotKeys, "goToProjectButton").onClick.AddPersistentListener(workingRegion.CheckProject);
         Get<Toggle>(hotKeys, "featherPreviewToggle").onValueChanged.AddPersistentListener(feather.ShowHidePanel);
-        Set(hotKeys, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
-        Set(hotKeys, "selectionToolDirectSelectionToolToggle", Get<Toggle>(selection, "directSelectionToolToggle"));
-        Set(hotKeys, "selectionToolLassoSelectionToolToggle", Get<Toggle>(selection, "lassoSelectionToolToggle"));
-        Set(hotKeys, "shortcutsPanel", shortcuts.gameObject);
-        Set(hotKeys, "animationPreviewToggle", Get<Toggle>(animation, "playAnimationToggle"));
+        Replace(hotKeys, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
+        Replace(hotKeys, "selectionToolDirectSelectionToolToggle", Get<Toggle>(selection, "directSelectionToolToggle"));
+        Replace(hotKeys, "selectionToolLassoSelectionToolToggle", Get<Toggle>(selection, "lassoSelectionToolToggle"));
+        Replace(hotKeys, "shortcutsPanel", shortcuts.gameObject);
+        Replace(hotKeys, "animationPreviewToggle", Get<Toggle>(animation, "playAnimationToggle"));
         var points = editor.GetComponentInChildren<AnimationPoints>(true);
-        Set(hotKeys, "animationPointsToggle", Get<Toggle>(points, "animationPointsToggle"));
-        Set(hotKeys, "animationPointsAddPointsToggle", points.AddPointsToggle);
-        Set(hotKeys, "animationPointsDeletePointsToggle", points.DeletePointsToggle);
-        Set(hotKeys, "animationPointsClickAndDragToggle", Get<Toggle>(points, "clickAndDragToggle"));
+        Replace(hotKeys, "animationPointsToggle", Get<Toggle>(points, "animationPointsToggle"));
+        Replace(hotKeys, "animationPointsAddPointsToggle", points.AddPointsToggle);
+        Replace(hotKeys, "animationPointsDeletePointsToggle", points.DeletePointsToggle);
+        Replace(hotKeys, "animationPointsClickAndDragToggle", Get<Toggle>(points, "clickAndDragToggle"));
         var typeTool = editor.GetComponentInChildren<TypeToolPanel>(true);
-        Set(hotKeys, "typeToolToggle", Get<Toggle>(typeTool, "typeToolToggle"));
-        Set(hotKeys, "typeToolPanel", Get<GameObject>(typeTool, "typeToolPanel"));
-        Set(hotKeys, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
+        Replace(hotKeys, "typeToolToggle", Get<Toggle>(typeTool, "typeToolToggle"));
+        Replace(hotKeys, "typeToolPanel", Get<GameObject>(typeTool, "typeToolPanel"));
+        Replace(hotKeys, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
         foreach (var layer in new[] { "Image", "Mask", "Points", "Mesh", "Lines", "Text" })
         {
-            Set(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));
+            Replace(hotKeys, "layers" + layer + "LayerToggle", Get<Toggle>(layersPanel, layer.ToLower() + "LayerToggle"));
         }
 
         // One tool at a time: the panels' toggles are one group, the top menu's another; the hand
@@ -282,7 +310,7 @@ public static partial class Scenes
         Replace(toggles, "selectionToolToggle", Get<Toggle>(selection, "selectionToolToggle"));
         Replace(toggles, "layersToggle", Get<Toggle>(layersPanel, "layersToggle"));
         Replace(toggles, "moveToggle", Get<Toggle>(move, "moveTool"));
-        Set(toggles, "featherPreviewPanel", Get<GameObject>(feather, "featherPreviewPanel"));
+        Replace(toggles, "featherPreviewPanel", Get<GameObject>(feather, "featherPreviewPanel"));
         Get<Toggle>(move, "moveTool").onValueChanged.AddPersistentListener(toggles.SetMoveToggleState);
         Get<Toggle>(animation, "playAnimationToggle").onValueChanged.AddPersistentListener(toggles.SetPlayMode);
         var settingsToggle = Get<Toggle>(editor.GetComponentInChildren<PicAnimate.Settings.Settings>(true), "settingsToggle");
@@ -293,6 +321,15 @@ public static partial class Scenes
     }
 
     static partial void BuildAnimation(GameObject editor);
+
+    /// <summary>The toggles are one choice, a group in their panel: turning one on turns the other off.</summary>
+    private static void OneChoice(Toggle first, Toggle second, bool allowSwitchOff = true)
+    {
+        var group = first.transform.parent.gameObject.AddComponent<ToggleGroup>();
+        group.allowSwitchOff = allowSwitchOff;
+        first.group = group;
+        second.group = group;
+    }
 
     /// <summary>A value field's select and deselect turn its panel's edit mode on and off.</summary>
     private static void EditMode(InputField field, UnityAction enable, UnityAction disable)

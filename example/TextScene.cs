@@ -14,6 +14,8 @@ public static partial class Scenes
         Get<Toggle>(panel, "typeToolToggle").onValueChanged.AddPersistentListener(panel.ShowHidePanel);
         var body = Get<GameObject>(panel, "typeToolPanel");
         body.SetActive(false);
+        Into(body, panel, "removeTextButton", "fontFamilyDropDown", "fontSizeDropDown", "fontColorImage", "styleBold", "styleItalic", "styleUpperCase",
+            "aligmentLeft", "aligmentCenter", "aligmentRight", "alignmentGroup", "textShadowLabel", "textShadowSlider", "inactiveMask");
         Button(body, "AddText", panel.OnAddText);
         Get<Button>(panel, "removeTextButton").onClick.AddPersistentListener(panel.OnRemoveText);
         Get<Dropdown>(panel, "fontFamilyDropDown").onValueChanged.AddPersistentListener(panel.OnFontFalilyValueChange);
@@ -40,7 +42,7 @@ public static partial class Scenes
         Trigger(shadow.gameObject, EventTriggerType.BeginDrag, panel.OnSliderStartDrag);
         Trigger(shadow.gameObject, EventTriggerType.EndDrag, panel.OnSliderEndDrag);
         // The layers panel's text toggle shows once there is a text.
-        Set(panel, "textToggle", editor.GetComponentInChildren<LayersPanel>(true).TextLayerToggle.gameObject);
+        Replace(panel, "textToggle", editor.GetComponentInChildren<LayersPanel>(true).TextLayerToggle.gameObject);
 
         // The texts lie over the working image, in its size (the export moves them to the play-mode parent).
         var editMode = Get<RectTransform>(panel, "parentForTextsInEditMode");

@@ -23,8 +23,8 @@ public static partial class Scenes
         var renderer = Child(layer, "TextureCamera").AddComponent<RendererWireFrame>();
         var controller = Child(layer, "WatermarkImage").AddComponent<WatermarkController>();
         var image = controller.gameObject.AddComponent<RawImage>();
-        Set(controller, "watermarkRawImage", image);
-        Set(controller, "watermarkImageRectTransform", image.rectTransform);
+        Replace(controller, "watermarkRawImage", image);
+        Replace(controller, "watermarkImageRectTransform", image.rectTransform);
         var wireFrame = layer.AddComponent<WatermarkWireFrame>();
         Set(wireFrame, "watermarkPostProcess", postProcess);
         Set(wireFrame, "watermarkController", controller);

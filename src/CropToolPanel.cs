@@ -231,11 +231,13 @@ public class CropToolPanel : MonoBehaviour
 
     public void OnResetButtonClick()
     {
+        // The frame goes back over the whole image before the preset's change records the undo step.
+        CropMasking.Instance.IsSaveAspectRatio = false;
+        CropMasking.Instance.Controls.ResetMask();
         selectPresetDropDown.value = 0;
         hideCropContainerToggle.isOn = false;
 
         SaveUISettings();
-        CropMasking.Instance.Controls.ResetMask();
     }
 
     public void OnCustomWidthValueChange(string text)

@@ -195,14 +195,16 @@ public class EditorTests : SceneTest
         Assert.Equal(40, ProjectManager.Instance.Data.brightnessContrastToolData.brightnessValue);
         Assert.Equal(-20, ProjectManager.Instance.Data.brightnessContrastToolData.contrastValue);
 
-        // Typed values: not a number is 0, beyond the range is clamped.
+        // Typed values, each saved as one undo step: not a number is 0, beyond the range is clamped.
         Scenes.Get<InputField>(panel, "brightnessValueText").onEndEdit.Invoke("abc");
         Assert.Equal(0.5f, panel.BrightnessValue);
         Scenes.Get<InputField>(panel, "contrastValueText").onEndEdit.Invoke("250");
         Assert.Equal(1f, panel.ContrastValue);
         Assert.Equal("100", Scenes.Get<InputField>(panel, "contrastValueText").text);
+        Assert.Equal(100, ProjectManager.Instance.Data.brightnessContrastToolData.contrastValue);
 
         UndoController.Instance.Undo();
+        Assert.Equal(-20, ProjectManager.Instance.Data.brightnessContrastToolData.contrastValue);
         Assert.Equal(0, ProjectManager.Instance.Data.brightnessContrastToolData.brightnessValue);
         Assert.Equal(0.5f, panel.BrightnessValue);
     }
@@ -249,6 +251,9 @@ public class EditorTests : SceneTest
         Host.RunFrames(1);
         Assert.Equal(12, presets.value);
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
+        UndoController.Instance.Redo();
+        Host.RunFrames(1);
+        Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
     }
 
     /// <summary>Drags a crop frame handle by a screen delta ending at (x, y), then releases it.</summary>
@@ -283,6 +288,59 @@ public class EditorTests : SceneTest
         UndoController.Instance.Undo();
         Host.RunFrames(1);
         Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), CropMasking.Instance.UVRect);
+        // Hiding the crop container hides the handles in it.
+        Scenes.Get<Toggle>(Find<CropToolPanel>(), "hideCropContainerToggle").isOn = true;
+        Assert.Empty(CropMasking.Instance.GetComponentsInChildren<EventTrigger>());
+    }
+
+    /// <summary>The scene's one control of that name, shown or not.</summary>
+    private static Selectable Control(string name) => Find<Canvas>().GetComponentsInChildren<Selectable>(true).Single(c => c.name == name);
+
+    /// <summary>Switches the toggle on, first off if it was on, as two clicks do.</summary>
+    private static void Reopen(string toggle)
+    {
+        ((Toggle)Control(toggle)).isOn = false;
+        ((Toggle)Control(toggle)).isOn = true;
+    }
+
+    [Fact]
+    public void ClosedPanelsKeepTheirControlsOutOfReach()
+    {
+        OpenProject();
+        foreach (var (toggle, option) in new[]
+        {
+            ("brushToolsToggle", "brushSizeSlider"), ("automatedMaskToolToggle", "automatedMaskToolAreaToMaskToggle"), ("brightnessContrastToggle", "brightnessValueText"),
+            ("cropToolToggle", "selectPresetDropDown"), ("selectionToolToggle", "lassoSelectionToolToggle"), ("zoomToggle", "resetZoomButton"),
+            ("typeToolToggle", "textShadowSlider"), ("layersToggle", "imageLayerToggle"),
+        })
+        {
+            Assert.False(Control(option).gameObject.activeInHierarchy, option);
+            Reopen(toggle);
+            Assert.True(Control(option).gameObject.activeInHierarchy, option);
+        }
+        ((Toggle)Control("layersToggle")).isOn = false;
+        Assert.False(Control("imageLayerToggle").gameObject.activeInHierarchy);
+    }
+
+    /// <summary>Eraser or mask brush, and the feather view's background or foreground (the background when it opens), are one choice each.</summary>
+    [Fact]
+    public void SubToolsAndTheFeatherViewsAreOneChoice()
+    {
+        OpenProject();
+        foreach (var tool in new[] { "brushToolEraserBrushToggle", "brushToolMaskBrushToggle", "brushToolEraserBrushToggle" })
+        {
+            Reopen("brushToolsToggle");
+            ((Toggle)Control(tool)).isOn = true;
+        }
+        Assert.False(((Toggle)Control("brushToolMaskBrushToggle")).isOn);
+        Assert.True(Layers.MaskPainter.InversePointerButtons);
+
+        Key("V");
+        var (background, foreground) = ((Toggle)Control("backgroundToggle"), (Toggle)Control("foregroundToggle"));
+        Assert.True(background.isOn && Control("backgroundSlider").interactable && !Control("foregroundSlider").interactable);
+        foreground.isOn = true;
+        background.isOn = true;
+        Assert.False(foreground.isOn || Control("foregroundSlider").interactable);
     }
 
     [Fact]
