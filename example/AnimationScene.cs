@@ -13,6 +13,11 @@ public static partial class Scenes
         var properties = Child(editor, "AnimationProperties").AddComponent<AnimationProperties>();
         Get<Toggle>(properties, "animationPropertiesToggle").onValueChanged.AddPersistentListener(properties.ShowHidePanel);
         Get<GameObject>(properties, "animationPropertiesPanel").SetActive(false);
+        // The options sit in the panel, the reverse toggle and the easing list each in the group that the mode shows and hides.
+        Into(Get<GameObject>(properties, "animationPropertiesPanel"), properties, "fpsDropDown", "currentSecondsLabel", "secondsSlider", "minSecondsLabel",
+            "maxSecondsLabel", "reverseAnimationGroup", "preset", "mode", "easing");
+        Into(Get<GameObject>(properties, "reverseAnimationGroup"), properties, "reverseAnimationToggle");
+        Into(Get<GameObject>(properties, "easing"), properties, "easingDropDown");
         // The dropdowns list their options in the order of their enums.
         foreach (var (field, names) in new[]
         {
@@ -38,22 +43,21 @@ public static partial class Scenes
         seconds.onValueChanged.AddPersistentListener(_ => properties.SecondsSliderHandler());
         Trigger(seconds.gameObject, EventTriggerType.BeginDrag, _ => properties.OnSliderStartDrag());
         Trigger(seconds.gameObject, EventTriggerType.EndDrag, _ => properties.OnSecondsSliderEndDrag());
-        // The reverse toggle saves on change and adds the undo step on its click; ReverseModeUnlock
-        // locks it without product "446".
+        // The reverse toggle saves on change; its press takes the undo snapshot that its click adds
+        // as the step; ReverseModeUnlock locks it without product "446".
         var reverse = Get<Toggle>(properties, "reverseAnimationToggle");
         reverse.onValueChanged.AddPersistentListener(_ => properties.ReverseAnimationToggleHandler());
+        Trigger(reverse.gameObject, EventTriggerType.PointerDown, _ => properties.OnSliderStartDrag());
         Trigger(reverse.gameObject, EventTriggerType.PointerClick, _ => properties.OnReverseToggleClick());
-        Set(Get<GameObject>(properties, "reverseAnimationGroup").AddComponent<ReverseModeUnlock>(), "reverseModeToggle", reverse);
+        Replace(Get<GameObject>(properties, "reverseAnimationGroup").AddComponent<ReverseModeUnlock>(), "reverseModeToggle", reverse);
 
         var points = Child(editor, "AnimationPoints").AddComponent<AnimationPoints>();
         Get<Toggle>(points, "animationPointsToggle").onValueChanged.AddPersistentListener(points.ShowHidePanel);
         Get<Toggle>(points, "animationPointsToggle").onValueChanged.AddPersistentListener(points.UpdateToggleState);
         Get<GameObject>(points, "animationPointsPanel").SetActive(false);
+        Into(Get<GameObject>(points, "animationPointsPanel"), points, "addPointsToggle", "deletePointsToggle", "customPathsToggle", "clickAndDragToggle");
         // Adding and deleting are one tool at a time.
-        var tools = points.gameObject.AddComponent<ToggleGroup>();
-        tools.allowSwitchOff = true;
-        points.AddPointsToggle.group = tools;
-        points.DeletePointsToggle.group = tools;
+        OneChoice(points.AddPointsToggle, points.DeletePointsToggle);
         points.AddPointsToggle.onValueChanged.AddPersistentListener(points.OnAddPoints);
         points.DeletePointsToggle.onValueChanged.AddPersistentListener(points.OnRemovePoints);
         Get<Toggle>(points, "customPathsToggle").onValueChanged.AddPersistentListener(points.OnCustomPathHandler);

@@ -27,6 +27,14 @@ public class AnimationTests : SceneTest
         Scenes.Get<Toggle>(points, "addPointsToggle").isOn = true;
     }
 
+    /// <summary>Opens the point options again with their toggle, as two clicks do (choosing a tool closed them).</summary>
+    private static void OpenPointOptions()
+    {
+        var toggle = Scenes.Get<Toggle>(AnimationPoints.Instance, "animationPointsToggle");
+        toggle.isOn = false;
+        toggle.isOn = true;
+    }
+
     private static PointerEventData Pointer(float x, float y, bool pressed = false)
     {
         Input.mousePosition = new Vector3(x, y, 0);
@@ -133,13 +141,15 @@ public class AnimationTests : SceneTest
     {
         OpenProjectForLines();
         var points = AnimationPoints.Instance;
+        OpenPointOptions();
         points.DeletePointsToggle.isOn = true;
         AddLine(100, 100, 200, 150);
         Assert.False(points.AddPointsToggle.isOn);
         Assert.Empty(Lines.lines);
 
-        points.AddPointsToggle.isOn = true;
+        OpenPointOptions();
         Scenes.Get<Toggle>(points, "customPathsToggle").isOn = true;
+        points.AddPointsToggle.isOn = true;
         DrawPath();
         Assert.True(ProjectManager.Instance.Data.animationPointsData.customPath);
         Vector2[] path = { new Vector2(100f / 512f, 100f / 256f), new Vector2(200f / 512f, 100f / 256f), new Vector2(200f / 512f, 150f / 256f) };
@@ -197,12 +207,43 @@ public class AnimationTests : SceneTest
         {
             AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", System.DateTime.UtcNow.AddDays(30))));
         }
+        Scenes.Get<Toggle>(AnimationProperties.Instance, "animationPropertiesToggle").isOn = true;
         var reverse = Scenes.Get<Toggle>(AnimationProperties.Instance, "reverseAnimationToggle");
         Assert.Equal(paid, reverse.interactable);
         // A click flips an interactable toggle, then its trigger adds the undo step.
         reverse.isOn = reverse.isOn != reverse.interactable;
         reverse.GetComponent<EventTrigger>().OnPointerClick(null);
         Assert.Equal(paid, ProjectManager.Instance.Data.animationPropertiesData.isReverseAnimation);
+    }
+
+    /// <summary>Ping Pong hides the reverse toggle and One Way the easing list; after a seconds drag, undoing a reverse click takes back the click alone.</summary>
+    [Fact]
+    public void ModesShowTheirOptionsAndAReverseClickIsOneUndoStep()
+    {
+        OpenProject();
+        AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", System.DateTime.UtcNow.AddDays(30))));
+        var properties = AnimationProperties.Instance;
+        Scenes.Get<Toggle>(properties, "animationPropertiesToggle").isOn = true;
+        var (mode, reverse, easing) = (Scenes.Get<Dropdown>(properties, "mode"), Scenes.Get<Toggle>(properties, "reverseAnimationToggle"), Scenes.Get<Dropdown>(properties, "easingDropDown"));
+        mode.value = 1;
+        Assert.False(reverse.gameObject.activeInHierarchy);
+        mode.value = 0;
+        Assert.True(reverse.gameObject.activeInHierarchy && !easing.gameObject.activeInHierarchy);
+        Assert.Single(properties.GetComponentsInChildren<Toggle>().Where(t => t.transform.parent.name == "reverseAnimationGroup"));
+
+        var seconds = Scenes.Get<Slider>(properties, "secondsSlider");
+        seconds.GetComponent<EventTrigger>().OnBeginDrag(null);
+        seconds.value = 5;
+        seconds.GetComponent<EventTrigger>().OnEndDrag(null);
+        var data = ProjectManager.Instance.Data.animationPropertiesData;
+        var before = (data.isReverseAnimation, data.seconds, data.preset);
+        // A click: the press, the toggle's flip, then the click's trigger.
+        reverse.GetComponent<EventTrigger>().OnPointerDown(null);
+        reverse.isOn = !reverse.isOn;
+        reverse.GetComponent<EventTrigger>().OnPointerClick(null);
+        Find<TopPanelMenu>().Undo();
+        data = ProjectManager.Instance.Data.animationPropertiesData;
+        Assert.Equal(before, (data.isReverseAnimation, data.seconds, data.preset));
     }
 
     /// <summary>
