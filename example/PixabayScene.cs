@@ -20,7 +20,13 @@ public static partial class Scenes
         var filter = Get<GameObject>(search, "filterView");
         filter.AddComponent<ImageFilterView>();
         filter.SetActive(false);
-        Get<Text>(search, "placeholder").text = "Nothing found";
+        // The cells go into the content that the list's scroll view moves; "Nothing found" shows only
+        // when a search finds nothing.
+        var scroll = Get<ScrollRect>(search, "scrollZone");
+        Replace(search, "content", scroll.content = Child(scroll.gameObject, "Content").transform as RectTransform);
+        var placeholder = Get<Text>(search, "placeholder");
+        placeholder.text = "Nothing found";
+        placeholder.gameObject.SetActive(false);
         Set(search, "cellTemplate", PixabayCellPrefab());
 
         Button(list, "Search", search.SearchClick);

@@ -10,6 +10,7 @@ using Torsatra.Pixabay;
 using Torsatra.UI;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -53,7 +54,10 @@ public class PixabayTests : SceneTest
     {
         var view = OpenSearch("good-key");
         var placeholder = Scenes.Get<Text>(view, "placeholder");
+        Assert.False(placeholder.gameObject.activeInHierarchy);
 
+        Search(view, "zebra");
+        Assert.True(Host.RunUntil(() => placeholder.gameObject.activeInHierarchy));
         Search(view, "car");
         Assert.True(Host.RunUntil(() => Cells(view).Length == 2 && Cells(view).All(c => Thumbnail(c) != null)));
         Assert.Equal(new[] { "1", "2" }, Cells(view).Select(c => c.name));
@@ -185,6 +189,41 @@ public class PixabayTests : SceneTest
 
         Search(view, "flower");
         Assert.True(Host.RunUntil(() => Cells(view).Select(c => c.name).SequenceEqual(new[] { "3" })));
+    }
+
+    [Fact]
+    public void ASearchThatFailedAsksTheServerAgainWhenRepeated()
+    {
+        var view = OpenSearch("good-key");
+        // The server out of reach: nothing listens on port 1.
+        Environment.SetEnvironmentVariable("STUBS_SERVER", "http://127.0.0.1:1");
+        Search(view, "flower");
+        Assert.True(Host.RunUntil(() => Object.FindObjectOfType<MessageWindow>() != null));
+        Assert.Contains("Connection refused", Scenes.Get<Text>(Object.FindObjectOfType<MessageWindow>(), "messageText").text);
+        Scenes.Get<Button>(Object.FindObjectOfType<MessageWindow>(), "okButton").onClick.Invoke();
+
+        Environment.SetEnvironmentVariable("STUBS_SERVER", Server.Url);
+        Search(view, "car");
+        Assert.True(Host.RunUntil(() => Cells(view).Length == 2));
+        Search(view, "flower");
+        Assert.True(Host.RunUntil(() => Cells(view).Select(c => c.name).SequenceEqual(new[] { "3" })));
+        Assert.Null(Object.FindObjectOfType<MessageWindow>());
+    }
+
+    [Fact]
+    public void AWheelOverACellScrollsTheList()
+    {
+        var view = OpenSearch("good-key");
+        Search(view, "car");
+        Assert.True(Host.RunUntil(() => Cells(view).Length == 2));
+        // The stand-in lays nothing out: the content gets the height its two rows of cells would take.
+        var content = (RectTransform)Scenes.Get<Transform>(view, "content");
+        content.sizeDelta = new Vector2(100, 200);
+
+        // The wheel goes to the first handler up from the thumbnail it lands on, as the event system sends it.
+        var thumbnail = Scenes.Get<RawImage>(Cells(view)[1], "libraryElementImage");
+        thumbnail.GetComponentInParent<IScrollHandler>().OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0, -40) });
+        Assert.Equal(40, content.anchoredPosition.y);
     }
 
     [Fact]

@@ -242,7 +242,11 @@ namespace Torsatra.Pixabay {
 			if (!cache.Contains(hash)) {
 				Subject<string> subject = new Subject<string>();
 				// Subscribing here starts the request at once rather than on first subscription.
-				ObservableWWW.Get(request).Subscribe(subject.OnNext, subject.OnError, subject.OnCompleted);
+				// A failed request leaves the cache, so the same search asks the server again.
+				ObservableWWW.Get(request).Subscribe(subject.OnNext, exception => {
+					cache.Remove(hash);
+					subject.OnError(exception);
+				}, subject.OnCompleted);
 				IObservable<SearchImageResult> observable = subject
 					.Select(result => new SearchImageResult(result, localIndex))
 					.Select(result => {

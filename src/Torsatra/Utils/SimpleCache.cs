@@ -19,6 +19,11 @@ namespace Torsatra.Utils
 			items[key] = value;
 		}
 
+		public void Remove(string key)
+		{
+			items.Remove(key);
+		}
+
 		public object Get(string key)
 		{
 			object value;
