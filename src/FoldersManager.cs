@@ -399,6 +399,13 @@ public class FoldersManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// A deleted project leaves the selection.
+	/// </summary>
+	public void RemoveProjectIndex(int projectID) {
+		selectedProjectsIDs.Remove(projectID);
+	}
+
+	/// <summary>
 	/// Does nothing if the ID is unknown; the previous current folder is also lost because the
 	/// lookup result replaces it.
 	/// </summary>

@@ -207,12 +207,14 @@ public class ProjectsManager : MonoBehaviour
         }
 
         // The project leaves each folder that holds it, and the folder tile shows the new count. A
-        // new list, so a folder that is removing its projects goes on through its own.
+        // new list, so a folder that is removing its projects goes on through its own. It leaves
+        // the projects picked for a folder too, which Apply would write back.
         foreach (var galleryFolder in FoldersManager.Instance.GetFoldersInfo().galleryFolderList)
         {
             galleryFolder.filesIDs = galleryFolder.filesIDs.FindAll(x => x != selectedProjectID);
             FoldersManager.Instance.UpdateFolderDescription(galleryFolder);
         }
+        FoldersManager.Instance.RemoveProjectIndex(selectedProjectID);
 
         // Disk removal is requested even when no list entry or prefab was found.
         ProjectsGalleryExplorer.Instance.RemoveProjectFromDisk(selectedProjectID);

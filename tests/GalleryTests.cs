@@ -259,6 +259,58 @@ public class GalleryTests : GalleryTestBase
     }
 
     [Fact]
+    public void AProjectDeletedWhileAFolderIsEditedStaysOutOfItAndTheNextProjectShowsAtTheRoot()
+    {
+        SaveProject(0, "A");
+        SaveProject(1, "B");
+        SaveProject(2, "C");
+        string image = WriteImage("photo.png", 200, 200);
+        OpenGallery();
+        var folders = FoldersManager.Instance;
+        var panel = Scenes.Get<GameObject>(folders, "folderNamePanel");
+        GameObject Tile(int id) => Object.FindObjectsOfType<GalleryFilePrefab>().Single(t => t.ElementID == id).gameObject;
+        void Delete(int id)
+        {
+            Click(Tile(id), "Remove");
+            Click(Scenes.Get<GameObject>(ProjectsManager.Instance, "confirmRemoveProjectPanel"), "Yes");
+        }
+
+        // A new folder, its picked project deleted before Apply.
+        Click(Scenes.Get<GameObject>(folders, "createFolderButton"), "CreateFolder");
+        Click(Tile(0), "elementButton");
+        Delete(0);
+        Scenes.Get<InputField>(folders, "folderNameInputField").text = "Gone";
+        Click(panel, "Apply");
+        Click(Scenes.Get<GameObject>(folders, "backToProjectButton"), "Back");
+
+        // A folder edited: one of its projects deleted before Apply.
+        Click(Scenes.Get<GameObject>(folders, "createFolderButton"), "CreateFolder");
+        Click(Tile(1), "elementButton");
+        Click(Tile(2), "elementButton");
+        Scenes.Get<InputField>(folders, "folderNameInputField").text = "Box";
+        Click(panel, "Apply");
+        Click(Scenes.Get<GameObject>(folders, "currentOpenedFolder"), "EditFolder");
+        Delete(2);
+        Click(panel, "Apply");
+        Host.RunFrames(1);
+        Assert.Equal(new[] { "B" }, Shown<GalleryFilePrefab>());
+        Click(Scenes.Get<GameObject>(folders, "backToProjectButton"), "Back");
+        var box = Object.FindObjectsOfType<GalleryFolderPrefab>().Single(f => f.ElementName == "Box");
+        Assert.Equal("1 PROJECT(s)", Scenes.Get<Text>(box, "elementsCount").text);
+        var window = CreateWindow();
+        window.gameObject.SetActive(true);
+        StandaloneFileBrowser.QueueAnswer(image);
+        window.OnBrowseButtonClick();
+        Scenes.Get<InputField>(window, "projectNameInputField").text = "D";
+        window.OnCreateButtonClick();
+        Assert.Equal(new[] { "D" }, Shown<GalleryFilePrefab>());
+        Application.Quit();
+        var saved = JsonUtility.FromJson<GalleryFoldersInfo>(File.ReadAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft")));
+        Assert.Equal(new[] { "Gone:", "Box:1" }, saved.galleryFolderList.Select(f => f.folderName + ":" + string.Join(",", f.filesIDs)));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void FoldersCreateOpenRenameFillAndDelete()
     {
         SaveProject(1, "One");
