@@ -29,6 +29,9 @@ public static partial class Scenes
         Set(export, "fileTypesContainer", fileTypes);
         var window = Get<GameObject>(export, "panel");
         window.SetActive(false);
+        Into(window, export, "widthInput", "widthPxBack", "heightInput", "heightPxBack", "keepAspectRatio", "rotationDropdown", "horizontalFlipToggle", "verticalFlipToggle",
+            "resolutionDropdown", "fileTypeDropdown", "frameRateDropdown", "codecDropdown", "animationLoopDurationText", "animationLoopDurationSlider",
+            "animationLoopDurationMinText", "animationLoopDurationMaxText", "hintText", "exportButton");
         foreach (var input in new[] { Get<InputField>(export, "widthInput"), Get<InputField>(export, "heightInput") })
         {
             input.image = Child(input.gameObject, "Background").AddComponent<Image>();
@@ -51,9 +54,11 @@ public static partial class Scenes
 
         var progress = Child(canvas, "ExportProgressBar").AddComponent<ExportProgressBarPanel>();
         Get<GameObject>(progress, "exportProgressBarPanel").SetActive(false);
+        Into(Get<GameObject>(progress, "exportProgressBarPanel"), progress, "exportStatusText", "exportProgressSlider");
         var complete = Child(canvas, "ExportComplete").AddComponent<ExportCompletePanel>();
         var completeWindow = Get<GameObject>(complete, "exportCompletePanel");
         completeWindow.SetActive(false);
+        Into(completeWindow, complete, "videlloUploadButton");
         Button(completeWindow, "Close", complete.HideExportCompletePanel);
 
         // The audio: the manager and the source first, then the panel whose Start joins them.
@@ -63,9 +68,12 @@ public static partial class Scenes
         var audio = audioObject.AddComponent<AddAudioPanel>();
         Set(audio, "musicFilePrefab", MusicElementPrefab());
         Get<Toggle>(audio, "addAudioToggle").onValueChanged.AddPersistentListener(audio.ShowHidePanel);
+        // One of the working region's panels: opening it closes a tool panel, choosing a tool closes it.
+        Get<Toggle>(audio, "addAudioToggle").group = Get<ToggleGroup>(ToggleController.Instance, "workingRegionPanelsToggles");
         Get<GameObject>(audio, "errorMessagePanel").SetActive(false);
         var audioWindow = Get<GameObject>(audio, "addAudioPanel");
         audioWindow.SetActive(false);
+        Into(audioWindow, audio, "musicFilesScrollContentTransform");
         Button(audioWindow, "Browse", audio.OnBrowseButton);
         Button(audioWindow, "Close", audio.OnCloseAddAudionPanel);
         var playSelected = Child(audioWindow, "PlaySelected").AddComponent<Toggle>();

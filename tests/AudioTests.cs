@@ -82,6 +82,25 @@ public class AudioTests : WorkingRegionTest
     }
 
     [Fact]
+    public void TheAudioPanelAndAToolPanelCloseEachOtherAndItsRowsCloseWithIt()
+    {
+        OpenProject();
+        var crop = Find<CropToolPanel>();
+        var cropWindow = Scenes.Get<GameObject>(crop, "cropToolPanel");
+        var window = Scenes.Get<GameObject>(AddAudioPanel.Instance, "addAudioPanel");
+        Scenes.Get<Toggle>(crop, "cropToolToggle").isOn = true;
+        Assert.True(cropWindow.activeSelf);
+        Scenes.Get<Toggle>(AddAudioPanel.Instance, "addAudioToggle").isOn = true;
+        Assert.Equal((false, true), (cropWindow.activeSelf, window.activeSelf));
+        MusicElement row = AddTrack(1f);
+        Assert.True(row.gameObject.activeInHierarchy);
+
+        Scenes.Get<Toggle>(crop, "cropToolToggle").isOn = true;
+        Assert.Equal((true, false), (cropWindow.activeSelf, window.activeSelf));
+        Assert.False(row.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
     public void AFileOfAnotherKindOrOneFfmpegCannotReadShowsAnError()
     {
         OpenProject();

@@ -55,7 +55,8 @@ public abstract class WorkingRegionTest : SceneTest, IDisposable
         return path;
     }
 
-    internal static MusicElement[] Rows() => UnityEngine.Object.FindObjectsOfType<MusicElement>();
+    /// <summary>The audio panel's track rows, listed in its window whether open or closed.</summary>
+    internal static MusicElement[] Rows() => AddAudioPanel.Instance.GetComponentsInChildren<MusicElement>(true);
 
     /// <summary>Browses a track, converts and lists it, then loads it into the export's audio choice.</summary>
     protected MusicElement AddTrack(float seconds)
@@ -214,6 +215,19 @@ public class ExportTests : WorkingRegionTest
         var image = new Texture2D(2, 2);
         image.LoadImage(File.ReadAllBytes(frame));
         Assert.Equal(new[] { false, true, true, false }, new[] { 420, 450, 830, 860 }.Select(y => image.GetPixel(360, y).b > 0.1f));
+    }
+
+    [Fact]
+    public void TheClosedWindowsControlsCannotBeReached()
+    {
+        OpenPanel(ExportFileType.MP4);
+        var controls = new[] { "fileTypeDropdown", "resolutionDropdown", "frameRateDropdown", "widthInput", "exportButton" }.Select(f => Field<Component>(f).gameObject).ToArray();
+        Assert.All(controls, c => Assert.True(c.activeInHierarchy));
+        Click(Field<GameObject>("panel"), "Close");
+        Assert.All(controls, c => Assert.False(c.activeInHierarchy));
+        var progress = ExportProgressBarPanel.Instance;
+        Assert.False(Scenes.Get<Slider>(progress, "exportProgressSlider").gameObject.activeInHierarchy);
+        Assert.False(Scenes.Get<GameObject>(ExportCompletePanel.Instance, "videlloUploadButton").activeInHierarchy);
     }
 
     [Fact]
