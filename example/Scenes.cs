@@ -42,8 +42,7 @@ public static partial class Scenes
     /// <summary>Sets a field to an object the builder placed, dropping the one the engine stand-in made for it.</summary>
     public static void Replace<T>(Component target, string field, T value) where T : Object
     {
-        var made = Get<Object>(target, field);
-        Object.DestroyImmediate(made as GameObject ?? ((Component)made).gameObject);
+        Object.DestroyImmediate(FieldObject(target, field));
         Set(target, field, value);
     }
 
@@ -52,9 +51,15 @@ public static partial class Scenes
     {
         foreach (var field in fields)
         {
-            var made = Get<Object>(owner, field);
-            (made as GameObject ?? ((Component)made).gameObject).transform.SetParent(panel.transform, false);
+            FieldObject(owner, field).transform.SetParent(panel.transform, false);
         }
+    }
+
+    /// <summary>The object a field holds: the GameObject itself, or the component's.</summary>
+    private static GameObject FieldObject(Component owner, string field)
+    {
+        var made = Get<Object>(owner, field);
+        return made as GameObject ?? ((Component)made).gameObject;
     }
 
     public static GameObject Child(GameObject parent, string name, bool active = true)

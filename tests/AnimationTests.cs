@@ -2,13 +2,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Torsatra;
-using Torsatra.AmemberProduct;
 using Torsatra.UI;
 using Torsatra.WorkingRegion;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UniRx;
 using Xunit;
 
 /// <summary>
@@ -25,14 +23,6 @@ public class AnimationTests : SceneTest
         var points = Find<AnimationPoints>();
         Scenes.Get<Toggle>(points, "animationPointsToggle").isOn = true;
         Scenes.Get<Toggle>(points, "addPointsToggle").isOn = true;
-    }
-
-    /// <summary>Opens the point options again with their toggle, as two clicks do (choosing a tool closed them).</summary>
-    private static void OpenPointOptions()
-    {
-        var toggle = Scenes.Get<Toggle>(AnimationPoints.Instance, "animationPointsToggle");
-        toggle.isOn = false;
-        toggle.isOn = true;
     }
 
     private static PointerEventData Pointer(float x, float y, bool pressed = false)
@@ -141,13 +131,13 @@ public class AnimationTests : SceneTest
     {
         OpenProjectForLines();
         var points = AnimationPoints.Instance;
-        OpenPointOptions();
+        Reopen(Scenes.Get<Toggle>(points, "animationPointsToggle"));
         points.DeletePointsToggle.isOn = true;
         AddLine(100, 100, 200, 150);
         Assert.False(points.AddPointsToggle.isOn);
         Assert.Empty(Lines.lines);
 
-        OpenPointOptions();
+        Reopen(Scenes.Get<Toggle>(points, "animationPointsToggle"));
         Scenes.Get<Toggle>(points, "customPathsToggle").isOn = true;
         points.AddPointsToggle.isOn = true;
         DrawPath();
@@ -205,7 +195,7 @@ public class AnimationTests : SceneTest
         OpenProject();
         if (paid)
         {
-            AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", System.DateTime.UtcNow.AddDays(30))));
+            GiveProduct446();
         }
         Scenes.Get<Toggle>(AnimationProperties.Instance, "animationPropertiesToggle").isOn = true;
         var reverse = Scenes.Get<Toggle>(AnimationProperties.Instance, "reverseAnimationToggle");
@@ -221,7 +211,7 @@ public class AnimationTests : SceneTest
     public void ModesShowTheirOptionsAndAReverseClickIsOneUndoStep()
     {
         OpenProject();
-        AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", System.DateTime.UtcNow.AddDays(30))));
+        GiveProduct446();
         var properties = AnimationProperties.Instance;
         Scenes.Get<Toggle>(properties, "animationPropertiesToggle").isOn = true;
         var (mode, reverse, easing) = (Scenes.Get<Dropdown>(properties, "mode"), Scenes.Get<Toggle>(properties, "reverseAnimationToggle"), Scenes.Get<Dropdown>(properties, "easingDropDown"));

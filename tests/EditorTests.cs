@@ -296,13 +296,6 @@ public class EditorTests : SceneTest
     /// <summary>The scene's one control of that name, shown or not.</summary>
     private static Selectable Control(string name) => Find<Canvas>().GetComponentsInChildren<Selectable>(true).Single(c => c.name == name);
 
-    /// <summary>Switches the toggle on, first off if it was on, as two clicks do.</summary>
-    private static void Reopen(string toggle)
-    {
-        ((Toggle)Control(toggle)).isOn = false;
-        ((Toggle)Control(toggle)).isOn = true;
-    }
-
     [Fact]
     public void ClosedPanelsKeepTheirControlsOutOfReach()
     {
@@ -315,7 +308,7 @@ public class EditorTests : SceneTest
         })
         {
             Assert.False(Control(option).gameObject.activeInHierarchy, option);
-            Reopen(toggle);
+            Reopen((Toggle)Control(toggle));
             Assert.True(Control(option).gameObject.activeInHierarchy, option);
         }
         ((Toggle)Control("layersToggle")).isOn = false;
@@ -329,7 +322,7 @@ public class EditorTests : SceneTest
         OpenProject();
         foreach (var tool in new[] { "brushToolEraserBrushToggle", "brushToolMaskBrushToggle", "brushToolEraserBrushToggle" })
         {
-            Reopen("brushToolsToggle");
+            Reopen((Toggle)Control("brushToolsToggle"));
             ((Toggle)Control(tool)).isOn = true;
         }
         Assert.False(((Toggle)Control("brushToolMaskBrushToggle")).isOn);

@@ -244,12 +244,6 @@ public class PixabayTests : SceneTest
         Scenes.Get<CreateGalleryProjectWindow>(ProjectsManager.Instance, "createProjectWindow").gameObject.SetActive(true);
     }
 
-    /// <summary>Product 446 through AmemberStore's own API, as a paid sign-in gives it.</summary>
-    private static void GiveProduct446()
-    {
-        AmemberStore.Singleton.UpdateProducts(Observable.Return(new AMemberItem("446", DateTime.UtcNow.AddDays(30))));
-    }
-
     private static SearchImageView OpenSearch(string key)
     {
         PlayerPrefs.SetString("pixabay-key", key);

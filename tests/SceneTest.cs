@@ -55,6 +55,19 @@ public abstract class SceneTest : IDisposable
     /// <summary>Clicks the button of that name under the object.</summary>
     protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == name).onClick.Invoke();
 
+    /// <summary>Switches the toggle on, first off if it was on, as two clicks do (opening again a panel that a choice in it closed).</summary>
+    protected static void Reopen(UnityEngine.UI.Toggle toggle)
+    {
+        toggle.isOn = false;
+        toggle.isOn = true;
+    }
+
+    /// <summary>Product 446 through AmemberStore's own API, as a paid sign-in gives it.</summary>
+    protected static void GiveProduct446()
+    {
+        Torsatra.AmemberProduct.AmemberStore.Singleton.UpdateProducts(UniRx.Observable.Return(new Torsatra.AmemberProduct.AMemberItem("446", DateTime.UtcNow.AddDays(30))));
+    }
+
     protected string ProjectFolder(int id) => Path.Combine(DataPath, "Projects", HashSum.Md5Sum("ProjectID_" + id));
 
     /// <summary>The image file of a saved project.</summary>
