@@ -68,8 +68,7 @@ public static partial class Scenes
         var feather = Child(editor, "FeatherPreviewPanel").AddComponent<FeatherPreviewPanel>();
         Into(Get<GameObject>(feather, "featherPreviewPanel"), feather, "viewBackground", "viewImage", "backgroundToggle", "backgroundSlider",
             "foregroundToggle", "foregroundSlider", "blackColorToggle", "whiteColorToggle", "grayColorToggle");
-        // Background and foreground are one choice, the background's on when the panel first opens.
-        Get<Toggle>(feather, "backgroundToggle").isOn = true;
+        // Background and foreground are one choice.
         OneChoice(Get<Toggle>(feather, "backgroundToggle"), Get<Toggle>(feather, "foregroundToggle"), false);
         Get<Slider>(feather, "backgroundSlider").onValueChanged.AddPersistentListener(v => feather.FeatherValue = v);
         Get<Slider>(feather, "foregroundSlider").onValueChanged.AddPersistentListener(v => feather.BlurValue = v);
@@ -321,15 +320,6 @@ public static partial class Scenes
     }
 
     static partial void BuildAnimation(GameObject editor);
-
-    /// <summary>The toggles are one choice, a group in their panel: turning one on turns the other off.</summary>
-    private static void OneChoice(Toggle first, Toggle second, bool allowSwitchOff = true)
-    {
-        var group = first.transform.parent.gameObject.AddComponent<ToggleGroup>();
-        group.allowSwitchOff = allowSwitchOff;
-        first.group = group;
-        second.group = group;
-    }
 
     /// <summary>A value field's select and deselect turn its panel's edit mode on and off.</summary>
     private static void EditMode(InputField field, UnityAction enable, UnityAction disable)

@@ -73,7 +73,8 @@ public static partial class Scenes
         Get<GameObject>(audio, "errorMessagePanel").SetActive(false);
         var audioWindow = Get<GameObject>(audio, "addAudioPanel");
         audioWindow.SetActive(false);
-        Into(audioWindow, audio, "musicFilesScrollContentTransform");
+        Into(Get<GameObject>(audio, "errorMessagePanel"), audio, "errorMessageText");
+        Into(audioWindow, audio, "musicFilesScrollContentTransform", "errorMessagePanel", "loadingIndicator");
         Button(audioWindow, "Browse", audio.OnBrowseButton);
         Button(audioWindow, "Close", audio.OnCloseAddAudionPanel);
         var playSelected = Child(audioWindow, "PlaySelected").AddComponent<Toggle>();

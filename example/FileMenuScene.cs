@@ -35,12 +35,13 @@ public static partial class Scenes
 
         var menuObject = Child(canvas, "FileMenu", false);
         var menu = menuObject.AddComponent<FileMenu>();
-        Set(menu, "createNewProjectPanel", window.gameObject);
-        Set(menu, "saveAsPanel", saveAs.gameObject);
-        Set(menu, "renameProjectPanel", rename.gameObject);
+        Replace(menu, "createNewProjectPanel", window.gameObject);
+        Replace(menu, "saveAsPanel", saveAs.gameObject);
+        Replace(menu, "renameProjectPanel", rename.gameObject);
+        // The stand-in filled the export panel's field with the scene's one already.
         Set(menu, "exportPanel", canvas.GetComponentInChildren<ExportPanel>(true));
-        Set(menu, "shortcutsPanel", Object.FindObjectOfType<ShortcutsPanel>()?.gameObject ?? Get<GameObject>(menu, "shortcutsPanel"));
-        var fileToggle = Set(menu, "fileToggle", Child(canvas, "FileToggle").AddComponent<Toggle>());
+        Replace(menu, "shortcutsPanel", canvas.GetComponentInChildren<ShortcutsPanel>(true).gameObject);
+        var fileToggle = Replace(menu, "fileToggle", Child(canvas, "FileToggle").AddComponent<Toggle>());
         fileToggle.onValueChanged.AddPersistentListener(menu.ShowHidePanel);
         // The file menu is one of the top menus: opening it closes the tool panels.
         fileToggle.group = Get<ToggleGroup>(ToggleController.Instance, "topAndBottomMenuToggles");

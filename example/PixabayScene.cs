@@ -20,13 +20,11 @@ public static partial class Scenes
         var filter = Get<GameObject>(search, "filterView");
         filter.AddComponent<ImageFilterView>();
         filter.SetActive(false);
-        // The cells go into the content that the list's scroll view moves; "Nothing found" shows only
-        // when a search finds nothing.
+        // The cells go into the content that the list's scroll view moves; the placeholder shows while
+        // the list is empty.
         var scroll = Get<ScrollRect>(search, "scrollZone");
-        Replace(search, "content", scroll.content = Child(scroll.gameObject, "Content").transform as RectTransform);
-        var placeholder = Get<Text>(search, "placeholder");
-        placeholder.text = "Nothing found";
-        placeholder.gameObject.SetActive(false);
+        scroll.content = Replace(search, "content", Child(scroll.gameObject, "Content").transform as RectTransform);
+        Get<Text>(search, "placeholder").text = "No images to show";
         Set(search, "cellTemplate", PixabayCellPrefab());
 
         Button(list, "Search", search.SearchClick);

@@ -40,10 +40,10 @@ public static partial class Scenes
     }
 
     /// <summary>Sets a field to an object the builder placed, dropping the one the engine stand-in made for it.</summary>
-    public static void Replace<T>(Component target, string field, T value) where T : Object
+    public static T Replace<T>(Component target, string field, T value) where T : Object
     {
         Object.DestroyImmediate(FieldObject(target, field));
-        Set(target, field, value);
+        return Set(target, field, value);
     }
 
     /// <summary>Moves the objects of the owner's fields into the panel that its code shows and hides with them.</summary>
@@ -53,6 +53,15 @@ public static partial class Scenes
         {
             FieldObject(owner, field).transform.SetParent(panel.transform, false);
         }
+    }
+
+    /// <summary>The toggles are one choice, a group on their panel (so after Into put them there): turning one on turns the other off.</summary>
+    public static void OneChoice(Toggle first, Toggle second, bool allowSwitchOff = true)
+    {
+        var group = first.transform.parent.gameObject.AddComponent<ToggleGroup>();
+        group.allowSwitchOff = allowSwitchOff;
+        first.group = group;
+        second.group = group;
     }
 
     /// <summary>The object a field holds: the GameObject itself, or the component's.</summary>

@@ -219,7 +219,7 @@ public class AnimationTests : SceneTest
         Assert.False(reverse.gameObject.activeInHierarchy);
         mode.value = 0;
         Assert.True(reverse.gameObject.activeInHierarchy && !easing.gameObject.activeInHierarchy);
-        Assert.Single(properties.GetComponentsInChildren<Toggle>().Where(t => t.transform.parent.name == "reverseAnimationGroup"));
+        Assert.Single(properties.GetComponentsInChildren<Toggle>(), t => t.transform.parent.name == "reverseAnimationGroup");
 
         var seconds = Scenes.Get<Slider>(properties, "secondsSlider");
         seconds.GetComponent<EventTrigger>().OnBeginDrag(null);

@@ -62,8 +62,7 @@ public class AudioTests : WorkingRegionTest
         Assert.Equal("tone", ProjectManager.Instance.Data.addAudioData.audioName);
 
         // Another track chosen over it: undo chooses the first again.
-        StandaloneFileBrowser.QueueAnswer(WriteTone("other.wav", 1f));
-        AddAudioPanel.Instance.OnBrowseButton();
+        Browse(WriteTone("other.wav", 1f));
         Assert.True(Host.RunUntil(() => Rows().Length == 2 && Rows().All(r => r.Information.duration > 0), 20000));
         var other = Scenes.Get<Toggle>(Rows().Single(r => r != row), "addAudioToProjectToggle");
         other.GetComponent<EventTrigger>().OnPointerDown(null);
@@ -105,19 +104,19 @@ public class AudioTests : WorkingRegionTest
     {
         OpenProject();
         var text = Scenes.Get<Text>(AddAudioPanel.Instance, "errorMessageText");
-        var panel = Scenes.Get<GameObject>(AddAudioPanel.Instance, "errorMessagePanel");
         string notes = Path.Combine(DataPath, "notes.txt");
         File.WriteAllText(notes, "not audio");
-        StandaloneFileBrowser.QueueAnswer(notes);
-        AddAudioPanel.Instance.OnBrowseButton();
-        Assert.True(panel.activeSelf);
+        Browse(notes);
+        Assert.True(text.gameObject.activeInHierarchy);
         Assert.Equal(Constants.ADD_AUDIO_PANEL_NOT_AUDIO_FILE, text.text);
+        // The file menu closes the window, and the message with it.
+        UnityEngine.Object.FindObjectsOfType<Toggle>().Single(t => t.name == "FileToggle").isOn = true;
+        Assert.False(text.gameObject.activeInHierarchy);
 
         string broken = Path.Combine(DataPath, "broken.mp3");
         File.WriteAllText(broken, "not audio either");
-        StandaloneFileBrowser.QueueAnswer(broken);
-        AddAudioPanel.Instance.OnBrowseButton();
-        Assert.True(Host.RunUntil(() => panel.activeSelf, 20000));
+        Browse(broken);
+        Assert.True(Host.RunUntil(() => text.gameObject.activeInHierarchy, 20000));
         Assert.Equal("The audio file can't be converted", text.text);
         Assert.Empty(Rows());
     }

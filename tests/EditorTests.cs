@@ -304,7 +304,8 @@ public class EditorTests : SceneTest
         {
             ("brushToolsToggle", "brushSizeSlider"), ("automatedMaskToolToggle", "automatedMaskToolAreaToMaskToggle"), ("brightnessContrastToggle", "brightnessValueText"),
             ("cropToolToggle", "selectPresetDropDown"), ("selectionToolToggle", "lassoSelectionToolToggle"), ("zoomToggle", "resetZoomButton"),
-            ("typeToolToggle", "textShadowSlider"), ("layersToggle", "imageLayerToggle"),
+            ("typeToolToggle", "textShadowSlider"), ("layersToggle", "imageLayerToggle"), ("animationPropertiesToggle", "secondsSlider"),
+            ("animationPointsToggle", "customPathsToggle"),
         })
         {
             Assert.False(Control(option).gameObject.activeInHierarchy, option);

@@ -58,11 +58,18 @@ public abstract class WorkingRegionTest : SceneTest, IDisposable
     /// <summary>The audio panel's track rows, listed in its window whether open or closed.</summary>
     internal static MusicElement[] Rows() => AddAudioPanel.Instance.GetComponentsInChildren<MusicElement>(true);
 
+    /// <summary>Opens the audio window with its toggle (on again if another menu closed it) and clicks its Browse button, which takes the file picked.</summary>
+    protected static void Browse(string file)
+    {
+        Reopen(Scenes.Get<Toggle>(AddAudioPanel.Instance, "addAudioToggle"));
+        StandaloneFileBrowser.QueueAnswer(file);
+        Click(Scenes.Get<GameObject>(AddAudioPanel.Instance, "addAudioPanel"), "Browse");
+    }
+
     /// <summary>Browses a track, converts and lists it, then loads it into the export's audio choice.</summary>
     protected MusicElement AddTrack(float seconds)
     {
-        StandaloneFileBrowser.QueueAnswer(WriteTone("tone.wav", seconds));
-        AddAudioPanel.Instance.OnBrowseButton();
+        Browse(WriteTone("tone.wav", seconds));
         Assert.True(Host.RunUntil(() => Rows().Length == 1 && Rows()[0].Information.duration > 0, 20000), string.Join("\n", errors) + Scenes.Get<Text>(AddAudioPanel.Instance, "errorMessageText").text);
         return Rows()[0];
     }

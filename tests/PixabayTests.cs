@@ -8,7 +8,6 @@ using Stubs.Servers;
 using Torsatra.AmemberProduct;
 using Torsatra.Pixabay;
 using Torsatra.UI;
-using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -54,10 +53,6 @@ public class PixabayTests : SceneTest
     {
         var view = OpenSearch("good-key");
         var placeholder = Scenes.Get<Text>(view, "placeholder");
-        Assert.False(placeholder.gameObject.activeInHierarchy);
-
-        Search(view, "zebra");
-        Assert.True(Host.RunUntil(() => placeholder.gameObject.activeInHierarchy));
         Search(view, "car");
         Assert.True(Host.RunUntil(() => Cells(view).Length == 2 && Cells(view).All(c => Thumbnail(c) != null)));
         Assert.Equal(new[] { "1", "2" }, Cells(view).Select(c => c.name));

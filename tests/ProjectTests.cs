@@ -121,7 +121,7 @@ public class ProjectTests : GalleryTestBase
     }
 
     [Fact]
-    public void ExportAsAndWatermarkEntriesOpenTheirPanels()
+    public void ExportAsWatermarkAndShortcutsEntriesOpenTheirPanels()
     {
         OpenFromGallery();
         Click(OpenMenu().gameObject, "ExportAs");
@@ -132,6 +132,11 @@ public class ProjectTests : GalleryTestBase
 
         Click(OpenMenu().gameObject, "Watermark");
         Assert.NotNull(Object.FindObjectOfType<Torsatra.Watermark.WatermarkSubMenu>());
+
+        // The menu holds its entries and no toggle of its own.
+        Assert.Empty(OpenMenu().GetComponentsInChildren<Toggle>());
+        Click(OpenMenu().gameObject, "Shortcuts");
+        Assert.NotNull(Object.FindObjectOfType<ShortcutsPanel>());
         Assert.Empty(Errors);
     }
 }

@@ -52,8 +52,8 @@ public abstract class SceneTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-    /// <summary>Clicks the button of that name under the object.</summary>
-    protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == name).onClick.Invoke();
+    /// <summary>Clicks the shown button of that name under the object.</summary>
+    protected static void Click(GameObject parent, string name) => parent.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).onClick.Invoke();
 
     /// <summary>Switches the toggle on, first off if it was on, as two clicks do (opening again a panel that a choice in it closed).</summary>
     protected static void Reopen(UnityEngine.UI.Toggle toggle)

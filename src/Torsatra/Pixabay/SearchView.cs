@@ -219,8 +219,6 @@ namespace Torsatra.Pixabay
             // puts kept and new cells in the result's order.
             RemoveRedundantItems(list);
             AddItems(list);
-            // A result with no hits shows the placeholder even when no cell was there to remove.
-            placeholder.gameObject.SetActive(cellList.Count == 0);
         }
 
         private void RemoveRedundantItems([NotNull] IEnumerable<ICellData> dataList)
