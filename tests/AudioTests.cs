@@ -110,7 +110,7 @@ public class AudioTests : WorkingRegionTest
         Assert.True(text.gameObject.activeInHierarchy);
         Assert.Equal(Constants.ADD_AUDIO_PANEL_NOT_AUDIO_FILE, text.text);
         // The file menu closes the window, and the message with it.
-        UnityEngine.Object.FindObjectsOfType<Toggle>().Single(t => t.name == "FileToggle").isOn = true;
+        OpenMenu();
         Assert.False(text.gameObject.activeInHierarchy);
 
         string broken = Path.Combine(DataPath, "broken.mp3");

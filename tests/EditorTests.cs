@@ -624,7 +624,7 @@ public class EditorTests : SceneTest
         Assert.False(Layers.MaskPainter.IsActive || Scenes.Get<GameObject>(Find<BrushToolsPanel>(), "brushToolsPanel").activeSelf);
         // The file menu, a top menu, closes the tool panels.
         Scenes.Get<Toggle>(BrightnessContrastToolPanel.Instance, "brightnessContrastToggle").isOn = true;
-        GameObject.Find("FileToggle").GetComponent<Toggle>().isOn = true;
+        OpenMenu();
         Assert.False(Scenes.Get<GameObject>(BrightnessContrastToolPanel.Instance, "brightnessContrastPanel").activeSelf);
         Key("O");
         var points = Find<AnimationPoints>();

@@ -20,12 +20,6 @@ public class ProjectTests : GalleryTestBase
         Host.RunFrames(10);
     }
 
-    private static FileMenu OpenMenu()
-    {
-        Object.FindObjectsOfType<Toggle>().Single(t => t.name == "FileToggle").isOn = true;
-        return Object.FindObjectOfType<FileMenu>();
-    }
-
     [Fact]
     public void CtrlSSavesThenSaveAsAndNewProjectGetTheirOwnIds()
     {

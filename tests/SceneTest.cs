@@ -62,6 +62,13 @@ public abstract class SceneTest : IDisposable
         toggle.isOn = true;
     }
 
+    /// <summary>Opens the working region's File menu with its toggle.</summary>
+    protected static Torsatra.FileMenu OpenMenu()
+    {
+        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Toggle>().Single(t => t.name == "FileToggle").isOn = true;
+        return Find<Torsatra.FileMenu>();
+    }
+
     /// <summary>Product 446 through AmemberStore's own API, as a paid sign-in gives it.</summary>
     protected static void GiveProduct446()
     {
