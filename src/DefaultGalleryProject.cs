@@ -30,11 +30,13 @@ public class DefaultGalleryProject : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets the toggle so the same entry can be chosen again the next time the gallery opens.
+    /// Resets the toggle so the same entry can be chosen again the next time the gallery opens, and
+    /// releases the preview sprite that OnEnable makes anew.
     /// </summary>
     public void OnDisable()
     {
         m_ProjectToggle.isOn = false;
+        Destroy(m_ProjectImage.sprite);
     }
 
     public void OnSelectProjectToggleClick(bool state)

@@ -349,6 +349,8 @@ public class FoldersManager : MonoBehaviour {
 		createFolderButton.SetActive(true);
 
 		selectedProjectsIDs.Clear();
+		// A New Project window of the folder closed without a project leaves nothing to add to it.
+		ProjectsManager.Instance.addProjectToFolder = null;
 
 		ShowFolders();
 		ProjectsManager.Instance.ShowRootAndFolderPrejects(-1);

@@ -382,7 +382,7 @@ public class ProjectsManager : MonoBehaviour
     public void SortByDate()
     {
         galleryProjectsList.galleryFilesList.Sort((GalleryFile gfFirst, GalleryFile gfSecond) => 
-        { return gfFirst.createTime < gfSecond.createTime ? -1 : 1; });
+        { return gfFirst.createTime.CompareTo(gfSecond.createTime); });
 
         ApplySort();
     }

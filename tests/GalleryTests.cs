@@ -311,6 +311,49 @@ public class GalleryTests : GalleryTestBase
     }
 
     [Fact]
+    public void ANewProjectInAnOpenFolderJoinsItsProjectsAndAClosedWindowLeavesTheRootAlone()
+    {
+        SaveProject(1, "One");
+        SaveProject(2, "Two");
+        File.WriteAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft"), JsonUtility.ToJson(new GalleryFoldersInfo { galleryFolderList = { new GalleryFolder { folderID = 0, folderName = "Trips", filesIDs = new List<int> { 1 }, createTime = "2020-01-02 10:00:00" } } }));
+        string image = WriteImage("photo.png", 200, 200);
+        OpenGallery();
+        var folders = FoldersManager.Instance;
+        var inFolder = Scenes.Get<GameObject>(folders, "newProjectInFolder");
+        var window = CreateWindow();
+        void Create(GameObject buttons, string name)
+        {
+            Click(buttons, "NewProject");
+            StandaloneFileBrowser.QueueAnswer(image);
+            Click(window.gameObject, "Browse");
+            Scenes.Get<InputField>(window, "projectNameInputField").text = name;
+            Click(window.gameObject, "Create");
+        }
+
+        // Opened from its tile, with the folder name field empty.
+        Object.FindObjectOfType<GalleryFolderPrefab>().GetComponentInChildren<Button>().onClick.Invoke();
+        Create(inFolder, "Three");
+        Assert.Equal(new[] { "One", "Three" }, Shown<GalleryFilePrefab>());
+
+        // After editing the folder is cancelled.
+        Click(Scenes.Get<GameObject>(folders, "currentOpenedFolder"), "EditFolder");
+        Click(Scenes.Get<GameObject>(folders, "folderNamePanel"), "Cancel");
+        Create(inFolder, "Four");
+        Assert.Equal(new[] { "Four", "One", "Three" }, Shown<GalleryFilePrefab>());
+
+        // The folder's New Project window closed, a project made at the root stays there.
+        Click(inFolder, "NewProject");
+        Click(window.gameObject, "Cancel");
+        Click(Scenes.Get<GameObject>(folders, "backToProjectButton"), "Back");
+        Create(ProjectsGalleryExplorer.Instance.gameObject, "Five");
+        Assert.Equal(new[] { "Five", "Two" }, Shown<GalleryFilePrefab>());
+        Application.Quit();
+        var saved = JsonUtility.FromJson<GalleryFoldersInfo>(File.ReadAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft")));
+        Assert.Equal(new[] { "Trips:1,3,4" }, saved.galleryFolderList.Select(f => f.folderName + ":" + string.Join(",", f.filesIDs)));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void FoldersCreateOpenRenameFillAndDelete()
     {
         SaveProject(1, "One");

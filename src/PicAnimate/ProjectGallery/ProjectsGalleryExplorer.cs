@@ -244,9 +244,12 @@ namespace PicAnimate.ProjectGallery
                 }
             }
 
-            // The load always ends sorted by name, whatever the saved sort toggle says. The canvas
-            // update makes the layout current in the same frame.
-            ProjectsManager.Instance.SortByName();
+            // The load ends sorted as the restored sort toggle says. The canvas update makes the
+            // layout current in the same frame.
+            if (dateSortToggle.isOn)
+                ProjectsManager.Instance.SortByDate();
+            else
+                ProjectsManager.Instance.SortByName();
             Canvas.ForceUpdateCanvases();
         }
         #endregion
