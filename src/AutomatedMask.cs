@@ -49,6 +49,8 @@ public class AutomatedMask : MonoBehaviour {
         // The previous run is stopped before the temp folder is wiped, so a running tool is not
         // left reading files that are being deleted.
         StopProcessing();
+        outputStream = null;
+        errorStream = null;
         if (Directory.Exists(tempPath)) {
             Directory.Delete(tempPath, true);
         }
@@ -63,6 +65,7 @@ public class AutomatedMask : MonoBehaviour {
         // image the tool sees.
         var scaled = TextureScaler.scaled(data.OriginalTexture, size, size, FilterMode.Trilinear);
         var bytes = scaled.EncodeToPNG();
+        Destroy(scaled);
         File.WriteAllBytes(tempPath + "original.png", bytes);
 
         var path = string.Empty;
@@ -87,6 +90,7 @@ public class AutomatedMask : MonoBehaviour {
 
     private IEnumerator GrabcutProcessing(Process process, UnityAction<Texture2D> okAction, int resultWidth, int resultHeight) {
         process.Start();
+        this.process?.Dispose();
         this.process = process;
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
@@ -125,6 +129,9 @@ public class AutomatedMask : MonoBehaviour {
                 tex.Apply();
 
                 okAction(tex);
+            }
+            else {
+                UnityEngine.Debug.LogError(request.error);
             }
         }
         else {

@@ -69,8 +69,8 @@ public class WindowSize : MonoBehaviour
 
         if(lastScreenWidth != width || lastScreenHeight != height)
         {
-            lastScreenWidth = Screen.width;
-            lastScreenHeight = Screen.height;
+            lastScreenWidth = width;
+            lastScreenHeight = height;
 
             OnScreenResolutionChanged.Invoke();
         }

@@ -42,6 +42,7 @@ public class WorkingRegion : MonoBehaviour
 
         if (WindowSize.Instance != null)
         {
+            WindowSize.Instance.OnScreenResolutionChanged.RemoveListener(UpdateProjectName);
             WindowSize.Instance.OnScreenResolutionChanged.AddListener(UpdateProjectName);
         }
         

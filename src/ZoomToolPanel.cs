@@ -94,6 +94,6 @@ public class ZoomToolPanel : MonoBehaviour
 
     private void OnDestroy()
     {
-        instance = null;
+        if (instance == this) instance = null;
     }
 }
