@@ -242,6 +242,9 @@ public static partial class Scenes
         var shortcuts = Child(editor, "Shortcuts", false).AddComponent<global::ShortcutsPanel>();
         var scroll = Get<ScrollRect>(shortcuts, "toolTipScroll");
         scroll.content = Child(scroll.gameObject, "Content").transform as RectTransform;
+        // The list, taller than its view, hangs from the view's top left.
+        scroll.content.anchorMin = scroll.content.anchorMax = scroll.content.pivot = new Vector2(0, 1);
+        scroll.content.sizeDelta = new Vector2(100, 400);
 
         // The hot keys press the same toggles and buttons as the pointer does.
         var hotKeys = Child(editor, "HotKeys").AddComponent<WorkingRegionHotKeys>();

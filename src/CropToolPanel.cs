@@ -116,6 +116,8 @@ public class CropToolPanel : MonoBehaviour
         ApplyMaskData();
 
         initialized = true;
+        // What load, undo or redo restored is stored once it is all in place.
+        SaveUISettings();
     }
 
     private void ApplyMaskData()
@@ -202,14 +204,14 @@ public class CropToolPanel : MonoBehaviour
                 if (width <= 0)
                 {
                     width = 1;
-                    customWidth.textComponent.text = width.ToString();
+                    customWidth.text = width.ToString();
                 }
                 float height = 0;
                 float.TryParse(customHeight.text, out height);
                 if (height <= 0)
                 {
                     height = 1;
-                    customHeight.textComponent.text = height.ToString();
+                    customHeight.text = height.ToString();
                 }
                 CropMasking.Instance.SetAspectRatio(width, height);
                 break;

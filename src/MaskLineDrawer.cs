@@ -249,17 +249,17 @@ public class MaskLineDrawer : MonoBehaviour
         isDraw = false;
 
         // The callback may run after later strokes have begun. Each stroke's callback advances
-        // maskIndex and saves the mask textures as they are when the callback runs.
+        // maskIndex and saves the mask textures as they were when the stroke ended.
+        byte[] fgMaskBytes = fgMaskTexture.EncodeToPNG();
+        byte[] bgMaskBytes = bgMaskTexture.EncodeToPNG();
         autoMask.Grabcut(inputData, delegate (Texture2D newMask)
         {
             maskIndex++;
 
-            byte[] fgMaskBytes = fgMaskTexture.EncodeToPNG();
             string filePath = Application.temporaryCachePath + "/fg_" + maskIndex.ToString() + ".png";
             File.WriteAllBytes(filePath, fgMaskBytes);
             fgMaskPreviousPath.Insert(maskIndex, filePath);
 
-            byte[] bgMaskBytes = bgMaskTexture.EncodeToPNG();
             filePath = Application.temporaryCachePath + "/bg_" + maskIndex.ToString() + ".png";
             File.WriteAllBytes(filePath, bgMaskBytes);
             bgMaskPreviousPath.Insert(maskIndex, filePath);
@@ -317,15 +317,15 @@ public class MaskLineDrawer : MonoBehaviour
         Color32[] highlightMaskPrev = null;
         yield return GetTexutrePixelsInfo(highlightMaskPath, value => highlightMaskPrev = value);
 
-        fgMask = fgMaskPrev;
-        bgMask = bgMaskPrev;
+        fgMask = fgMaskPrev ?? fgMask;
+        bgMask = bgMaskPrev ?? bgMask;
 
         fgMaskTexture.SetPixels32(fgMask);
         fgMaskTexture.Apply();
         bgMaskTexture.SetPixels32(bgMask);
         bgMaskTexture.Apply();
 
-        LayersController.Instance.HighlightMaskPixels = highlightMaskPrev;
+        LayersController.Instance.HighlightMaskPixels = highlightMaskPrev ?? LayersController.Instance.HighlightMaskPixels;
 
         LayersController.Instance.GenerateBackgroundTexture();
         LayersController.Instance.GenerateForegroundTexture();
@@ -357,15 +357,15 @@ public class MaskLineDrawer : MonoBehaviour
         Color32[] highlightMaskCurrent = null;
         yield return GetTexutrePixelsInfo(highlightMaskPath, value => highlightMaskCurrent = value);
 
-        fgMask = fgMaskCurrent;
-        bgMask = bgMaskCurrent;
+        fgMask = fgMaskCurrent ?? fgMask;
+        bgMask = bgMaskCurrent ?? bgMask;
 
         fgMaskTexture.SetPixels32(fgMask);
         fgMaskTexture.Apply();
         bgMaskTexture.SetPixels32(bgMask);
         bgMaskTexture.Apply();
 
-        LayersController.Instance.HighlightMaskPixels = highlightMaskCurrent;
+        LayersController.Instance.HighlightMaskPixels = highlightMaskCurrent ?? LayersController.Instance.HighlightMaskPixels;
 
         LayersController.Instance.GenerateBackgroundTexture();
         LayersController.Instance.GenerateForegroundTexture();
@@ -382,13 +382,13 @@ public class MaskLineDrawer : MonoBehaviour
     }
 
     /// <summary>
-    /// The result callback receives null when a load fails. Callers pass that straight into
-    /// SetPixels32.
+    /// The result callback receives null when a load fails. Callers then keep the pixels they
+    /// have.
     /// </summary>
     private IEnumerator GetTexutrePixelsInfo(string path, System.Action<Color32[]> result)
     {
-        // Forward slashes become backslashes before the path is turned into a file URL.
-        path = path.Replace("/", "\\");
+        // Backslashes become forward slashes, which a file URL takes on every platform.
+        path = path.Replace("\\", "/");
 
         WWW www = new WWW("file://" + path);
         while (!www.isDone)
@@ -400,6 +400,7 @@ public class MaskLineDrawer : MonoBehaviour
             Debug.LogError("Can't load texture - " + path);
             Debug.LogError(www.error);
             result(null);
+            www.Dispose();
         }
         else
         {
@@ -552,13 +553,13 @@ public class MaskLineDrawer : MonoBehaviour
     {
         if (fgMaskPreviousPath.Count > 0)
         {
-            yield return GetTexutrePixelsInfo(fgMaskPreviousPath[maskIndex], value => fgMask = value);
+            yield return GetTexutrePixelsInfo(fgMaskPreviousPath[maskIndex], value => fgMask = value ?? fgMask);
             fgMaskTexture.SetPixels32(fgMask);
             fgMaskTexture.Apply();
         }
         if (bgMaskPreviousPath.Count > 0)
         {
-            yield return GetTexutrePixelsInfo(bgMaskPreviousPath[maskIndex], value => bgMask = value);
+            yield return GetTexutrePixelsInfo(bgMaskPreviousPath[maskIndex], value => bgMask = value ?? bgMask);
             bgMaskTexture.SetPixels32(bgMask);
             bgMaskTexture.Apply();
         }

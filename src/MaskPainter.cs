@@ -210,7 +210,7 @@ public class MaskPainter : MonoBehaviour
         UndoController.Instance.Add(
         () => 
         {
-            mask = maskPrev;
+            mask = maskPrev.Clone() as Color32[];
 
             LayersController.Instance.HighlightMaskPixels = mask;
             LayersController.Instance.GenerateBackgroundTexture();
@@ -218,7 +218,7 @@ public class MaskPainter : MonoBehaviour
         },
         () => 
         {
-            mask = maskCurrent;
+            mask = maskCurrent.Clone() as Color32[];
 
             LayersController.Instance.HighlightMaskPixels = mask;
             LayersController.Instance.GenerateBackgroundTexture();

@@ -14,7 +14,7 @@ public class ShortcutsPanel : MonoBehaviour
     public void OnEnable ()
     {
         WorkingRegionHotKeys.SHORTCUTS_PANEL_ACTIVE = true;
-        toolTipScroll.content.transform.position = Vector3.zero;
+        toolTipScroll.content.anchoredPosition = Vector2.zero;
     }
 
     public void OnDisable ()

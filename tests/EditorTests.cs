@@ -101,6 +101,17 @@ public class EditorTests : SceneTest
         Assert.Equal(Red, Pixel(Layers.BgTexture, 200, 100));
         Find<TopPanelMenu>().Redo();
         Assert.Equal(255, MaskAlpha(200, 100));
+
+        // A second stroke after the redo, both undone: the first one's redo brings back that stroke alone.
+        Image.OnPointerDown(Pointer(100, 200, 0));
+        Image.OnDrag(Pointer(300, 200));
+        Input.SetMouseButton(0, false);
+        Image.OnPointerUp(Pointer(300, 200));
+        Key("^Z");
+        Key("^Z");
+        Key("^Y");
+        Assert.Equal(255, MaskAlpha(200, 100));
+        Assert.Equal(0, MaskAlpha(200, 200));
     }
 
     [Fact]
@@ -237,6 +248,8 @@ public class EditorTests : SceneTest
         Scenes.Get<InputField>(crop, "customHeight").text = "0";
         presets.value = 12;
         Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), CropMasking.Instance.UVRect);
+        Assert.Equal("1", Scenes.Get<InputField>(crop, "customWidth").text);
+        Assert.Equal((1f, 1f), (ProjectManager.Instance.Data.cropToolData.CustomRatioWidth, ProjectManager.Instance.Data.cropToolData.CustomRatioHeight));
         Scenes.Get<InputField>(crop, "customHeight").text = "1";
         Scenes.Get<InputField>(crop, "customWidth").text = "4";
         Scenes.Get<InputField>(crop, "customWidth").onEndEdit.Invoke("4");
@@ -251,6 +264,7 @@ public class EditorTests : SceneTest
         Host.RunFrames(1);
         Assert.Equal(12, presets.value);
         Assert.Equal(0.5f, CropMasking.Instance.UVRect.height, 4);
+        Assert.Equal(12, ProjectManager.Instance.Data.cropToolData.SelectedPresetIndex);
         UndoController.Instance.Redo();
         Host.RunFrames(1);
         Assert.Equal(new Rect(0, 0, 1, 1), CropMasking.Instance.UVRect);
@@ -387,18 +401,22 @@ public class EditorTests : SceneTest
     [Fact]
     public void CutOutStrokesRunGrabcutIntoTheMaskWithUndo()
     {
+        // The steps' files in this test's own cache folder.
+        System.Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(DataPath, "cache"));
         OpenProject();
         var drawer = Find<MaskLineDrawer>();
         Scenes.Get<Toggle>(Find<AutomatedMaskToolPanel>(), "automatedMaskToolToggle").isOn = true;
 
-        // A foreground stroke across the red half, a background stroke across the blue half.
+        // A foreground stroke across the red half, a background stroke across the blue half, drawn
+        // while the first cut-out runs and released after it.
         Image.OnPointerDown(Pointer(50, 128, 0));
         Image.OnDrag(Pointer(200, 128));
         Input.SetMouseButton(0, false);
         Image.OnPointerUp(Pointer(200, 128));
-        Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255, 20000));
+        Host.RunFrames(1);
         Image.OnPointerDown(Pointer(300, 128, 1));
         Image.OnDrag(Pointer(450, 128));
+        Assert.True(Host.RunUntil(() => MaskAlpha(100, 20) == 255, 20000));
         Input.SetMouseButton(1, false);
         Image.OnPointerUp(Pointer(450, 128));
         Assert.True(Host.RunUntil(() => Scenes.Get<int>(drawer, "maskIndex") == 2, 20000));
@@ -430,6 +448,13 @@ public class EditorTests : SceneTest
         Assert.Equal(0, MaskAlpha(100, 20));
         Assert.Equal(0, Pixel(Layers.ForegroundLinesTexture, 100, 128).a);
         Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+
+        // A step whose files are gone leaves the masks as they are and undo free again.
+        Directory.Delete(Path.Combine(DataPath, "cache"), true);
+        UndoController.Instance.Redo();
+        Assert.True(Host.RunUntil(() => !UndoController.Instance.waitFinishUndoRedo));
+        Assert.Equal(0, MaskAlpha(100, 20));
+        System.Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", null);
     }
 
     [Fact]
@@ -644,6 +669,14 @@ public class EditorTests : SceneTest
         Assert.True(WorkingRegionHotKeys.SHORTCUTS_PANEL_ACTIVE);
         Key("Escape");
         Assert.False(shortcuts.gameObject.activeSelf);
+        // Scrolled down, closed and opened again, the list shows its top.
+        var scroll = Scenes.Get<ScrollRect>(shortcuts, "toolTipScroll");
+        Key("K");
+        scroll.OnScroll(new PointerEventData(EventSystem.current) { scrollDelta = new Vector2(0, -150) });
+        Key("Escape");
+        Key("K");
+        Assert.Equal(Vector2.zero, scroll.content.anchoredPosition);
+        Key("Escape");
 
         // Hot keys are off while a value is typed, undo and redo stay on.
         var field = Scenes.Get<InputField>(BrightnessContrastToolPanel.Instance, "brightnessValueText").GetComponent<EventTrigger>();
