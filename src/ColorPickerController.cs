@@ -50,11 +50,12 @@ public class ColorPickerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Save hands over the colour, updates the hex text, then runs Exit, so each call adds three
-    /// more Save listeners.
+    /// Save hands over the colour, updates the hex text, then runs Exit; each call replaces the
+    /// Save listeners of the call before.
     /// </summary>
     public void AddListenerOnSave(UnityAction<Color> listener)
     {
+        SaveButton.onClick.RemoveAllListeners();
         SaveButton.onClick.AddListener(delegate { listener.Invoke(_colorPicker.color); });
         try
         {

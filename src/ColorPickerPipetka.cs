@@ -30,6 +30,7 @@ public class ColorPickerPipetka : MonoBehaviour {
     public void DeactivateColorPicking()
     {
         _pickingColor = false;
+        Destroy(screenShot);
         screenShot = null;
     }
 
