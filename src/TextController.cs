@@ -59,7 +59,7 @@ public class TextController : MonoBehaviour
         textProperties = properties;
 
         inputField.text = properties.text;
-        rect.anchoredPosition = properties.anchoredPosition;
+        SetAnchorsAndPivot(rect, properties.anchoredPosition);
         text.color = properties.textColor;
         text.font = FontList.Instance.GetFontByName(properties.fontName);
         text.fontSize = FontList.Instance.FontSize[properties.fontSize];
@@ -98,10 +98,10 @@ public class TextController : MonoBehaviour
         if (inputField.interactable)
         {
             TypeToolPanel.Instance.UpdatePrevTypeToolData();
+            // Stops hot keys from firing while the text is pressed or edited. OnEndEdit turns them
+            // back on.
+            WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = true;
         }
-        // Stops hot keys from firing while the text is pressed or edited. OnEndEdit turns them
-        // back on.
-        WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = true;
     }
 
     public void OnDrag(BaseEventData eventData)
@@ -211,10 +211,12 @@ public class TextController : MonoBehaviour
         }
         else if (textProperties.isBold)
         {
+            textProperties.isBoldAndItalik = false;
             text.fontStyle = FontStyle.Bold;
         }
         else if (textProperties.isItalic)
         {
+            textProperties.isBoldAndItalik = false;
             text.fontStyle = FontStyle.Italic;
         }
         else

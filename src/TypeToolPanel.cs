@@ -361,7 +361,7 @@ public class TypeToolPanel : MonoBehaviour
 
     private void RemoveAllTexts()
     {
-        TextController[] textControllers = FindObjectsOfType<TextController>();
+        TextController[] textControllers = parentForInputText.GetComponentsInChildren<TextController>(true);
         foreach (var item in textControllers)
         {
             // The template is a TextController too and must survive, since every new text is
@@ -630,16 +630,17 @@ public class TypeToolPanel : MonoBehaviour
 
             UndoController.Instance.Add(() =>
             {
-                // Undo and redo reassign typeToolData without calling Save, so the project data
-                // keeps the reference it held before.
+                // Save hands the new typeToolData to the project data, also when it holds no text.
                 RemoveAllTexts();
                 typeToolData = dataUndo.Clone() as TypeToolData;
                 AddTextFromSaves();
+                Save();
             }, () =>
             {
                 RemoveAllTexts();
                 typeToolData = dataRedo.Clone() as TypeToolData;
                 AddTextFromSaves();
+                Save();
             });
         }
     }

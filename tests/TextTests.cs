@@ -93,6 +93,49 @@ public class TextTests : SceneTest
         Assert.Equal("Text", Label.text);
     }
 
+    /// <summary>The colour chosen a second time through the picker is one undo step, as the first.</summary>
+    [Fact]
+    public void EachColourChosenIsOneUndoStep()
+    {
+        AddText();
+        foreach (var colour in new[] { Red, Blue })
+        {
+            Click(Panel.Panel, "fontColorImage");
+            Find<ColorPickerController>().SetColor(colour);
+            Click(Find<ColorPickerController>().gameObject, "SaveButton");
+        }
+        Assert.Equal((Color)Blue, Label.color);
+        Undo();
+        Assert.Equal((Color)Red, Label.color);
+    }
+
+    /// <summary>A press on a text while the type tool is closed leaves the hot keys on.</summary>
+    [Fact]
+    public void APressOnATextOfTheClosedToolLeavesTheHotKeysOn()
+    {
+        AddText();
+        var toggle = Scenes.Get<Toggle>(Panel, "typeToolToggle");
+        toggle.isOn = false;
+        Find<TextController>().GetComponent<EventTrigger>().OnPointerDown(Pointer());
+        Event.current = Event.KeyboardEvent("T");
+        Host.RunFrames(7);
+        Assert.True(toggle.isOn);
+    }
+
+    /// <summary>A text added while the text layer is hidden goes with its undo.</summary>
+    [Fact]
+    public void ATextAddedUnderTheHiddenLayerIsUndone()
+    {
+        OpenProject();
+        LayersPanel.Instance.TextLayerToggle.isOn = false;
+        Scenes.Get<Toggle>(Panel, "typeToolToggle").isOn = true;
+        Click(Panel.Panel, "AddText");
+        Undo();
+        LayersPanel.Instance.TextLayerToggle.isOn = true;
+        Assert.Empty(Data.data);
+        Assert.Null(Find<TextController>());
+    }
+
     /// <summary>Capitals keep the text typed before them; a text edited to blank is removed.</summary>
     [Fact]
     public void UpperCaseComesBackOffAndABlankTextIsRemoved()
