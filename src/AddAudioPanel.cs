@@ -195,7 +195,7 @@ public class AddAudioPanel : MonoBehaviour
             errorMessageText.text = "Incorrect file path";
             return;
         }
-        else if (!path.Contains(".mp3") && !path.Contains(".wav") && !path.Contains(".ogg"))
+        else if (!path.Contains(".mp3", StringComparison.OrdinalIgnoreCase) && !path.Contains(".wav", StringComparison.OrdinalIgnoreCase) && !path.Contains(".ogg", StringComparison.OrdinalIgnoreCase))
         {
             errorMessagePanel.SetActive(true);
             errorMessageText.text = "Selected file is not Audio";

@@ -27,6 +27,8 @@ public class AudioManager : MonoBehaviour {
     public UnityAction<string> deleteAudio;
     public UnityAction<string> errorMessage;
 
+    private const string LOAD_ERROR_MESSAGE = "The audio file can't be loaded";
+
     public void Awake() {
         instance = this;
     }
@@ -43,11 +45,8 @@ public class AudioManager : MonoBehaviour {
 
     public void RemoveIfExists(string oggAudioFilePath) {
         if(File.Exists(oggAudioFilePath)) {
-            string trackName = new FileInfo(oggAudioFilePath).Name;
-            // Everything from the first dot is dropped, so "my.song.ogg" gives the track name
-            // "my", not "my.song". A file name without a dot makes IndexOf return -1 and Remove
-            // throw.
-            trackName = trackName.Remove(trackName.IndexOf("."));
+            // Only the extension is dropped, so "my.song.ogg" gives the track name "my.song".
+            string trackName = Path.GetFileNameWithoutExtension(oggAudioFilePath);
             deleteAudio(trackName);
             File.Delete(oggAudioFilePath);
         }
@@ -132,20 +131,19 @@ public class AudioManager : MonoBehaviour {
         // folder fail or load wrongly.
         AudioClip audioClip = www.GetAudioClip(false, false, AudioType.OGGVORBIS);
         // Waits for the clip's data to finish loading, not just for the download, before the clip
-        // is handed out.
-        while(audioClip.loadState != AudioDataLoadState.Loaded) {
+        // is handed out; data that can't be decoded ends the wait as failed.
+        while(audioClip.loadState != AudioDataLoadState.Loaded && audioClip.loadState != AudioDataLoadState.Failed) {
             yield return www;
         }
 
-        if (!string.IsNullOrEmpty(www.error)) {
-            errorAction(www.error);
+        if (!string.IsNullOrEmpty(www.error) || audioClip.loadState == AudioDataLoadState.Failed) {
+            errorAction(string.IsNullOrEmpty(www.error) ? LOAD_ERROR_MESSAGE : www.error);
             yield break;
         }
 
-        string trackLabel = new FileInfo(oggAudioFilePath).Name;
-        // The clip name uses the same first-dot rule as RemoveIfExists, so both produce the same
-        // track name for one file.
-        audioClip.name = trackLabel.Remove(trackLabel.IndexOf("."));
+        // The clip name uses the same rule as RemoveIfExists, so both produce the same track name
+        // for one file.
+        audioClip.name = Path.GetFileNameWithoutExtension(oggAudioFilePath);
 
         okAction(audioClip, oggAudioFilePath);
     }

@@ -119,5 +119,35 @@ public class AudioTests : WorkingRegionTest
         Assert.True(Host.RunUntil(() => text.gameObject.activeInHierarchy, 20000));
         Assert.Equal("The audio file can't be converted", text.text);
         Assert.Empty(Rows());
+
+        // An extension in capitals is audio too.
+        Browse(WriteTone("LOUD.WAV", 1f));
+        Assert.True(Host.RunUntil(() => Rows().Length == 1, 20000), text.text);
+    }
+
+    [Fact]
+    public void ACorruptTrackInTheAudioFolderShowsAnErrorOnOpening()
+    {
+        SaveProject(1, "Photo");
+        File.WriteAllText(Path.Combine(ProjectFolder(1), "Audio", "broken.ogg"), "not audio");
+        OpenProject();
+        var indicator = Scenes.Get<GameObject>(AddAudioPanel.Instance, "loadingIndicator");
+        Assert.True(Host.RunUntil(() => !indicator.activeSelf, 200));
+        Assert.True(Scenes.Get<GameObject>(AddAudioPanel.Instance, "errorMessagePanel").activeSelf);
+        Assert.Empty(Rows());
+    }
+
+    [Fact]
+    public void TracksWhoseNamesAgreeUpToADotStayApart()
+    {
+        OpenProject();
+        Browse(WriteTone("01. Intro.wav", 1f));
+        Assert.True(Host.RunUntil(() => Rows().Length == 1, 20000));
+        Browse(WriteTone("01. Theme.wav", 1f));
+        Assert.True(Host.RunUntil(() => Rows().Length == 2, 20000));
+        Assert.Equal(new[] { "01. Intro", "01. Theme" }, Rows().Select(r => r.GetAudioName()).OrderBy(n => n));
+        Click(Rows().Single(r => r.GetAudioName() == "01. Intro").gameObject, "Delete");
+        Host.RunFrames(2);
+        Assert.Equal("01. Theme", Assert.Single(Rows()).GetAudioName());
     }
 }
