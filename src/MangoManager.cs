@@ -110,8 +110,9 @@ public class VidelloManager : MonoBehaviour
         }
         else
         {
-            ParseErrorCode(www.text);
+            ParseErrorCode(www.text, www.error);
         }
+        www.Dispose();
     }
 
     private void ParseProjectsListResponse(string json)
@@ -125,8 +126,8 @@ public class VidelloManager : MonoBehaviour
 
     /// <summary>
     /// This takes two steps. The video goes to a file host first, and the returned link becomes the
-    /// "url" field of the import request. If the host upload fails, the callback never runs and
-    /// urlPath stays null.
+    /// "url" field of the import request. If the host upload fails, the callback never runs,
+    /// urlPath stays null and no import request is sent.
     /// </summary>
     public IEnumerator UploadVideoToVidello(string videoPath, string projectId, string videoName)
     {
@@ -136,6 +137,10 @@ public class VidelloManager : MonoBehaviour
         {
             urlPath = value;
         }));
+        if (urlPath == null)
+        {
+            yield break;
+        }
 
         yield return new WaitForSeconds(1f);
 
@@ -168,7 +173,9 @@ public class VidelloManager : MonoBehaviour
         {
             Debug.Log(www.error);
             Debug.Log(www.text);
+            ParseErrorCode(www.text, www.error);
         }
+        www.Dispose();
     }
 
     private IEnumerator SendVidelloExportVideoRequest(string url, WWWForm form)
@@ -182,13 +189,26 @@ public class VidelloManager : MonoBehaviour
         }
         else
         {
-            ParseErrorCode(www.text);
+            ParseErrorCode(www.text, www.error);
         }
+        www.Dispose();
     }
 
-    private void ParseErrorCode(string json)
+    /// <summary>
+    /// A body that is empty or has no error of the API's form (a network failure, the file host's
+    /// answer) gives the request's own error text.
+    /// </summary>
+    private void ParseErrorCode(string json, string error)
     {
-        VidelloError metadata = JsonUtility.FromJson<VidelloError>(json);
-        OnApiError.Invoke(metadata.metadata.error);
+        VidelloError metadata = null;
+        try
+        {
+            metadata = JsonUtility.FromJson<VidelloError>(json);
+        }
+        catch (System.ArgumentException)
+        {
+        }
+        bool hasError = metadata != null && metadata.metadata != null && !string.IsNullOrEmpty(metadata.metadata.error);
+        OnApiError.Invoke(hasError ? metadata.metadata.error : error);
     }
 }

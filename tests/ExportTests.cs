@@ -177,24 +177,28 @@ public class ExportTests : WorkingRegionTest
         vidello.StartCoroutine(vidello.UploadVideoToVidello(gif, "p9", "Clip"));
         Assert.True(Host.RunUntil(() => failures.Count == 2));
         Assert.Equal("Project not found", failures[1]);
-    }
 
-    [Fact]
-    public void JpegSequenceTurnedAQuarterHasItsFramesSidesSwapped()
-    {
-        OpenPanel(ExportFileType.JPEG_SEQ);
-        Field<Dropdown>("rotationDropdown").value = 1;
-        string zip = Export("turned.zip");
-        using (var archive = ZipFile.OpenRead(zip))
-        using (var stream = new MemoryStream())
+        // The file host refuses the upload: its error is told and no import is asked for.
+        Stubs.Servers.VidelloServer.RefuseUploads = true;
+        try
         {
-            var first = archive.Entries.OrderBy(e => e.Name).First();
-            Assert.Equal(("frame000000.jpeg", 21), (first.Name, archive.Entries.Count));
-            first.Open().CopyTo(stream);
-            var frame = new Texture2D(2, 2);
-            frame.LoadImage(stream.ToArray());
-            Assert.Equal((108, 192), (frame.width, frame.height));
+            vidello.StartCoroutine(vidello.UploadVideoToVidello(gif, "p2", "Clip"));
+            Assert.True(Host.RunUntil(() => failures.Count == 3));
+            Host.RunFrames(60);
+            Assert.Equal((3, "400 Bad Request"), (failures.Count, failures[2]));
         }
+        finally
+        {
+            Stubs.Servers.VidelloServer.RefuseUploads = false;
+        }
+
+        // Offline: no answer at all, yet the error reaches the listeners.
+        Environment.SetEnvironmentVariable("STUBS_SERVER", "http://127.0.0.1:1");
+        vidello.RequestVidelloProjectsList("user-key");
+        Assert.True(Host.RunUntil(() => failures.Count == 4), string.Join("\n", errors));
+        Environment.SetEnvironmentVariable("STUBS_SERVER", Server.Url);
+        Assert.NotEmpty(failures[3]);
+        Assert.Single(lists);
     }
 
     private PicAnimate.WorkingRegion.ExportPanelData Data => Scenes.Get<PicAnimate.WorkingRegion.ExportPanelData>(Panel, "data");

@@ -21,6 +21,9 @@ namespace Stubs.Servers
         private static readonly ConcurrentDictionary<string, List<(string id, string name, List<(string name, byte[] video)> videos)>> accounts =
             new ConcurrentDictionary<string, List<(string, string, List<(string, byte[])>)>>();
 
+        /// <summary>For a test: the file host refuses every upload.</summary>
+        public static bool RefuseUploads;
+
         /// <summary>For a test: the API key's account has these projects (id, name), empty.</summary>
         public static void GiveProjects(string apiKey, params (string id, string name)[] projects)
         {
@@ -87,7 +90,7 @@ namespace Stubs.Servers
             }
 
             byte[] file = FilePart(context.Request.ContentType, body);
-            if (file == null)
+            if (file == null || RefuseUploads)
             {
                 Send(context, 400, "{\"success\":false,\"status\":400,\"message\":\"Please upload a file\"}");
                 return;
