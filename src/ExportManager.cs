@@ -29,7 +29,7 @@ public class ExportManager : MonoBehaviour
         {
             if(instance == null)
             {
-                GameObject go = Instantiate(new GameObject());
+                GameObject go = new GameObject();
                 go.name = "ExportManager";
                 instance = go.AddComponent<ExportManager>();
             }
@@ -44,6 +44,7 @@ public class ExportManager : MonoBehaviour
     private bool textLayerToggleState;
 
     private Process ffmpegProcess;
+    private bool videoFailed;
 
     public string GetExportVideoNameWithPath()
     {
@@ -72,6 +73,7 @@ public class ExportManager : MonoBehaviour
     private IEnumerator ProcessExport(ExportData dataToExport)
     {
         exportFileNameWithPath = dataToExport.Name;
+        videoFailed = false;
         WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = true;
         imageLayerToggleState = LayersPanel.Instance.ImageLayerToggle.isOn;
         LayersPanel.Instance.ImageLayerToggle.isOn = true;
@@ -121,7 +123,15 @@ public class ExportManager : MonoBehaviour
         LayersPanel.Instance.ImageLayerToggle.isOn = imageLayerToggleState;
         ApplyFlipSetting(dataToExport.HorizontalFlip, dataToExport.VerticalFlip);
 
-        ExportCompletePanel.Instance.ShowExportCompletePanel();
+        if(videoFailed)
+        {
+            // As closing the complete panel does, the warning's button turns hotkeys back on.
+            Torsatra.UI.PopupMessageDialog.ConstructOneButtonDialogWindow().SetButtonData("OK", () => WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS = false).SetTitle("Warning").SetMessage("The video can't be exported").Show();
+        }
+        else
+        {
+            ExportCompletePanel.Instance.ShowExportCompletePanel();
+        }
     }
 
     private IEnumerator ExportVideo(ExportData dataToExport)
@@ -194,6 +204,9 @@ public class ExportManager : MonoBehaviour
             ffmpegProcess.Refresh();
         }
 
+        // Waits for the rest of the output after the exit.
+        ffmpegProcess.WaitForExit();
+        videoFailed = ffmpegProcess.ExitCode != 0;
         // The collected encoder output is logged whether or not the run succeeded.
         Debug.LogError(output);
         ffmpegProcess.Close();
@@ -280,6 +293,7 @@ public class ExportManager : MonoBehaviour
             byte[] bytes = (useJPEG ? frameTexture.EncodeToJPG() : frameTexture.EncodeToPNG());
             File.WriteAllBytes(path, bytes);
         }
+        Destroy(frameTexture);
     }
 
     public static string GetVideoName(string exportVideoPath, ExportFileType videoType, ExportCodecs codec, string bitrate)
@@ -382,6 +396,7 @@ public class ExportManager : MonoBehaviour
             ffmpegProcess.Refresh();
         }
 
+        ffmpegProcess.WaitForExit();
         Debug.LogError(output);
         ffmpegProcess.Close();
     }

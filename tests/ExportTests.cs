@@ -201,6 +201,38 @@ public class ExportTests : WorkingRegionTest
         Assert.Single(lists);
     }
 
+    [Fact]
+    public void AVideoTheEncoderCannotWriteShowsAWarningInsteadOfTheCompletePanel()
+    {
+        OpenPanel(ExportFileType.MP4);
+        StandaloneFileBrowser.QueueAnswer(Path.Combine(DataPath, "gone", "clip.mp4"));
+        Field<Button>("exportButton").onClick.Invoke();
+        var complete = Scenes.Get<GameObject>(ExportCompletePanel.Instance, "exportCompletePanel");
+        Assert.True(Host.RunUntil(() => complete.activeSelf || Popup() != null, 60000));
+        Assert.False(complete.activeSelf);
+        Assert.Equal("The video can't be exported", Popup());
+        Scenes.Get<Button>(UnityEngine.Object.FindObjectOfType<Torsatra.UI.MessageWindow>(), "okButton").onClick.Invoke();
+        Assert.False(WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS);
+    }
+
+    [Fact]
+    public void JpegSequenceTurnedAQuarterHasItsFramesSidesSwapped()
+    {
+        OpenPanel(ExportFileType.JPEG_SEQ);
+        Field<Dropdown>("rotationDropdown").value = 1;
+        string zip = Export("turned.zip");
+        using (var archive = ZipFile.OpenRead(zip))
+        using (var stream = new MemoryStream())
+        {
+            var first = archive.Entries.OrderBy(e => e.Name).First();
+            Assert.Equal(("frame000000.jpeg", 21), (first.Name, archive.Entries.Count));
+            first.Open().CopyTo(stream);
+            var frame = new Texture2D(2, 2);
+            frame.LoadImage(stream.ToArray());
+            Assert.Equal((108, 192), (frame.width, frame.height));
+        }
+    }
+
     private PicAnimate.WorkingRegion.ExportPanelData Data => Scenes.Get<PicAnimate.WorkingRegion.ExportPanelData>(Panel, "data");
 
     private string Popup()

@@ -354,7 +354,7 @@ namespace PicAnimate.WorkingRegion {
                         break;
                     case Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX:
                         widthInput.text = "720";
-                        heightInput.text = "1080";
+                        heightInput.text = "1280";
                         break;
                     case Constants.CROP_TOOL_PANEL_1080_CROP_INDEX:
                         widthInput.text = "1920";

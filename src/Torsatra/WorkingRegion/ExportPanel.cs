@@ -739,7 +739,7 @@ namespace Torsatra.WorkingRegion
 				else
 				{
 					num = 720f;
-					num2 = 720f * exportRatio;
+					num2 = 720f / exportRatio;
 				}
 			}
 			else if (exportRatio > 1.7777778f)
@@ -758,7 +758,7 @@ namespace Torsatra.WorkingRegion
 			else if (num3 > num4)
 			{
 				num = 1280f;
-				num2 = 1280f * exportRatio;
+				num2 = 1280f / exportRatio;
 			}
 			else
 			{
