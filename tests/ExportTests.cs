@@ -177,6 +177,42 @@ public class ExportTests : WorkingRegionTest
         vidello.StartCoroutine(vidello.UploadVideoToVidello(gif, "p9", "Clip"));
         Assert.True(Host.RunUntil(() => failures.Count == 2));
         Assert.Equal("Project not found", failures[1]);
+
+        // The file host refuses the upload: its error is told and no import is asked for.
+        Stubs.Servers.VidelloServer.RefuseUploads = true;
+        try
+        {
+            vidello.StartCoroutine(vidello.UploadVideoToVidello(gif, "p2", "Clip"));
+            Assert.True(Host.RunUntil(() => failures.Count == 3));
+            Host.RunFrames(60);
+            Assert.Equal((3, "400 Bad Request"), (failures.Count, failures[2]));
+        }
+        finally
+        {
+            Stubs.Servers.VidelloServer.RefuseUploads = false;
+        }
+
+        // Offline: no answer at all, yet the error reaches the listeners.
+        Environment.SetEnvironmentVariable("STUBS_SERVER", "http://127.0.0.1:1");
+        vidello.RequestVidelloProjectsList("user-key");
+        Assert.True(Host.RunUntil(() => failures.Count == 4), string.Join("\n", errors));
+        Environment.SetEnvironmentVariable("STUBS_SERVER", Server.Url);
+        Assert.NotEmpty(failures[3]);
+        Assert.Single(lists);
+    }
+
+    [Fact]
+    public void AVideoTheEncoderCannotWriteShowsAWarningInsteadOfTheCompletePanel()
+    {
+        OpenPanel(ExportFileType.MP4);
+        StandaloneFileBrowser.QueueAnswer(Path.Combine(DataPath, "gone", "clip.mp4"));
+        Field<Button>("exportButton").onClick.Invoke();
+        var complete = Scenes.Get<GameObject>(ExportCompletePanel.Instance, "exportCompletePanel");
+        Assert.True(Host.RunUntil(() => complete.activeSelf || Popup() != null, 60000));
+        Assert.False(complete.activeSelf);
+        Assert.Equal("The video can't be exported", Popup());
+        Scenes.Get<Button>(UnityEngine.Object.FindObjectOfType<Torsatra.UI.MessageWindow>(), "okButton").onClick.Invoke();
+        Assert.False(WorkingRegionHotKeys.IS_CAN_NOT_USE_HOT_KEYS);
     }
 
     [Fact]
