@@ -118,10 +118,10 @@ public class AnimationLinesController : MonoBehaviour
 
     public void OnPointerUp(BaseEventData eventData)
     {
-        if (Torsatra.WorkingRegion.AnimationPoints.Instance != null && Torsatra.WorkingRegion.AnimationPoints.Instance.AnimationPointsActive)
+        if (Torsatra.WorkingRegion.AnimationPoints.Instance != null && Torsatra.WorkingRegion.AnimationPoints.Instance.AnimationPointsActive && this.lineController != null)
         {
-            // Saves first, then records undo and redo from the snapshot and the current data, and
-            // only after that drops the active line.
+            // Only a press that created a line records a step. Saves first, then records undo and
+            // redo from the snapshot and the current data, and only after that drops the active line.
             this.SaveLines();
             RegisterUndoRedo();
             this.lineController = null;

@@ -63,6 +63,16 @@ public class AnimationTests : SceneTest
         Find<TopPanelMenu>().Redo();
         Host.RunFrames(1);
         Assert.Single(Lines.lines);
+
+        // A press and release that draw nothing (the delete tool on) add no step: the undone line can still be redone.
+        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Host.RunFrames(1);
+        AnimationPoints.Instance.DeletePointsToggle.isOn = true;
+        Reopen(Scenes.Get<Toggle>(AnimationPoints.Instance, "animationPointsToggle"));
+        AddLine(300, 100, 400, 100);
+        Click(Find<TopPanelMenu>().gameObject, "redoButton");
+        Host.RunFrames(1);
+        Assert.Single(Lines.lines);
     }
 
     /// <summary>Unpaid, the 11th line is refused with the upgrade popup, also after undo and redo.</summary>
@@ -179,6 +189,20 @@ public class AnimationTests : SceneTest
         seconds.value = 4.34f;
         drag.OnEndDrag(null);
         Assert.Equal((4, 4.3), (data.preset, data.seconds));
+        // A drag under a named preset is one step: its undo brings back the preset's duration.
+        Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.QuickLoop;
+        drag.OnBeginDrag(null);
+        seconds.value = 5;
+        drag.OnEndDrag(null);
+        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Assert.Equal((1, 1.5), (data.preset, data.seconds));
+
+        // Undoing a preset change brings back the easing chosen under Default Roll.
+        Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.DefaultRoll;
+        Scenes.Get<Dropdown>(properties, "easingDropDown").value = (int)AnimationEasing.Sine;
+        Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.QuickLoop;
+        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Assert.Equal((0, (int)AnimationEasing.Sine), (data.preset, data.easing));
 
         Scenes.Get<Dropdown>(properties, "fpsDropDown").value = 0;
         Assert.Equal(0, PlayerPrefs.GetInt("previewFpsIndex"));

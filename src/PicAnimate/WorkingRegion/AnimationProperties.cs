@@ -151,7 +151,9 @@ namespace PicAnimate.WorkingRegion
         public void OnSecondsSliderEndDrag()
         {
             // Dragging the duration by hand leaves the named presets; index 4 is the entry the
-            // preset switch leaves untouched.
+            // preset switch leaves untouched. The flag is cleared so the preset handler adds no
+            // step of its own over the drag's snapshot.
+            initialized = false;
             preset.value = 4;
             Modifications();
         }
@@ -356,19 +358,22 @@ namespace PicAnimate.WorkingRegion
         {
             if (animationPropertiesData != null)
             {
-                preset.value = animationPropertiesData.preset;
+                // Read from a copy: the preset's handler writes its own easing and seconds into the
+                // data before they are read below.
+                AnimationPropertiesData data = animationPropertiesData.Copy();
+                preset.value = data.preset;
                 preset.RefreshShownValue();
-                mode.value = animationPropertiesData.mode;
+                mode.value = data.mode;
                 mode.RefreshShownValue();
-                easingDropDown.value = animationPropertiesData.easing;
+                easingDropDown.value = data.easing;
                 easingDropDown.RefreshShownValue();
                 // The saved preference wins; the field value is only the fallback when no
                 // preference exists yet.
-                fpsDropDown.value = PlayerPrefs.GetInt("previewFpsIndex", previewFpsIndex);
+                fpsDropDown.value = previewFpsIndex = PlayerPrefs.GetInt("previewFpsIndex", previewFpsIndex);
                 fpsDropDown.RefreshShownValue();
-                secondsSlider.value = (float)animationPropertiesData.seconds;
-                reverseAnimationToggle.isOn = animationPropertiesData.isReverseAnimation;
-                seconds = animationPropertiesData.seconds;
+                secondsSlider.value = (float)data.seconds;
+                reverseAnimationToggle.isOn = data.isReverseAnimation;
+                seconds = data.seconds;
             }
             initialized = true;
         }

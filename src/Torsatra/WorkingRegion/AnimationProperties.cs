@@ -169,7 +169,9 @@ namespace Torsatra.WorkingRegion
 
         public void OnSecondsSliderEndDrag()
         {
-            // A manual duration change means the settings no longer match a preset.
+            // A manual duration change means the settings no longer match a preset. The flag is
+            // cleared so the preset handler adds no step of its own over the drag's snapshot.
+            initialized = false;
             preset.value = (int)AnimationPresetsEnum.Advanced;
             Modifications();
         }
@@ -411,11 +413,14 @@ namespace Torsatra.WorkingRegion
         {
             if (animationPropertiesData != null)
             {
-                preset.value = animationPropertiesData.preset;
+                // Read from a copy: the preset's handler writes its own easing and seconds into the
+                // data before they are read below.
+                AnimationPropertiesData data = animationPropertiesData.Copy();
+                preset.value = data.preset;
                 preset.RefreshShownValue();
-                mode.value = animationPropertiesData.mode;
+                mode.value = data.mode;
                 mode.RefreshShownValue();
-                easingDropDown.value = animationPropertiesData.easing;
+                easingDropDown.value = data.easing;
                 easingDropDown.RefreshShownValue();
                 // Falls back to the current index when nothing is stored in PlayerPrefs.
                 fpsDropDown.value = previewFpsIndex = PlayerPrefs.GetInt("previewFpsIndex", previewFpsIndex);
@@ -423,9 +428,9 @@ namespace Torsatra.WorkingRegion
 
                 // Setting the slider may fire SecondsSliderHandler, which writes a rounded value
                 // back into the data and saves it.
-                secondsSlider.value = (float) animationPropertiesData.seconds;
-                reverseAnimationToggle.isOn = animationPropertiesData.isReverseAnimation;
-                seconds = animationPropertiesData.seconds;
+                secondsSlider.value = (float) data.seconds;
+                reverseAnimationToggle.isOn = data.isReverseAnimation;
+                seconds = data.seconds;
             }
 
             initialized = true;
