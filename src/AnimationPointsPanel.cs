@@ -95,7 +95,9 @@ public class AnimationPointsPanel : MonoBehaviour
 
     public void OnEndGeneratePointsHandler()
     {
-        UndoController.Instance.Add(GeneratePointsUndo, GeneratePointsRedo);
+        // Each step keeps its own start and end values, so undoing several drags goes back through each.
+        float undo = this.generatePointsUndo, redo = this.generatePointsSlider.value;
+        UndoController.Instance.Add(() => { this.generatePointsUndo = undo; GeneratePointsUndo(); }, () => { this.generatePointsRedo = redo; GeneratePointsRedo(); });
     }
 
     void GeneratePointsUndo()

@@ -85,9 +85,8 @@ public class RenderManager : MonoBehaviour
         }
         else
         {
-            // Without preview the raw layers are shown, so the blend result is not displayed
-            // outside preview mode.
-            Graphics.Blit(layersCamera.targetTexture, source);
+            // Without preview the composed layers are shown unadjusted, blend included.
+            Graphics.Blit(blendTexture, source);
         }
 
         cropMaterial.SetTexture("_Mask", cropMaskCamera.targetTexture);
