@@ -152,6 +152,18 @@ public class WatermarkTests : SceneTest
         Assert.Equal(0.5f, PostMaterial.GetFloat("_Opaque"));
         Assert.Equal((int)WatermarkContentMode.SCALE_TO_FILL, ProjectManager.Instance.Data.watermarkData.ContentMode);
         Assert.Equal(Vector2.one, rect.anchorMax);
+
+        // A release after an undo, then after a redo, records the opacity that was shown before it.
+        var top = Find<TopPanelMenu>().gameObject;
+        slider.value = 0.8f;
+        slider.GetComponent<EventTrigger>().OnPointerUp(new PointerEventData(EventSystem.current));
+        Click(top, "undoButton");
+        Assert.Equal(0.5f, ProjectManager.Instance.Data.watermarkData.Opaque);
+        Click(top, "redoButton");
+        slider.value = 0.3f;
+        slider.GetComponent<EventTrigger>().OnPointerUp(new PointerEventData(EventSystem.current));
+        Click(top, "undoButton");
+        Assert.Equal(0.8f, ProjectManager.Instance.Data.watermarkData.Opaque);
     }
 
     /// <summary>Saved as Watermark.png with the project and loaded on reopening; removed after the

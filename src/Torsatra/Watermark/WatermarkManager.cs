@@ -193,10 +193,10 @@ namespace Torsatra.Watermark
 
         private void Undo(WatermarkData data)
         {
-            UpdateRedoData();
             watermarkData.WatermarkTexture = data.WatermarkTexture;
             watermarkData.Opaque = data.Opaque;
             watermarkData.ContentMode = data.ContentMode;
+            UpdateRedoData();
             InitWatermarkData();
             SaveUiSettings();
         }
@@ -207,6 +207,7 @@ namespace Torsatra.Watermark
             watermarkData.WatermarkTexture = data.WatermarkTexture;
             watermarkData.Opaque = data.Opaque;
             watermarkData.ContentMode = data.ContentMode;
+            UpdateRedoData();
             InitWatermarkData();
             SaveUiSettings();
         }
