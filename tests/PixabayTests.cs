@@ -83,7 +83,8 @@ public class PixabayTests : SceneTest
         var query = new SearchArgument("red", 1, current).ToDictionary();
         Assert.Equal("vertical", query["orientation"]);
         Assert.Equal("150", query["min_width"]);
-        Assert.Equal("True", query["editors_choice"]);
+        Assert.Equal("true", query["editors_choice"]);
+        Assert.Equal("false", query["safesearch"]);
 
         Search(view, "red");
         Assert.True(Host.RunUntil(() => Cells(view).Length == 1));

@@ -106,8 +106,8 @@ namespace Stubs.Servers
             string category = query["category"] ?? string.Empty;
             int.TryParse(query["min_width"], out int minWidth);
             int.TryParse(query["min_height"], out int minHeight);
-            bool editorsChoice = string.Equals(query["editors_choice"], "true", StringComparison.OrdinalIgnoreCase);
-            bool safe = string.Equals(query["safesearch"], "true", StringComparison.OrdinalIgnoreCase);
+            bool editorsChoice = query["editors_choice"] == "true";
+            bool safe = query["safesearch"] == "true";
             int page = int.TryParse(query["page"], out int p) && p > 0 ? p : 1;
             int perPage = int.TryParse(query["per_page"], out int n) ? Math.Clamp(n, 3, 200) : 20;
 

@@ -23,10 +23,9 @@ namespace Torsatra.Pixabay {
 			// The default filter leaves Colors unset, so it is null and ends up as an empty
 			// "colors=" pair.
 			dictionary.Add("colors", Colors);
-			// bool.ToString gives "True" or "False" with a capital letter, and that is what gets
-			// sent.
-			dictionary.Add("editors_choice", EditorsChoice.ToString());
-			dictionary.Add("safesearch", IsSafeSearch.ToString());
+			// The service reads "true" or "false" in lower case, which bool.ToString does not give.
+			dictionary.Add("editors_choice", EditorsChoice ? "true" : "false");
+			dictionary.Add("safesearch", IsSafeSearch ? "true" : "false");
 			dictionary.Add("order", SortOrder);
 
 			return dictionary;
