@@ -189,11 +189,12 @@ namespace Torsatra.Pixabay
                 return;
             }
 
-            // A filter already shown is ignored; a new instance updates the controls, and setting
-            // a dropdown value here fires the handlers above, which send a clone before Filter is
-            // assigned.
+            // A filter already shown is ignored; a new instance updates the controls. Filter is
+            // assigned first, as setting a control here fires the handlers above, which clone it.
             if (!ReferenceEquals(Filter, filter))
             {
+                Filter = filter;
+
                 // A value missing from the collection gives index -1.
                 int index = manager.LanguageCollection.Values.ToList().IndexOf(imageFilter.Language);
                 if (languageDropdown.value != index)
@@ -246,8 +247,6 @@ namespace Torsatra.Pixabay
                 {
                     safeSearchToggle.isOn = imageFilter.IsSafeSearch;
                 }
-
-                Filter = filter;
             }
         }
     }
