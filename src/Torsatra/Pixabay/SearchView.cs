@@ -371,7 +371,8 @@ namespace Torsatra.Pixabay
             {
                 var view = weakCell.Target as ICellView;
 
-                if (view == null)
+                // A cell that a new search destroyed compares equal to null only as a Unity object.
+                if ((view as Object) == null)
                 {
                     return;
                 }

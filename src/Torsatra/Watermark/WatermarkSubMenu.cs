@@ -107,6 +107,7 @@ namespace Torsatra.Watermark
             var isValid = texture.LoadImage(data);
             if (!isValid || texture == null)
             {
+                Destroy(texture);
                 texture = null;
                 PopupMessageDialog.ConstructOneButtonDialogWindow().SetTitle("Error")
                     .SetMessage("Image can't be loaded").Show();

@@ -18,9 +18,7 @@ namespace Torsatra.JsonApi.Exceptions
 
 		private static string GetErrorMessage([CanBeNull] JsonApiError error)
 		{
-			return error != null && error.Detail != null
-				? error.Title
-				: UNKNOWN;
+			return error?.Title ?? error?.Detail ?? UNKNOWN;
 		}
 	}
 }
