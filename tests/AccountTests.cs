@@ -19,9 +19,6 @@ public class AccountTests : SceneTest
     public void SignInIsUnpaidAndSignOutForgetsIt()
     {
         var auth = LoadScene();
-        auth.OnLogInButtonClick();
-        Assert.True(Scenes.Get<GameObject>(auth, "authWindow").activeSelf);
-
         SignIn(auth, "secret");
 
         Assert.True(Host.RunUntil(() => AmemberAuthState.Singleton.IsLoggedIn));
@@ -31,7 +28,7 @@ public class AccountTests : SceneTest
         Assert.Equal(login, PlayerPrefs.GetString("UserAmemberAuthLogin"));
         Assert.False(PlayerPrefs.HasKey("446") || PlayerPrefs.HasKey("447"));
 
-        auth.OnLogOutButtonClick();
+        Click(auth.transform.parent.gameObject, "LogOut");
         Assert.False(AmemberAuthState.Singleton.IsLoggedIn);
         Assert.True(Scenes.Get<GameObject>(auth, "loginButton").activeSelf);
         Assert.False(PlayerPrefs.HasKey("UserAmemberAuthLogin"));
@@ -125,10 +122,13 @@ public class AccountTests : SceneTest
         return Object.FindObjectOfType<AmemberAuthController>();
     }
 
+    /// <summary>Opens the sign-in window with the top panel's button and signs in with its own.</summary>
     private void SignIn(AmemberAuthController auth, string password)
     {
+        Click(auth.transform.parent.gameObject, "LogIn");
+        Assert.True(Scenes.Get<GameObject>(auth, "authWindow").activeSelf);
         Scenes.Get<InputField>(auth, "loginInputField").text = login;
         Scenes.Get<InputField>(auth, "passwordInputField").text = password;
-        auth.OnAuthButtonClick();
+        Click(Scenes.Get<GameObject>(auth, "authWindow"), "SignIn");
     }
 }
