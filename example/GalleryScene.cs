@@ -134,7 +134,8 @@ public static partial class Scenes
         Button(Get<GameObject>(foldersManager, "currentOpenedFolder"), "RemoveFolder", foldersManager.RemoveFolder);
         var removeFolder = Get<GameObject>(foldersManager, "removeFolderConfirmWindow");
         Button(removeFolder, "Yes", () => { foldersManager.ConfirmRemoveWindow(); removeFolder.SetActive(false); });
-        Button(removeFolder, "No", () => removeFolder.SetActive(false));
+        // Declining leaves the folder that Remove picked, as cancelling its settings does.
+        Button(removeFolder, "No", () => { removeFolder.SetActive(false); foldersManager.CancelFolderSettings(); });
     }
 
     /// <summary>A gallery tile prefab: the element button opens it, two more edit and remove it.</summary>

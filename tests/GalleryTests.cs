@@ -399,6 +399,13 @@ public class GalleryTests : GalleryTestBase
         var saved = JsonUtility.FromJson<GalleryFoldersInfo>(File.ReadAllText(Path.Combine(DataPath, "Projects", "foldersInfo.dft")));
         Assert.Equal(new[] { 3 }, saved.galleryFolderList.Single().filesIDs);
 
+        // A removal answered No leaves Create Folder making a new folder, not editing that one.
+        Object.FindObjectOfType<GalleryFolderPrefab>().OnRemoveElementButtonClick();
+        Click(Scenes.Get<GameObject>(folders, "removeFolderConfirmWindow"), "No");
+        Click(Scenes.Get<GameObject>(folders, "createFolderButton"), "CreateFolder");
+        Assert.Equal("", name.text);
+        Click(panel, "Cancel");
+
         Object.FindObjectOfType<GalleryFolderPrefab>().OnRemoveElementButtonClick();
         Scenes.Get<GameObject>(folders, "removeFolderConfirmWindow").GetComponentsInChildren<Button>().Single(b => b.name == "Yes").onClick.Invoke();
         Host.RunFrames(1);

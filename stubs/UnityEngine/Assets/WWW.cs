@@ -90,7 +90,7 @@ namespace UnityEngine
 
         void ReadFile()
         {
-            // Windows paths may use backslashes (MaskLineDrawer writes them); here they are slashes.
+            // Windows paths may use backslashes; here they are slashes.
             string path = "/" + url.Substring("file:".Length).Replace('\\', '/').TrimStart('/');
             if (!File.Exists(path) && File.Exists(Uri.UnescapeDataString(path))) path = Uri.UnescapeDataString(path);
             if (!File.Exists(path))
