@@ -286,7 +286,7 @@ public class TextController : MonoBehaviour
     public void UpdateSize()
     {
         contentSizeFitter.SetLayoutHorizontal();
-        contentSizeFitter.SetLayoutHorizontal();
+        contentSizeFitter.SetLayoutVertical();
     }
 
     private void ControlTheRaycast(bool value)

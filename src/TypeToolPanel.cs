@@ -250,15 +250,15 @@ public class TypeToolPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Copies the selected text's properties into the controls. Setting control values here can
-    /// raise their change handlers, which then act on the newly selected text.
+    /// Copies the selected text's properties into the controls. The dropdowns are set without
+    /// their change handlers; the shadow slider's handler then acts on the newly selected text.
     /// </summary>
     public void UpdateTypeToolPanelInfo(TextController textController)
     {
         SelectedText = textController;
 
-        fontFamilyDropDown.value = FontList.Instance.GetFontIndex(SelectedText.TextProperties.fontName);
-        fontSizeDropDown.value = SelectedText.TextProperties.fontSize;
+        fontFamilyDropDown.SetValueWithoutNotify(FontList.Instance.GetFontIndex(SelectedText.TextProperties.fontName));
+        fontSizeDropDown.SetValueWithoutNotify(SelectedText.TextProperties.fontSize);
         fontColorImage.color = SelectedText.TextProperties.textColor;
 
         if (colorPickerController.transform.parent.gameObject.activeInHierarchy && colorPickerController != null)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Dropdown: a list of options and the chosen index; value fires onValueChanged when it changes.
+// Stand-in for UnityEngine.UI.Dropdown: a list of options and the chosen index; value fires onValueChanged when it changes, SetValueWithoutNotify does not.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -48,10 +48,17 @@ namespace UnityEngine.UI
                 if (options.Count == 0) return;
                 int next = Math.Clamp(value, 0, options.Count - 1);
                 if (next == current) return;
-                current = next;
-                RefreshShownValue();
+                SetValueWithoutNotify(next);
                 onValueChanged.Invoke(current);
             }
+        }
+
+        /// <summary>Sets the chosen index, kept within the options, without firing onValueChanged.</summary>
+        public void SetValueWithoutNotify(int input)
+        {
+            if (options.Count == 0) return;
+            current = Math.Clamp(input, 0, options.Count - 1);
+            RefreshShownValue();
         }
 
         /// <summary>Writes the chosen option's text into captionText.</summary>

@@ -12,6 +12,9 @@ namespace UnityEngine.UI
     {
         /// <summary>No layout pass here: the size stays as set.</summary>
         public void SetLayoutHorizontal() { }
+
+        /// <summary>No layout pass here: the size stays as set.</summary>
+        public void SetLayoutVertical() { }
     }
 
     public class AspectRatioFitter : UIBehaviour
