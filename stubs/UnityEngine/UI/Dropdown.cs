@@ -45,19 +45,19 @@ namespace UnityEngine.UI
             get => current;
             set
             {
-                if (options.Count == 0) return;
-                int next = Math.Clamp(value, 0, options.Count - 1);
-                if (next == current) return;
-                SetValueWithoutNotify(next);
-                onValueChanged.Invoke(current);
+                int previous = current;
+                SetValueWithoutNotify(value);
+                if (current != previous) onValueChanged.Invoke(current);
             }
         }
 
-        /// <summary>Sets the chosen index, kept within the options, without firing onValueChanged.</summary>
+        /// <summary>As value, without firing onValueChanged.</summary>
         public void SetValueWithoutNotify(int input)
         {
             if (options.Count == 0) return;
-            current = Math.Clamp(input, 0, options.Count - 1);
+            int next = Math.Clamp(input, 0, options.Count - 1);
+            if (next == current) return;
+            current = next;
             RefreshShownValue();
         }
 
