@@ -46,7 +46,7 @@ public class DefaultGalleryProject : MonoBehaviour
         {
             return;
         }
-        // Entries of any type other than SAVED get the Unfinished_ prefix on the name passed on.
+        // Entries of any type other than FINISHED get the Unfinished_ prefix on the name passed on.
         string projectName = (m_ProjectType == ProjectType.FINISHED ? string.Empty : UNFINISHED) + m_ProjectName;
         OnProjectSelect.Invoke(projectName, m_ProjectTexture);
     }
