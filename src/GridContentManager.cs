@@ -16,10 +16,10 @@ public class GridContentManager : MonoBehaviour
     /// </summary>
     public void OnRectTransformDimensionsChange()
     {
-        int rowCount = 1;
-        rowCount += (int) ((contentTransform.rect.width - GRID_ELEMENT_WIDTH) / (GRID_ELEMENT_WIDTH + OFFSET));
+        int columnCount = 1;
+        columnCount += (int) ((contentTransform.rect.width - GRID_ELEMENT_WIDTH) / (GRID_ELEMENT_WIDTH + OFFSET));
 
-        foldersGridLayout.constraintCount = rowCount;
-        filesGaridLayout.constraintCount = rowCount;
+        foldersGridLayout.constraintCount = columnCount;
+        filesGaridLayout.constraintCount = columnCount;
     }
 }
