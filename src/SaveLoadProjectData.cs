@@ -39,10 +39,10 @@ public class SaveLoadProjectData
         }
 
         // The watermark image is kept as a separate PNG and attached after the JSON is parsed.
-        string path2 = Application.persistentDataPath + "/Projects/" + projectName + "/Watermark.png";
-        if (File.Exists(path2))
+        string watermarkPath = Application.persistentDataPath + "/Projects/" + projectName + "/Watermark.png";
+        if (File.Exists(watermarkPath))
         {
-            var file = File.ReadAllBytes(path2);
+            var file = File.ReadAllBytes(watermarkPath);
             loadedData.watermarkData.WatermarkTexture = new Texture2D(2, 2);
             loadedData.watermarkData.WatermarkTexture.LoadImage(file);
         }
