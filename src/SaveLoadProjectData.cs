@@ -76,8 +76,8 @@ public class SaveLoadProjectData
         ProjectData defaultData = new ProjectData();
 
         defaultData.featherPreviewData = new FeatherPreviewData();
-        defaultData.featherPreviewData.backgroundSliderValue = 0;
-        defaultData.featherPreviewData.foregroundSliderValue = 0;
+        defaultData.featherPreviewData.backgroundSliderValue = Constants.BACKGROUND_SLIDER_DEFAULT_VALUE;
+        defaultData.featherPreviewData.foregroundSliderValue = Constants.FOREGROUND_SLIDER_DEFAULT_VALUE;
 
         defaultData.animationPointsData = new AnimationPointsData();
         defaultData.animationPointsData.generatePoints = 0;
@@ -93,8 +93,8 @@ public class SaveLoadProjectData
         defaultData.animationPropertiesData.seconds = 2.0d;
 
         defaultData.brightnessContrastToolData = new BrightnessContrastToolData();
-        defaultData.brightnessContrastToolData.brightnessValue = 0;
-        defaultData.brightnessContrastToolData.contrastValue = 0;
+        defaultData.brightnessContrastToolData.brightnessValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_DEFAULT_VALUE;
+        defaultData.brightnessContrastToolData.contrastValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_DEFAULT_VALUE;
 
         defaultData.addAudioData = new AddAudioData();
         defaultData.addAudioData.audioName = string.Empty;
@@ -104,9 +104,9 @@ public class SaveLoadProjectData
         defaultData.zoomToolData.zoomValue = 100;
 
         defaultData.cropToolData = new CropToolData();
-        defaultData.cropToolData.SelectedPresetIndex = 12;
-        defaultData.cropToolData.CustomRatioWidth = 1f;
-        defaultData.cropToolData.CustomRatioHeight = 1f;
+        defaultData.cropToolData.SelectedPresetIndex = Constants.CROP_TOOL_DEFAULT_PRESET_INDEX;
+        defaultData.cropToolData.CustomRatioWidth = Constants.CROP_TOOL_CUSTOM_RATIO_DEFAULT_VALUE;
+        defaultData.cropToolData.CustomRatioHeight = Constants.CROP_TOOL_CUSTOM_RATIO_DEFAULT_VALUE;
 
         // cropMaskData is not created here; it must already exist on a new ProjectData. The
         // defaults cover the whole image: corner (0,0), size 1x1 in normalized units.
