@@ -109,16 +109,16 @@ public class ProjectManager
         int textureHeight = projectTexture.height;
         float ratio = textureWidth * 1.0f / textureHeight;
 
-        if (textureWidth > 4096 || textureHeight > 4096)
+        if (textureWidth > Constants.MAXIMAL_SIDE_SIZE || textureHeight > Constants.MAXIMAL_SIDE_SIZE)
         {
             if (textureWidth > textureHeight)
             {
-                TextureScaler.scale(projectTexture, 4096, Mathf.RoundToInt(4096f / ratio), FilterMode.Trilinear);
+                TextureScaler.scale(projectTexture, Constants.MAXIMAL_SIDE_SIZE, Mathf.RoundToInt(Constants.MAXIMAL_SIDE_SIZE / ratio), FilterMode.Trilinear);
 
             }
             else
             {
-                TextureScaler.scale(projectTexture, Mathf.RoundToInt(4096f * ratio), 4096, FilterMode.Trilinear);
+                TextureScaler.scale(projectTexture, Mathf.RoundToInt(Constants.MAXIMAL_SIDE_SIZE * ratio), Constants.MAXIMAL_SIDE_SIZE, FilterMode.Trilinear);
             }
         }
     }
