@@ -159,10 +159,10 @@ public class ProjectManager
     {
         get
         {
-            string cp = JsonUtility.ToJson(projectData, true);
-            string lp = JsonUtility.ToJson(lastSavedProjectData, true);
+            string currentJson = JsonUtility.ToJson(projectData, true);
+            string lastSavedJson = JsonUtility.ToJson(lastSavedProjectData, true);
 
-            bool state = UndoController.HasChangesAfterSave || !cp.Equals(lp);
+            bool state = UndoController.HasChangesAfterSave || !currentJson.Equals(lastSavedJson);
 
             return state;
         }
