@@ -162,9 +162,7 @@ public class ProjectManager
             string currentJson = JsonUtility.ToJson(projectData, true);
             string lastSavedJson = JsonUtility.ToJson(lastSavedProjectData, true);
 
-            bool state = UndoController.HasChangesAfterSave || !currentJson.Equals(lastSavedJson);
-
-            return state;
+            return UndoController.HasChangesAfterSave || !currentJson.Equals(lastSavedJson);
         }
     }
 
