@@ -300,7 +300,7 @@ namespace PicAnimate.ProjectGallery
 
             // The folder name doubles as the image file name, matching the <hash>.png layout
             // written on save.
-            string projectName = new DirectoryInfo(projectPath).Name;
+            string folderName = new DirectoryInfo(projectPath).Name;
 
             if (File.Exists(projectPath + "/projectData.txt"))
             {
@@ -331,7 +331,7 @@ namespace PicAnimate.ProjectGallery
             }
 
             loadedFile.projectTexture = loadedTexture;
-            loadedFile.texturePath = projectPath + "/" + projectName + ".png";
+            loadedFile.texturePath = projectPath + "/" + folderName + ".png";
             return loadedFile;
         }
 
