@@ -166,7 +166,7 @@ public class AnimationController : MonoBehaviour
                 List<float> mgMap = magnitudeMap[i];
                 // Maps time to distance along the path; for example 1 s of a 4 s animation on a
                 // 100-unit path gives pathTime 25.
-                float pathTime = (float)elapsedTime / (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * mgMap[mgMap.Count - 1];
+                float pathTime = elapsedTime / (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * mgMap[mgMap.Count - 1];
                 Vector3 newposition;
                 if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                 {
@@ -188,7 +188,7 @@ public class AnimationController : MonoBehaviour
                     {
                         // Forward ping-pong in its second half: distance is measured from the
                         // midpoint so that, after doubling, it runs 0..total back along the path.
-                        pathTime = (float)(pathTime - mgMap[mgMap.Count - 1] * 0.5f);
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * 0.5f;
                     }
 
                     // In ping-pong mode each half of the duration covers the whole path, so
@@ -211,8 +211,8 @@ public class AnimationController : MonoBehaviour
                             Vector2 endSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 2];
                             Vector2 startSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
 
-                            Vector2 startpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)endSubSegment), this.transform);
-                            Vector2 endpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)startSubSegment), this.transform);
+                            Vector2 startpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(endSubSegment), this.transform);
+                            Vector2 endpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(startSubSegment), this.transform);
                             Vector2 dir = endpos - startpos;
                             newposition = new Vector3(startpos.x + dir.x * t, startpos.y + dir.y * t, Constants.VECTOR_Z_ZERO);
                             break;
@@ -225,27 +225,27 @@ public class AnimationController : MonoBehaviour
                     // plays forward from the start.
                     if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
-                        pathTime = (float)(pathTime - mgMap[mgMap.Count - 1] * 0.5f);
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * 0.5f;
                     }
 
                     pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2f : 1f;
                     for (int j = 0; j < mgMap.Count; j++)
                     {
-                        float curMg = (float)mgMap[j];
+                        float curMg = mgMap[j];
                         // Strict > picks the first segment whose cumulative end lies past
                         // pathTime; at exactly the total length nothing matches and the default
                         // start position stays.
                         if (curMg > pathTime)
                         {
-                            float subSegmentMg = (float)mgMap[j] - (j == 0 ? 0f : mgMap[j - 1]);
+                            float subSegmentMg = mgMap[j] - (j == 0 ? 0f : mgMap[j - 1]);
                             // Local fraction inside segment j; for example cumulative [3, 7] and
                             // pathTime 5 gives j = 1, t = (5 - 3) / 4 = 0.5.
                             float t = (pathTime - (curMg - subSegmentMg)) / subSegmentMg;
                             Vector2 startSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j];
                             Vector2 endSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
 
-                            Vector2 startpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)startSubSegment), this.transform);
-                            Vector2 endpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)endSubSegment), this.transform);
+                            Vector2 startpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(startSubSegment), this.transform);
+                            Vector2 endpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(endSubSegment), this.transform);
                             Vector2 dir = endpos - startpos;
                             newposition = new Vector3(startpos.x + dir.x * t, startpos.y + dir.y * t, Constants.VECTOR_Z_ZERO);
                             break;
