@@ -111,7 +111,7 @@ public class AnimationController : MonoBehaviour
             LayersPanel.Instance.ImageLayerToggle.isOn = NeedToShowImage;
             // Editing runs at a fixed 12 fps; playback uses the FPS chosen in the animation
             // properties.
-            Application.targetFrameRate = 12;
+            Application.targetFrameRate = Constants.FRAME_RATE;
             // Resets the background alpha to fully opaque, in case playback changed it.
             this.material.color = new Color(this.material.color.r, this.material.color.g, this.material.color.b, 1f);
             LayersController.Instance.OriginGameObject.SetActive(LayersPanel.Instance.ImageLayerToggle.isOn);
@@ -180,20 +180,20 @@ public class AnimationController : MonoBehaviour
                 }
                 // Backward walks are used for reverse mode, for the second half of ping-pong and
                 // for the first half of reversed ping-pong.
-                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode != 1 ||
-                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && pathTime >= mgMap[mgMap.Count - 1] * 0.5f ||
-                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathTime <= mgMap[mgMap.Count - 1] * 0.5f)
+                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode != (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ||
+                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && pathTime >= mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH ||
+                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && pathTime <= mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH)
                 {
-                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
+                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
                         // Forward ping-pong in its second half: distance is measured from the
                         // midpoint so that, after doubling, it runs 0..total back along the path.
-                        pathTime = pathTime - mgMap[mgMap.Count - 1] * 0.5f;
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     }
 
                     // In ping-pong mode each half of the duration covers the whole path, so
                     // distance is doubled.
-                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2f : 1f;
+                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ? 2f : 1f;
                     // Walks segments from the last down to j = -1, which stands for the first
                     // segment, measuring distance from the path end backward.
                     for (int j = (mgMap.Count - 2); j >= -1; j--)
@@ -223,12 +223,12 @@ public class AnimationController : MonoBehaviour
                 {
                     // Reversed ping-pong in its second half is handled here and shifted so that it
                     // plays forward from the start.
-                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
+                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
-                        pathTime = pathTime - mgMap[mgMap.Count - 1] * 0.5f;
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     }
 
-                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2f : 1f;
+                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ? 2f : 1f;
                     for (int j = 0; j < mgMap.Count; j++)
                     {
                         float curMg = mgMap[j];
@@ -281,7 +281,7 @@ public class AnimationController : MonoBehaviour
     private void Animation(int ind, float time, Line line)
     {
         float evalTime = 0f;
-        if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1)
+        if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong)
         {
             // In ping-pong mode time rises to seconds × HALF_OF_ANIMATION_PATH and falls back,
             // then is doubled to span the full range.
@@ -326,7 +326,7 @@ public class AnimationController : MonoBehaviour
     public void SetSecondImage(float frameTime)
     {
         // Samples the frame half a duration later; GetFrameByTime wraps it back into range.
-        var secondFrame = frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * 0.5f;
+        var secondFrame = frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * Constants.HALF_OF_ANIMATION_PATH;
         GetFrameByTime(secondFrame);
     }
 
