@@ -326,8 +326,7 @@ public class AnimationController : MonoBehaviour
     public void SetSecondImage(float frameTime)
     {
         // Samples the frame half a duration later; GetFrameByTime wraps it back into range.
-        var secondFrame = frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * Constants.HALF_OF_ANIMATION_PATH;
-        GetFrameByTime(secondFrame);
+        GetFrameByTime(frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * Constants.HALF_OF_ANIMATION_PATH);
     }
 
     internal void CalculateCustomPath()
