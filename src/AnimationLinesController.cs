@@ -95,11 +95,8 @@ public class AnimationLinesController : MonoBehaviour
 
             Vector3 pointerUV = VectorHelper.GetUV(Input.mousePosition);
             // Keeps new points just inside the image edges, in UV space between 0.005 and 0.995.
-            var pointXOVrFlow = Mathf.Clamp(pointerUV.x, POINT_COEF, (1 - POINT_COEF));
-            var pointOVrFlow = Mathf.Clamp(pointerUV.y, POINT_COEF, (1 - POINT_COEF));
-
-            pointerUV.x = pointXOVrFlow;
-            pointerUV.y = pointOVrFlow;
+            pointerUV.x = Mathf.Clamp(pointerUV.x, POINT_COEF, (1 - POINT_COEF));
+            pointerUV.y = Mathf.Clamp(pointerUV.y, POINT_COEF, (1 - POINT_COEF));
 
             startPoint = pointerUV;
             CreateLine(pointerUV, pointerUV, data.pressEventCamera);
