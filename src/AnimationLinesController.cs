@@ -150,12 +150,12 @@ public class AnimationLinesController : MonoBehaviour
         {
             return;
         }
-        endPoint = VectorHelper.GetUV((Vector3)eventData.currentInputModule.input.mousePosition);
+        endPoint = VectorHelper.GetUV(eventData.currentInputModule.input.mousePosition);
         if (this.lineController != null && Torsatra.WorkingRegion.AnimationPoints.Instance.IsCustomPaths)
         {
             // Custom paths are saved on every drag event; direct lines are saved only on pointer
             // up.
-            DrawCustomLine((Vector2)endPoint);
+            DrawCustomLine(endPoint);
             this.SaveLines();
         }
         else
