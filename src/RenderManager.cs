@@ -60,11 +60,11 @@ public class RenderManager : MonoBehaviour
                 // firstFrameTexture and blendTexture are assigned from outside through the
                 // setters; a null target here makes Blit draw to the screen.
                 Graphics.Blit(layersCamera.targetTexture, firstFrameTexture);
-                var valueT = AnimationController.Instance.LastElapsedTime;
-                AnimationController.Instance.SetSecondImage(valueT);
+                var elapsedTime = AnimationController.Instance.LastElapsedTime;
+                AnimationController.Instance.SetSecondImage(elapsedTime);
                 layersCamera.Render();
                 blendMaterial.SetTexture("_FirstFarme", firstFrameTexture);
-                blendMaterial.SetFloat("_AlphaValue", AnimationController.Instance.Easing(valueT));
+                blendMaterial.SetFloat("_AlphaValue", AnimationController.Instance.Easing(elapsedTime));
                 Graphics.Blit(layersCamera.targetTexture, blendTexture, blendMaterial);
             }
             else
