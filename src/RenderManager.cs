@@ -52,10 +52,10 @@ public class RenderManager : MonoBehaviour
     {
         if (AnimationController.Instance.IsAnimationPlaying)
         {
-            // Modes 2 and 3 blend two images: the current layers are copied into
+            // Looped and LoopWithRoll blend two images: the current layers are copied into
             // firstFrameTexture, the second image is rendered, and both are mixed by the eased
             // time as alpha.
-            if (AnimationProperties.Instance.AnimationPropertiesData.mode == 2 || AnimationProperties.Instance.AnimationPropertiesData.mode == 3)
+            if (AnimationProperties.Instance.AnimationPropertiesData.mode == (int)AnimationModeEnum.Looped || AnimationProperties.Instance.AnimationPropertiesData.mode == (int)AnimationModeEnum.LoopWithRoll)
             {
                 // firstFrameTexture and blendTexture are assigned from outside through the
                 // setters; a null target here makes Blit draw to the screen.
@@ -113,7 +113,7 @@ public class RenderManager : MonoBehaviour
 
         layersCamera.Render();
 
-        if (AnimationProperties.Instance.AnimationPropertiesData.mode == 2 || AnimationProperties.Instance.AnimationPropertiesData.mode == 3)
+        if (AnimationProperties.Instance.AnimationPropertiesData.mode == (int)AnimationModeEnum.Looped || AnimationProperties.Instance.AnimationPropertiesData.mode == (int)AnimationModeEnum.LoopWithRoll)
         {
             Graphics.Blit(layersCamera.targetTexture, firstFrameTexture);
             AnimationController.Instance.SetSecondImage(timeOfCurrentFarme);
@@ -146,7 +146,7 @@ public class RenderManager : MonoBehaviour
 
         // Rotation is about Z only, by whole degrees, and the shader receives it as a matrix.
         Quaternion quat = Quaternion.Euler(0f, 0f, rotationAngle);
-        var rotationMatrix = Matrix4x4.TRS(Vector3.zero, quat, new Vector3(1, 1, 1));
+        var rotationMatrix = Matrix4x4.TRS(Vector3.zero, quat, Vector3.one);
         rotateMaterial.SetMatrix("_TextureRotation", rotationMatrix);
 
         Graphics.Blit(croppedTexture, rotatedRenderTexture, rotateMaterial);
