@@ -272,23 +272,23 @@ namespace Torsatra.WorkingRegion
             // Only Looped shows easing, and only PingPong hides reverse playback.
             switch (mode.value)
             {
-                case 0:
+                case (int)AnimationModeEnum.OneWay:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(true);
-                    mode.value = 0;
+                    mode.value = (int)AnimationModeEnum.OneWay;
                     break;
 
-                case 2:
+                case (int)AnimationModeEnum.Looped:
                     easing.SetActive(true);
                     reverseAnimationGroup.SetActive(true);
                     break;
 
-                case 3:
+                case (int)AnimationModeEnum.LoopWithRoll:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(true);
                     break;
 
-                case 1:
+                case (int)AnimationModeEnum.PingPong:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(false);
                     break;
@@ -471,7 +471,7 @@ namespace Torsatra.WorkingRegion
     }
 
     /// <summary>
-    /// Order matches the mode dropdown indices used as plain numbers in OnModeChanged.
+    /// Order matches the mode dropdown indices and the ints stored in project data.
     /// </summary>
     public enum AnimationModeEnum
     {
