@@ -126,9 +126,9 @@ namespace PicAnimate.WorkingRegion
             {
                 switch (previewFpsIndex)
                 {
-                    case 1: return 6;
-                    case 2: return 9;
-                    default: return 3;
+                    case 1: return Constants.SIX_FPS;
+                    case 2: return Constants.NINE_FPS;
+                    default: return Constants.THREE_FPS;
                 }
             }
         }

@@ -140,11 +140,11 @@ namespace Torsatra.WorkingRegion
                 {
                     case 0:
                     default:
-                        return 3;
+                        return Constants.THREE_FPS;
                     case 1:
-                        return 6;
+                        return Constants.SIX_FPS;
                     case 2:
-                        return 9;
+                        return Constants.NINE_FPS;
                 }
             }
         }
