@@ -213,7 +213,7 @@ namespace Torsatra.WorkingRegion
                 case (int)AnimationPresetsEnum.DefaultRoll:
                     // DefaultRoll also resets easing to the first entry.
                     easing.SetActive(true);
-                    easingDropDown.value = 0;
+                    easingDropDown.value = (int)AnimationEasing.Linear;
                     secondsSlider.value = Constants.TWO_SECONDS;
                     mode.value = (int)AnimationModeEnum.Looped;
                     preset.value = (int)AnimationPresetsEnum.DefaultRoll;
