@@ -111,7 +111,7 @@ public class AnimationController : MonoBehaviour
             LayersPanel.Instance.ImageLayerToggle.isOn = NeedToShowImage;
             // Editing runs at a fixed 12 fps; playback uses the FPS chosen in the animation
             // properties.
-            Application.targetFrameRate = 12;
+            Application.targetFrameRate = Constants.FRAME_RATE;
             // Resets the background alpha to fully opaque, in case playback changed it.
             this.material.color = new Color(this.material.color.r, this.material.color.g, this.material.color.b, 1f);
             LayersController.Instance.OriginGameObject.SetActive(LayersPanel.Instance.ImageLayerToggle.isOn);
@@ -166,7 +166,7 @@ public class AnimationController : MonoBehaviour
                 List<float> mgMap = magnitudeMap[i];
                 // Maps time to distance along the path; for example 1 s of a 4 s animation on a
                 // 100-unit path gives pathTime 25.
-                float pathTime = (float)elapsedTime / (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * mgMap[mgMap.Count - 1];
+                float pathTime = elapsedTime / (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * mgMap[mgMap.Count - 1];
                 Vector3 newposition;
                 if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                 {
@@ -180,20 +180,20 @@ public class AnimationController : MonoBehaviour
                 }
                 // Backward walks are used for reverse mode, for the second half of ping-pong and
                 // for the first half of reversed ping-pong.
-                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode != 1 ||
-                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && pathTime >= mgMap[mgMap.Count - 1] * 0.5f ||
-                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && pathTime <= mgMap[mgMap.Count - 1] * 0.5f)
+                if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode != (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ||
+                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && pathTime >= mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH ||
+                    Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && pathTime <= mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH)
                 {
-                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
+                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && !Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
                         // Forward ping-pong in its second half: distance is measured from the
                         // midpoint so that, after doubling, it runs 0..total back along the path.
-                        pathTime = (float)(pathTime - mgMap[mgMap.Count - 1] * 0.5f);
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     }
 
                     // In ping-pong mode each half of the duration covers the whole path, so
                     // distance is doubled.
-                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2f : 1f;
+                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ? 2f : 1f;
                     // Walks segments from the last down to j = -1, which stands for the first
                     // segment, measuring distance from the path end backward.
                     for (int j = (mgMap.Count - 2); j >= -1; j--)
@@ -211,8 +211,8 @@ public class AnimationController : MonoBehaviour
                             Vector2 endSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 2];
                             Vector2 startSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
 
-                            Vector2 startpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)endSubSegment), this.transform);
-                            Vector2 endpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)startSubSegment), this.transform);
+                            Vector2 startpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(endSubSegment), this.transform);
+                            Vector2 endpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(startSubSegment), this.transform);
                             Vector2 dir = endpos - startpos;
                             newposition = new Vector3(startpos.x + dir.x * t, startpos.y + dir.y * t, Constants.VECTOR_Z_ZERO);
                             break;
@@ -223,29 +223,29 @@ public class AnimationController : MonoBehaviour
                 {
                     // Reversed ping-pong in its second half is handled here and shifted so that it
                     // plays forward from the start.
-                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
+                    if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong && Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.isReverseAnimation)
                     {
-                        pathTime = (float)(pathTime - mgMap[mgMap.Count - 1] * 0.5f);
+                        pathTime = pathTime - mgMap[mgMap.Count - 1] * Constants.HALF_OF_ANIMATION_PATH;
                     }
 
-                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1 ? 2f : 1f;
+                    pathTime *= Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong ? 2f : 1f;
                     for (int j = 0; j < mgMap.Count; j++)
                     {
-                        float curMg = (float)mgMap[j];
+                        float curMg = mgMap[j];
                         // Strict > picks the first segment whose cumulative end lies past
                         // pathTime; at exactly the total length nothing matches and the default
                         // start position stays.
                         if (curMg > pathTime)
                         {
-                            float subSegmentMg = (float)mgMap[j] - (j == 0 ? 0f : mgMap[j - 1]);
+                            float subSegmentMg = mgMap[j] - (j == 0 ? 0f : mgMap[j - 1]);
                             // Local fraction inside segment j; for example cumulative [3, 7] and
                             // pathTime 5 gives j = 1, t = (5 - 3) / 4 = 0.5.
                             float t = (pathTime - (curMg - subSegmentMg)) / subSegmentMg;
                             Vector2 startSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j];
                             Vector2 endSubSegment = AnimationLinesController.Instance.LineData.lines[i].customPath[j + 1];
 
-                            Vector2 startpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)startSubSegment), this.transform);
-                            Vector2 endpos = (Vector2)VectorHelper.ConvertVector(VectorHelper.GetPosition((Vector3)endSubSegment), this.transform);
+                            Vector2 startpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(startSubSegment), this.transform);
+                            Vector2 endpos = VectorHelper.ConvertVector(VectorHelper.GetPosition(endSubSegment), this.transform);
                             Vector2 dir = endpos - startpos;
                             newposition = new Vector3(startpos.x + dir.x * t, startpos.y + dir.y * t, Constants.VECTOR_Z_ZERO);
                             break;
@@ -281,7 +281,7 @@ public class AnimationController : MonoBehaviour
     private void Animation(int ind, float time, Line line)
     {
         float evalTime = 0f;
-        if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == 1)
+        if (Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.mode == (int)Torsatra.WorkingRegion.AnimationModeEnum.PingPong)
         {
             // In ping-pong mode time rises to seconds × HALF_OF_ANIMATION_PATH and falls back,
             // then is doubled to span the full range.
@@ -326,8 +326,7 @@ public class AnimationController : MonoBehaviour
     public void SetSecondImage(float frameTime)
     {
         // Samples the frame half a duration later; GetFrameByTime wraps it back into range.
-        var secondFrame = frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * 0.5f;
-        GetFrameByTime(secondFrame);
+        GetFrameByTime(frameTime + (float)Torsatra.WorkingRegion.AnimationProperties.Instance.AnimationPropertiesData.seconds * Constants.HALF_OF_ANIMATION_PATH);
     }
 
     internal void CalculateCustomPath()

@@ -95,11 +95,8 @@ public class AnimationLinesController : MonoBehaviour
 
             Vector3 pointerUV = VectorHelper.GetUV(Input.mousePosition);
             // Keeps new points just inside the image edges, in UV space between 0.005 and 0.995.
-            var pointXOVrFlow = Mathf.Clamp(pointerUV.x, POINT_COEF, (1 - POINT_COEF));
-            var pointOVrFlow = Mathf.Clamp(pointerUV.y, POINT_COEF, (1 - POINT_COEF));
-
-            pointerUV.x = pointXOVrFlow;
-            pointerUV.y = pointOVrFlow;
+            pointerUV.x = Mathf.Clamp(pointerUV.x, POINT_COEF, (1 - POINT_COEF));
+            pointerUV.y = Mathf.Clamp(pointerUV.y, POINT_COEF, (1 - POINT_COEF));
 
             startPoint = pointerUV;
             CreateLine(pointerUV, pointerUV, data.pressEventCamera);
@@ -153,12 +150,12 @@ public class AnimationLinesController : MonoBehaviour
         {
             return;
         }
-        endPoint = VectorHelper.GetUV((Vector3)eventData.currentInputModule.input.mousePosition);
+        endPoint = VectorHelper.GetUV(eventData.currentInputModule.input.mousePosition);
         if (this.lineController != null && Torsatra.WorkingRegion.AnimationPoints.Instance.IsCustomPaths)
         {
             // Custom paths are saved on every drag event; direct lines are saved only on pointer
             // up.
-            DrawCustomLine((Vector2)endPoint);
+            DrawCustomLine(endPoint);
             this.SaveLines();
         }
         else

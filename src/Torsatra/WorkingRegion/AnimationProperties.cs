@@ -140,11 +140,11 @@ namespace Torsatra.WorkingRegion
                 {
                     case 0:
                     default:
-                        return 3;
+                        return Constants.THREE_FPS;
                     case 1:
-                        return 6;
+                        return Constants.SIX_FPS;
                     case 2:
-                        return 9;
+                        return Constants.NINE_FPS;
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace Torsatra.WorkingRegion
                 case (int)AnimationPresetsEnum.DefaultRoll:
                     // DefaultRoll also resets easing to the first entry.
                     easing.SetActive(true);
-                    easingDropDown.value = 0;
+                    easingDropDown.value = (int)AnimationEasing.Linear;
                     secondsSlider.value = Constants.TWO_SECONDS;
                     mode.value = (int)AnimationModeEnum.Looped;
                     preset.value = (int)AnimationPresetsEnum.DefaultRoll;
@@ -272,23 +272,23 @@ namespace Torsatra.WorkingRegion
             // Only Looped shows easing, and only PingPong hides reverse playback.
             switch (mode.value)
             {
-                case 0:
+                case (int)AnimationModeEnum.OneWay:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(true);
-                    mode.value = 0;
+                    mode.value = (int)AnimationModeEnum.OneWay;
                     break;
 
-                case 2:
+                case (int)AnimationModeEnum.Looped:
                     easing.SetActive(true);
                     reverseAnimationGroup.SetActive(true);
                     break;
 
-                case 3:
+                case (int)AnimationModeEnum.LoopWithRoll:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(true);
                     break;
 
-                case 1:
+                case (int)AnimationModeEnum.PingPong:
                     easing.SetActive(false);
                     reverseAnimationGroup.SetActive(false);
                     break;
@@ -471,7 +471,7 @@ namespace Torsatra.WorkingRegion
     }
 
     /// <summary>
-    /// Order matches the mode dropdown indices used as plain numbers in OnModeChanged.
+    /// Order matches the mode dropdown indices and the ints stored in project data.
     /// </summary>
     public enum AnimationModeEnum
     {
