@@ -212,13 +212,13 @@ namespace Torsatra.Watermark
         /// </summary>
         private void SetAspectFitContentMode()
         {
-            var mask = watermarkRawImage.mainTexture;
-            var markSeq = watermarkMaskSize.x / mask.width;
-            var markSeq1 = watermarkMaskSize.y / mask.height;
+            var texture = watermarkRawImage.mainTexture;
+            var widthRatio = watermarkMaskSize.x / texture.width;
+            var heightRatio = watermarkMaskSize.y / texture.height;
             watermarkRawImage.SetNativeSize();
             // The smaller ratio limits the size. The axis it belongs to is stretched, and the
             // other axis is derived from it.
-            if (markSeq <= markSeq1)
+            if (widthRatio <= heightRatio)
             {
                 var imageTransformationSetting = new ImageTransformationSetting
                 {
@@ -232,8 +232,8 @@ namespace Torsatra.Watermark
                 SetTextureTransformPosition(imageTransformationSetting);
                 // Half the scaled height sits above the centre anchor and half below, in the units
                 // of watermarkMaskSize.
-                watermarkImageRectTransform.offsetMax = new Vector2(0.0f, mask.height * markSeq / 2);
-                watermarkImageRectTransform.offsetMin = new Vector2(0.0f, mask.height * markSeq / -2);
+                watermarkImageRectTransform.offsetMax = new Vector2(0.0f, texture.height * widthRatio / 2);
+                watermarkImageRectTransform.offsetMin = new Vector2(0.0f, texture.height * widthRatio / -2);
             }
             else
             {
@@ -247,8 +247,8 @@ namespace Torsatra.Watermark
                     pivotY = MID_PIVOT_VALUE
                 };
                 SetTextureTransformPosition(imageTransformationSetting);
-                watermarkImageRectTransform.offsetMax = new Vector2(mask.width * markSeq1 / 2, 0.0f);
-                watermarkImageRectTransform.offsetMin = new Vector2(mask.width * markSeq1 / -2, 0.0f);
+                watermarkImageRectTransform.offsetMax = new Vector2(texture.width * heightRatio / 2, 0.0f);
+                watermarkImageRectTransform.offsetMin = new Vector2(texture.width * heightRatio / -2, 0.0f);
             }
         }
         
@@ -259,13 +259,13 @@ namespace Torsatra.Watermark
         /// </summary>
         private void SetAspectFillContentMode()
         {
-            var mask = watermarkRawImage.mainTexture;
-            var markSeq = watermarkMaskSize.x / mask.width;
-            var markSeq1 = watermarkMaskSize.y / mask.height;
+            var texture = watermarkRawImage.mainTexture;
+            var widthRatio = watermarkMaskSize.x / texture.width;
+            var heightRatio = watermarkMaskSize.y / texture.height;
             watermarkRawImage.SetNativeSize();
             // The comparison is the reverse of aspect fit: the axis with the larger ratio is the
             // one stretched.
-            if (markSeq >= markSeq1)
+            if (widthRatio >= heightRatio)
             {
                 var imageTransformationSetting = new ImageTransformationSetting
                 {
@@ -277,8 +277,8 @@ namespace Torsatra.Watermark
                     pivotY = MID_PIVOT_VALUE
                 };
                 SetTextureTransformPosition(imageTransformationSetting);
-                watermarkImageRectTransform.offsetMax = new Vector2(0.0f, mask.height * markSeq / 2);
-                watermarkImageRectTransform.offsetMin = new Vector2(0.0f, mask.height * markSeq / -2);
+                watermarkImageRectTransform.offsetMax = new Vector2(0.0f, texture.height * widthRatio / 2);
+                watermarkImageRectTransform.offsetMin = new Vector2(0.0f, texture.height * widthRatio / -2);
             }
             else
             {
@@ -292,8 +292,8 @@ namespace Torsatra.Watermark
                     pivotY = MID_PIVOT_VALUE
                 };
                 SetTextureTransformPosition(imageTransformationSetting);
-                watermarkImageRectTransform.offsetMax = new Vector2(mask.width * markSeq1 / 2, 0.0f);
-                watermarkImageRectTransform.offsetMin = new Vector2(mask.width * markSeq1 / -2, 0.0f);
+                watermarkImageRectTransform.offsetMax = new Vector2(texture.width * heightRatio / 2, 0.0f);
+                watermarkImageRectTransform.offsetMin = new Vector2(texture.width * heightRatio / -2, 0.0f);
             }
         }
 
