@@ -505,9 +505,7 @@ namespace Torsatra.Watermark
         private void InitWatermarkMaskRectSizes()
         {
             var projectTexture = ProjectManager.Instance.GetProjectTexture();
-            int maskWidth = projectTexture.width;
-            int maskHeght = projectTexture.height;
-            watermarkMaskSize = new Vector2(maskWidth, maskHeght);
+            watermarkMaskSize = new Vector2(projectTexture.width, projectTexture.height);
         }
     }
 }
