@@ -201,9 +201,7 @@ namespace Torsatra.Pixabay
             cellList.Add(cell);
             cell.SetScrollRect(scrollZone);
 
-            var emptyPlaceholder = placeholder.gameObject;
-
-            if (emptyPlaceholder.activeSelf)
+            if (placeholder.gameObject.activeSelf)
             {
                 placeholder.gameObject.SetActive(false);
             }
@@ -363,9 +361,8 @@ namespace Torsatra.Pixabay
                 }
 
                 var view = localView as ICellView;
-                var texture = www.texture;
 
-                view.Texture = texture;
+                view.Texture = www.texture;
                 view.IsActivityIndicatorActive = false;
             }, message =>
             {
