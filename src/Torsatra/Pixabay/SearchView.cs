@@ -317,8 +317,8 @@ namespace Torsatra.Pixabay
 
             foreach (var cell in cellList)
             {
-                var v = new Vector3[4];
-                cell.LocalTransform.GetWorldCorners(v);
+                var corners = new Vector3[4];
+                cell.LocalTransform.GetWorldCorners(corners);
 
                 var isCellVisible = false;
 
@@ -327,7 +327,7 @@ namespace Torsatra.Pixabay
                 // scroll area. A null camera assumes a screen-space overlay canvas.
                 for (var i = 0; i < 2; i++)
                 {
-                    var screenPoint = RectTransformUtility.WorldToScreenPoint(null, v[i * 2]);
+                    var screenPoint = RectTransformUtility.WorldToScreenPoint(null, corners[i * 2]);
 
                     if (!RectTransformUtility.RectangleContainsScreenPoint(scrollRect, screenPoint))
                     {
