@@ -261,9 +261,9 @@ namespace Torsatra.Pixabay {
 				cache.Put(hash, observable);
 			}
 
-			IObservable<SearchImageResult> o = cache.Get(hash) as IObservable<SearchImageResult>;
+			IObservable<SearchImageResult> cachedSearch = cache.Get(hash) as IObservable<SearchImageResult>;
 			// A cached result carries this search's index, so it is not dropped as an older one.
-			o?.Select(result => new SearchImageResult(result.SearchResult, localIndex)).Subscribe(result => imageSearchResult.OnNext(result),
+			cachedSearch?.Select(result => new SearchImageResult(result.SearchResult, localIndex)).Subscribe(result => imageSearchResult.OnNext(result),
 				exception => {
 					// Stop previous subscriptions
 					Subject<SearchImageResult> previous = imageSearchResult;
@@ -295,12 +295,12 @@ namespace Torsatra.Pixabay {
 		/// it alter the current filter without notifying subscribers.
 		/// </summary>
 		public void DefineFilter([NotNull] Object filter) {
-			SearchImageFilter filterClone = filter as SearchImageFilter;
+			SearchImageFilter imageSearchFilter = filter as SearchImageFilter;
 			if (!(filter is SearchImageFilter)) {
 				return;
 			}
 			
-			imageFilter.Value = filterClone;
+			imageFilter.Value = imageSearchFilter;
 		}
 		#endregion
 	}
