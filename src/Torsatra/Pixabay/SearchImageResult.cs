@@ -25,22 +25,22 @@ namespace Torsatra.Pixabay
         protected override object ParseResponse([NotNull] string result)
         {
             var resultValue = new ImageResponse();
-            var requestData = (Dictionary<string, object>)Json.Deserialize(result);
+            var responseData = (Dictionary<string, object>)Json.Deserialize(result);
 
-            if (requestData == null)
+            if (responseData == null)
             {
                 throw new Exception(result);
             }
 
-            JsonApi.JsonApi.ParseAttributes(requestData, resultValue, typeof(ImageResponse));
+            JsonApi.JsonApi.ParseAttributes(responseData, resultValue, typeof(ImageResponse));
 
             // Hits holds untyped dictionaries. Each one is parsed into a typed ImageHit and
             // appended to HitValues in response order, and a hit that is not a JSON object fails
             // the cast.
-            foreach (var obj in resultValue.Hits)
+            foreach (var rawHit in resultValue.Hits)
             {
                 var hit = new ImageResponse.ImageHit();
-                JsonApi.JsonApi.ParseAttributes((Dictionary<string, object>)obj, hit, typeof(ImageResponse.ImageHit));
+                JsonApi.JsonApi.ParseAttributes((Dictionary<string, object>)rawHit, hit, typeof(ImageResponse.ImageHit));
 
                 resultValue.HitValues.Add(hit);
             }
