@@ -16,21 +16,21 @@ namespace Torsatra.Pixabay
 
         private readonly List<GameObject> options = new List<GameObject>();
 
-        public void Set(IEnumerable<IDownloadData> select, Action<int> action)
+        public void Set(IEnumerable<IDownloadData> downloadOptions, Action<int> action)
         {
             // Materialised once so Length is stable and the source is enumerated only once.
-            var preview = select.ToArray();
+            var downloads = downloadOptions.ToArray();
 
-            int previewIndex = 0;
-            for (; previewIndex < preview.Length; previewIndex++)
+            int downloadIndex = 0;
+            for (; downloadIndex < downloads.Length; downloadIndex++)
             {
                 // Copied per iteration so each callback captures its own index rather than the
                 // shared loop variable.
-                int optionIndex = previewIndex;
-                if (options.Count > previewIndex)
+                int optionIndex = downloadIndex;
+                if (options.Count > downloadIndex)
                 {
-                    ICellContextOption element = options[previewIndex].GetComponent<ICellContextOption>();
-                    element.Set(preview[previewIndex].Name, () => action(optionIndex));
+                    ICellContextOption element = options[downloadIndex].GetComponent<ICellContextOption>();
+                    element.Set(downloads[downloadIndex].Name, () => action(optionIndex));
                 }
                 else
                 {
@@ -39,23 +39,23 @@ namespace Torsatra.Pixabay
                     ICellContextOption element = copy.GetComponent<ICellContextOption>();
                     options.Add(copy);
 
-                    element.Set(preview[previewIndex].Name, () => action(optionIndex));
+                    element.Set(downloads[downloadIndex].Name, () => action(optionIndex));
                 }
             }
 
-            if (preview.Length >= options.Count)
+            if (downloads.Length >= options.Count)
             {
                 return;
             }
 
-            // Continues from preview.Length. E.g. 2 previews and 5 options destroy options 2 to 4,
+            // Continues from downloads.Length. E.g. 2 downloads and 5 options destroy options 2 to 4,
             // then remove those 3 entries.
-            for (; previewIndex < options.Count; previewIndex++)
+            for (; downloadIndex < options.Count; downloadIndex++)
             {
-                Destroy(options[previewIndex]);
+                Destroy(options[downloadIndex]);
             }
 
-            options.RemoveRange(preview.Length, options.Count - preview.Length);
+            options.RemoveRange(downloads.Length, options.Count - downloads.Length);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Torsatra.Pixabay
         /// Callers must pass a non-null sequence of download options; the action receives an int
         /// that picks one of them.
         /// </summary>
-        void Set([NotNull] IEnumerable<IDownloadData> select, Action<int> action);
+        void Set([NotNull] IEnumerable<IDownloadData> downloadOptions, Action<int> action);
     }
 
     interface ICellContextOption
