@@ -219,16 +219,14 @@ public class BrightnessContrastToolPanel : MonoBehaviour
         // Maps slider -100..100 to 0..1 rounded to three decimals; e.g. 0 gives 0.5 and 37 gives
         // 0.685.
         float result = Mathf.InverseLerp(-100, 100, value);
-        float roundedValue = (float)Math.Round(result, 3);
-        return roundedValue;
+        return (float)Math.Round(result, 3);
     }
 
     // Contrast
     private float LerpContrast(float value)
     {
         float result = Mathf.InverseLerp(-100, 100, value);
-        float roundedValue = (float)Math.Round(result, 3);
-        return roundedValue;
+        return (float)Math.Round(result, 3);
     }
 
     public void AddUndoEvent()

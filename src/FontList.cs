@@ -43,8 +43,7 @@ public class FontList
     {
         // TextProperties.fontSize holds an index into this list, not a point size. For example,
         // index 7 gives 24.
-        int[] _fontSize = new int[14] { 8, 9, 10, 11, 12, 14, 18, 24, 30, 36, 48, 60, 72, 96 };
-        fontSize = new List<int>(_fontSize);
+        fontSize = new List<int>(new int[14] { 8, 9, 10, 11, 12, 14, 18, 24, 30, 36, 48, 60, 72, 96 });
     }
 
     private void CreateFontsNameList()

@@ -37,9 +37,7 @@ public class HEXConverter {
     /// </summary>
     public static string colorToHex(Color c)
     {
-        string h = string.Empty;
-        h = string.Format("{0:X2}{1:X2}{2:X2}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
-        return h;
+        return string.Format("{0:X2}{1:X2}{2:X2}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
     }
 
     //checks if string is allleast 6 chars long
