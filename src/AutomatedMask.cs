@@ -68,10 +68,8 @@ public class AutomatedMask : MonoBehaviour {
         Destroy(scaled);
         File.WriteAllBytes(tempPath + "original.png", bytes);
 
-        var path = string.Empty;
-        path = Application.streamingAssetsPath + "/Plugins/OpenCV/grabcut.exe";
         var startInfo = new ProcessStartInfo();
-        startInfo.FileName = path;
+        startInfo.FileName = Application.streamingAssetsPath + "/Plugins/OpenCV/grabcut.exe";
         startInfo.Arguments = string.Format(" --image=\"{0}\" --mask=\"{1}\" --background=\"{2}\" --iterations={3}", tempPath + "original.png", tempPath + "mask.png", tempPath + "result-mask.png", iterationCount);
         startInfo.CreateNoWindow = true;
         startInfo.UseShellExecute = false;
@@ -109,9 +107,7 @@ public class AutomatedMask : MonoBehaviour {
                 UnityEngine.Debug.LogError(errorStream);
             }
 
-            var pathPrefix = string.Empty;
-            pathPrefix = "file:///";
-            var request = new WWW(pathPrefix + tempPath + "result-mask.png");
+            var request = new WWW("file:///" + tempPath + "result-mask.png");
             while (!request.isDone) {
                 yield return new WaitForSeconds(0.1f);
             }
