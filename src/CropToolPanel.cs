@@ -193,7 +193,7 @@ public class CropToolPanel : MonoBehaviour
                 break;
             case 1:
                 CropMasking.Instance.IsSaveAspectRatio = true;
-                CropMasking.Instance.SetAspectRatio((float)LayersController.Instance.OriginalTexture.width, (float)LayersController.Instance.OriginalTexture.height);
+                CropMasking.Instance.SetAspectRatio(LayersController.Instance.OriginalTexture.width, LayersController.Instance.OriginalTexture.height);
                 break;
             case 12:
                 CropMasking.Instance.IsSaveAspectRatio = true;
