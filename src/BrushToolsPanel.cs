@@ -17,12 +17,12 @@ public class BrushToolsPanel : MonoBehaviour
     /// <summary>
     /// Defaults to 8, inside the 1 to 64 slider range set in Awake.
     /// </summary>
-    private int brushSize = 8;
+    private int brushSize = Constants.DEFAULT_BRUSH_SIZE;
 
     public void Awake()
     {
-        brushSizeSlider.minValue = 1;
-        brushSizeSlider.maxValue = 64;
+        brushSizeSlider.minValue = Constants.MIN_BRUSH_SIZE;
+        brushSizeSlider.maxValue = Constants.MAX_BRUSH_SIZE;
 
         // The dropdown is filled from BrushType, so option indices match enum values as long as
         // values run 0, 1, 2 in order.

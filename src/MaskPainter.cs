@@ -33,7 +33,7 @@ public class MaskPainter : MonoBehaviour
     private BrushType brushType;
     private MouseButtonType lastPressedButton = MouseButtonType.NONE;
     private PixelCoordinates lastPointerDragPosition = new PixelCoordinates();
-    private int radius = 8;
+    private int radius = Constants.DEFAULT_BRUSH_SIZE;
     private int textureBrushRadius = 8;
 
     public Color BrushColor
