@@ -79,10 +79,10 @@ public class FeatherPreviewPanel : MonoBehaviour {
 
 	// Start is called before the first frame update
 	public void Start() {
-		backgroundSlider.minValue = 0;
-		backgroundSlider.maxValue = 10;
-		foregroundSlider.minValue = 0;
-		foregroundSlider.maxValue = 10;
+		backgroundSlider.minValue = Constants.BACKGROUND_SLIDER_MIN_VALUE;
+		backgroundSlider.maxValue = Constants.BACKGROUND_SLIDER_MAX_VALUE;
+		foregroundSlider.minValue = Constants.FOREGROUND_SLIDER_MIN_VALUE;
+		foregroundSlider.maxValue = Constants.FOREGROUND_SLIDER_MAX_VALUE;
         // Slider ranges are set before the saved values are applied, so those values stay within 0
         // to 10.
         featherPreviewData = ProjectManager.Instance.Data.featherPreviewData;
