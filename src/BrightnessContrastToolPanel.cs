@@ -90,17 +90,17 @@ public class BrightnessContrastToolPanel : MonoBehaviour
         }
 
         // Brightness
-        brightnessSlider.minValue = -100;
+        brightnessSlider.minValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MIN_VALUE;
         // Sliders run from -100 to 100, with 0 as neutral.
-        brightnessSlider.maxValue = 100;
-        brightnessSlider.value = 0f;
-        BrightnessValue = LerpBrightness(0f);
+        brightnessSlider.maxValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MAX_VALUE;
+        brightnessSlider.value = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_DEFAULT_VALUE;
+        BrightnessValue = LerpBrightness(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_DEFAULT_VALUE);
 
         // Contrast
-        contrastSlider.minValue = -100;
-        contrastSlider.maxValue = 100;
-        contrastSlider.value = 0f;
-        ContrastValue = LerpContrast(0f);
+        contrastSlider.minValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MIN_VALUE;
+        contrastSlider.maxValue = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MAX_VALUE;
+        contrastSlider.value = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_DEFAULT_VALUE;
+        ContrastValue = LerpContrast(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_DEFAULT_VALUE);
 
         // Assumes ProjectManager has already loaded project data, since this runs in Awake.
         brightnessContrastToolData = ProjectManager.Instance.Data.brightnessContrastToolData;
@@ -160,7 +160,7 @@ public class BrightnessContrastToolPanel : MonoBehaviour
         // back, so the field always shows an in-range integer.
         int.TryParse(brightnessValue, out value);
 
-        value = Mathf.Clamp(value, -100, 100);
+        value = Mathf.Clamp(value, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MIN_VALUE, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MAX_VALUE);
         brightnessSlider.value = value;
         brightnessValueText.text = value.ToString();
     }
@@ -176,7 +176,7 @@ public class BrightnessContrastToolPanel : MonoBehaviour
         int value = 0;
         int.TryParse(contrastValue, out value);
 
-        value = Mathf.Clamp(value, -100, 100);
+        value = Mathf.Clamp(value, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MIN_VALUE, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MAX_VALUE);
         contrastSlider.value = value;
         contrastValueText.text = value.ToString();
     }
@@ -189,8 +189,8 @@ public class BrightnessContrastToolPanel : MonoBehaviour
 
     public void OnResetButtonClick()
     {
-        brightnessSlider.value = 0f;
-        contrastSlider.value = 0f;
+        brightnessSlider.value = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_DEFAULT_VALUE;
+        contrastSlider.value = Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_DEFAULT_VALUE;
         ResetBrightnessAndContrast();
     }
 
@@ -205,10 +205,10 @@ public class BrightnessContrastToolPanel : MonoBehaviour
     private void ResetBrightnessAndContrast()
     {
         // Brightness
-        BrightnessValue = LerpBrightness(0f);
+        BrightnessValue = LerpBrightness(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_DEFAULT_VALUE);
 
         // Contrast
-        ContrastValue = LerpContrast(0f);
+        ContrastValue = LerpContrast(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_DEFAULT_VALUE);
         AddUndoEvent();
         SaveUISettings();
     }
@@ -218,15 +218,15 @@ public class BrightnessContrastToolPanel : MonoBehaviour
     {
         // Maps slider -100..100 to 0..1 rounded to three decimals; e.g. 0 gives 0.5 and 37 gives
         // 0.685.
-        float result = Mathf.InverseLerp(-100, 100, value);
-        return (float)Math.Round(result, 3);
+        float result = Mathf.InverseLerp(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MIN_VALUE, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_BRIGHTNESS_SLIDER_MAX_VALUE, value);
+        return (float)Math.Round(result, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_DIGIT);
     }
 
     // Contrast
     private float LerpContrast(float value)
     {
-        float result = Mathf.InverseLerp(-100, 100, value);
-        return (float)Math.Round(result, 3);
+        float result = Mathf.InverseLerp(Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MIN_VALUE, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_CONTRAST_SLIDER_MAX_VALUE, value);
+        return (float)Math.Round(result, Constants.BRIGHTNESS_AND_CONTRAST_PANEL_DIGIT);
     }
 
     public void AddUndoEvent()
