@@ -78,7 +78,7 @@ public class CropToolPanel : MonoBehaviour
         selectPresetDropDown.options.Add(new Dropdown.OptionData("Square 1080x1080"));
         presets[12] = new CropPreset("Custom Aspect Ratio", 1, 1);
         selectPresetDropDown.options.Add(new Dropdown.OptionData("Custom Aspect Ratio"));
-        customRatioInputFields.SetActive(selectPresetDropDown.value == 12);
+        customRatioInputFields.SetActive(selectPresetDropDown.value == Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX);
     }
 
     public void Start()
@@ -108,7 +108,7 @@ public class CropToolPanel : MonoBehaviour
         customWidth.text = cropToolData.CustomRatioWidth.ToString();
         customHeight.text = cropToolData.CustomRatioHeight.ToString();
 
-        if (selectPresetDropDown.value == 12)
+        if (selectPresetDropDown.value == Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX)
         {
             CropMasking.Instance.SetAspectRatio(cropToolData.CustomRatioWidth, cropToolData.CustomRatioHeight);
         }
@@ -183,19 +183,19 @@ public class CropToolPanel : MonoBehaviour
 
     public void OnSelectPreset(int presetIndex)
     {
-        customRatioInputFields.SetActive(presetIndex == 12);
+        customRatioInputFields.SetActive(presetIndex == Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX);
 
         CropMasking.Instance.CropPreset = presetIndex;
         switch (presetIndex)
         {
-            case 0:
+            case Constants.CROP_TOOL_PANEL_FREE_CROP_INDEX:
                 CropMasking.Instance.IsSaveAspectRatio = false;
                 break;
-            case 1:
+            case Constants.CROP_TOOL_PANEL_ORIGINAL_CROP_INDEX:
                 CropMasking.Instance.IsSaveAspectRatio = true;
                 CropMasking.Instance.SetAspectRatio(LayersController.Instance.OriginalTexture.width, LayersController.Instance.OriginalTexture.height);
                 break;
-            case 12:
+            case Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX:
                 CropMasking.Instance.IsSaveAspectRatio = true;
                 // Missing, unparsable, zero or negative sizes become 1, keeping the aspect ratio
                 // from dividing by zero.
@@ -236,7 +236,7 @@ public class CropToolPanel : MonoBehaviour
         // The frame goes back over the whole image before the preset's change records the undo step.
         CropMasking.Instance.IsSaveAspectRatio = false;
         CropMasking.Instance.Controls.ResetMask();
-        selectPresetDropDown.value = 0;
+        selectPresetDropDown.value = Constants.CROP_TOOL_PANEL_FREE_CROP_INDEX;
         hideCropContainerToggle.isOn = false;
 
         SaveUISettings();
@@ -246,7 +246,7 @@ public class CropToolPanel : MonoBehaviour
     {
         // The preset entry gets the stored value, not the text just typed; only the parsed text
         // reaches SetAspectRatio.
-        presets[12].width = cropToolData.CustomRatioWidth;
+        presets[Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX].width = cropToolData.CustomRatioWidth;
 
         float width = 0;
         float.TryParse(customWidth.text, out width);
@@ -260,7 +260,7 @@ public class CropToolPanel : MonoBehaviour
 
     public void OnCustomHeightValueChange(string text)
     {
-        presets[12].height = cropToolData.CustomRatioHeight;
+        presets[Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX].height = cropToolData.CustomRatioHeight;
 
         float width = 0;
         float.TryParse(customWidth.text, out width);
