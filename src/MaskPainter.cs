@@ -231,7 +231,7 @@ public class MaskPainter : MonoBehaviour
     {
         Color32 color;
 
-        if ((!inverseButtons && lastPressedButton == 0) || (inverseButtons && lastPressedButton == MouseButtonType.RMB))
+        if ((!inverseButtons && lastPressedButton == MouseButtonType.LMB) || (inverseButtons && lastPressedButton == MouseButtonType.RMB))
         {
             color = Constants.WHITE_COLOR32;
         }
