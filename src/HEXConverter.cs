@@ -24,9 +24,9 @@ public class HEXConverter {
             }
             return new Color32(r, g, b, a);
         }
-        catch (FormatException flm)
+        catch (FormatException e)
         {
-            Debug.Log("FromatException!!! " + flm.Message);
+            Debug.Log("FromatException!!! " + e.Message);
             return Color.white;
         }
 
