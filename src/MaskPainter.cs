@@ -33,7 +33,7 @@ public class MaskPainter : MonoBehaviour
     private BrushType brushType;
     private MouseButtonType lastPressedButton = MouseButtonType.NONE;
     private PixelCoordinates lastPointerDragPosition = new PixelCoordinates();
-    private int radius = 8;
+    private int radius = Constants.DEFAULT_BRUSH_SIZE;
     private int textureBrushRadius = 8;
 
     public Color BrushColor
@@ -231,7 +231,7 @@ public class MaskPainter : MonoBehaviour
     {
         Color32 color;
 
-        if ((!inverseButtons && lastPressedButton == 0) || (inverseButtons && lastPressedButton == MouseButtonType.RMB))
+        if ((!inverseButtons && lastPressedButton == MouseButtonType.LMB) || (inverseButtons && lastPressedButton == MouseButtonType.RMB))
         {
             color = Constants.WHITE_COLOR32;
         }
