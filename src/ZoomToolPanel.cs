@@ -65,7 +65,7 @@ public class ZoomToolPanel : MonoBehaviour
     {
         zoomSlider.minValue = MIN_ZOOM_VALUE;
         zoomSlider.maxValue = MAX_ZOOM_VALUE;
-        zoomSlider.value = (int)SCALE_COEF;
+        zoomSlider.value = SCALE_COEF;
 
         zoomValueText.text = zoomSlider.value.ToString() + "%";
     }
@@ -75,7 +75,7 @@ public class ZoomToolPanel : MonoBehaviour
         zoomValueText.text = sliderValue.ToString() + "%";
 
         // Example: a value of 150 gives a uniform scale of 1.5 and the text "150%".
-        float scaleValue = (float)sliderValue / SCALE_COEF;
+        float scaleValue = sliderValue / SCALE_COEF;
 
         objectToZoom.transform.localScale = new Vector3(scaleValue, scaleValue, scaleValue);
     }
