@@ -12,8 +12,7 @@ public class ToggleGroupController : ToggleGroup
     /// </summary>
     public void InvokeActiveToggle ()
     {
-        IEnumerable<Toggle> activeToggle = ActiveToggles ();
-        foreach (Toggle t in activeToggle)
+        foreach (Toggle t in ActiveToggles ())
         {
             t.onValueChanged.Invoke (true);
         }

@@ -159,7 +159,7 @@ public class TypeToolPanel : MonoBehaviour
     {
         get
         {
-            TextProperties textProperties = new TextProperties()
+            return new TextProperties()
             {
                 text = "Text",
                 fontName = "Open Sans",
@@ -172,7 +172,6 @@ public class TypeToolPanel : MonoBehaviour
                 textColor = fontColorImage.color,
                 anchoredPosition = new Vector2(0.5f, 0.5f)
             };
-            return textProperties;
         }
     }
 
@@ -577,8 +576,7 @@ public class TypeToolPanel : MonoBehaviour
             {
                 fontFamilyDropDown.options.Add(new Dropdown.OptionData(fontName));
             }
-            int index = GetFontIndex("Open Sans");
-            fontFamilyDropDown.value = index;
+            fontFamilyDropDown.value = GetFontIndex("Open Sans");
             fontFamilyDropDown.RefreshShownValue();
         }
     }

@@ -302,8 +302,7 @@ namespace PicAnimate.Settings
 
         private List<Color> GetColors(ColorSchemeItem item, int index)
         {
-            List<Color> colors = item.options[index].colors;
-            return colors;
+            return item.options[index].colors;
         }
 
         public void ShowMoreOrLessOprions(bool state)
