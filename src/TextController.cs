@@ -254,8 +254,7 @@ public class TextController : MonoBehaviour
 
     public void SetShadow(float shadowValue)
     {
-        var shadowCValue = PrepareShadowValue(shadowValue);
-        shadow.effectColor = new Color(shadow.effectColor.r, shadow.effectColor.g, shadow.effectColor.b, shadowCValue);
+        shadow.effectColor = new Color(shadow.effectColor.r, shadow.effectColor.g, shadow.effectColor.b, PrepareShadowValue(shadowValue));
         textProperties.shadow = shadowValue;
         SaveData();
     }

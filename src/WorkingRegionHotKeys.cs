@@ -691,10 +691,8 @@ public class WorkingRegionHotKeys : MonoBehaviour
         return false;
     }
 
-    bool UndoRedo(Event currentEvent)
+    bool UndoRedo(Event curEvent)
     {
-        Event curEvent = Event.current;
-
         if (curEvent.Equals(Event.KeyboardEvent("^Y")))
         {
             animationPreviewToggle.isOn = false;
