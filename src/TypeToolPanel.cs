@@ -322,7 +322,7 @@ public class TypeToolPanel : MonoBehaviour
     {
         fontFamilyDropDown.value = GetFontIndex("Open Sans");
         // Index 11 into the font size list, matching the default chosen in SetFontSizeList.
-        fontSizeDropDown.value = 11;
+        fontSizeDropDown.value = FontList.INDEX_OF_FONT_SIZE;
         styleBold.isOn = false;
         styleItalic.isOn = false;
         styleUpperCase.isOn = false;
@@ -563,7 +563,7 @@ public class TypeToolPanel : MonoBehaviour
                 fontSizeDropDown.options.Add(new Dropdown.OptionData(FontList.Instance.FontSize[i] + "px"));
             }
 
-            fontSizeDropDown.value = 11;
+            fontSizeDropDown.value = FontList.INDEX_OF_FONT_SIZE;
             fontSizeDropDown.RefreshShownValue();
         }
     }
