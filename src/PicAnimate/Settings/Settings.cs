@@ -241,8 +241,8 @@ namespace PicAnimate.Settings
         /// </summary>
         public void SetCustomMode()
         {
-            colorPresetDropDown.value = 0;
-            settingsData.colorPresetIndex = 0;
+            colorPresetDropDown.value = FIRST_INDEX;
+            settingsData.colorPresetIndex = FIRST_INDEX;
             Save();
         }
 
