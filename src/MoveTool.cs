@@ -19,7 +19,7 @@ public class MoveTool : MonoBehaviour
 
 	private void OnValidate()
 	{
-		if ((bool)eventTrigger && !moveTool)
+		if (eventTrigger && !moveTool)
 		{
 		}
 	}
