@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class WorkingRegion : MonoBehaviour
 {
     /// <summary>
-    /// Neither constant is used in the shown code.
+    /// Neither constant is used.
     /// </summary>
     const int MAX_ELEMENT_NAME = 23;
     const int CORRECTED_LENGTH = 20;
