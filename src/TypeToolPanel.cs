@@ -159,7 +159,7 @@ public class TypeToolPanel : MonoBehaviour
     {
         get
         {
-            TextProperties textProperties = new TextProperties()
+            return new TextProperties()
             {
                 text = "Text",
                 fontName = "Open Sans",
@@ -172,7 +172,6 @@ public class TypeToolPanel : MonoBehaviour
                 textColor = fontColorImage.color,
                 anchoredPosition = new Vector2(0.5f, 0.5f)
             };
-            return textProperties;
         }
     }
 
@@ -323,7 +322,7 @@ public class TypeToolPanel : MonoBehaviour
     {
         fontFamilyDropDown.value = GetFontIndex("Open Sans");
         // Index 11 into the font size list, matching the default chosen in SetFontSizeList.
-        fontSizeDropDown.value = 11;
+        fontSizeDropDown.value = FontList.INDEX_OF_FONT_SIZE;
         styleBold.isOn = false;
         styleItalic.isOn = false;
         styleUpperCase.isOn = false;
@@ -564,7 +563,7 @@ public class TypeToolPanel : MonoBehaviour
                 fontSizeDropDown.options.Add(new Dropdown.OptionData(FontList.Instance.FontSize[i] + "px"));
             }
 
-            fontSizeDropDown.value = 11;
+            fontSizeDropDown.value = FontList.INDEX_OF_FONT_SIZE;
             fontSizeDropDown.RefreshShownValue();
         }
     }
@@ -577,8 +576,7 @@ public class TypeToolPanel : MonoBehaviour
             {
                 fontFamilyDropDown.options.Add(new Dropdown.OptionData(fontName));
             }
-            int index = GetFontIndex("Open Sans");
-            fontFamilyDropDown.value = index;
+            fontFamilyDropDown.value = GetFontIndex("Open Sans");
             fontFamilyDropDown.RefreshShownValue();
         }
     }

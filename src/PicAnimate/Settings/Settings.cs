@@ -241,8 +241,8 @@ namespace PicAnimate.Settings
         /// </summary>
         public void SetCustomMode()
         {
-            colorPresetDropDown.value = 0;
-            settingsData.colorPresetIndex = 0;
+            colorPresetDropDown.value = FIRST_INDEX;
+            settingsData.colorPresetIndex = FIRST_INDEX;
             Save();
         }
 
@@ -302,8 +302,7 @@ namespace PicAnimate.Settings
 
         private List<Color> GetColors(ColorSchemeItem item, int index)
         {
-            List<Color> colors = item.options[index].colors;
-            return colors;
+            return item.options[index].colors;
         }
 
         public void ShowMoreOrLessOprions(bool state)
