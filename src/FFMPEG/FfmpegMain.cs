@@ -9,15 +9,11 @@ namespace FFMPEG {
         /// the running platform.
         /// </summary>
         public static string InitializeFfmpegPath() {      
-            string ffmpegPath = Application.streamingAssetsPath + "/Plugins/WIN/x86/ffmpeg.exe";
-
-            return ffmpegPath;
+            return Application.streamingAssetsPath + "/Plugins/WIN/x86/ffmpeg.exe";
         }
 
         public static string InitializeFfprobePath() {      
-            string ffmpegPath = Application.streamingAssetsPath + "/Plugins/WIN/x86/ffprobe.exe";
-
-            return ffmpegPath;
+            return Application.streamingAssetsPath + "/Plugins/WIN/x86/ffprobe.exe";
         }
     }
 }
