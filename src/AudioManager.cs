@@ -96,8 +96,8 @@ public class AudioManager : MonoBehaviour {
             string[] audioFilesPaths = Directory.GetFiles(audioPath);
             foreach(string audioFilePath in audioFilesPaths) {
                 onStartLoading.Invoke();
-                UnityAction<AudioClip, string> okAction = (AudioClip okMessage, string trackPath) => {
-                    LoadSucces(okMessage, trackPath);
+                UnityAction<AudioClip, string> okAction = (AudioClip audioClip, string trackPath) => {
+                    LoadSucces(audioClip, trackPath);
                 };
                 UnityAction<string> errorAction = (string errorMessage) => {
                     LoadFailed(errorMessage);
