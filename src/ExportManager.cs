@@ -136,12 +136,9 @@ public class ExportManager : MonoBehaviour
 
     private IEnumerator ExportVideo(ExportData dataToExport)
     {
-        string arguments = string.Empty;
-
         // InvariantCulture keeps a decimal point in fps and duration on locales that use a comma.
         // -t caps the output at the loop length.
-        string videoParameters = string.Format(CultureInfo.InvariantCulture, " -y -r {0} -i \"{1}/{2}\" -t {3} ", dataToExport.FpsValue, frameSequenceDirectoryPath, IMAGES_FORMAT, dataToExport.LoopDuration);
-        arguments = videoParameters;
+        string arguments = string.Format(CultureInfo.InvariantCulture, " -y -r {0} -i \"{1}/{2}\" -t {3} ", dataToExport.FpsValue, frameSequenceDirectoryPath, IMAGES_FORMAT, dataToExport.LoopDuration);
 
         // audio
         if(dataToExport.FileType != ExportFileType.GIF)
