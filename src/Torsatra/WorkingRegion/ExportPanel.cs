@@ -658,20 +658,20 @@ namespace Torsatra.WorkingRegion
 			{
 				new ExtensionFilter(exportFile.DisplayName, exportFile.FileExtension)
 			};
-			string text2 = StandaloneFileBrowser.SaveFilePanel("Select file for export animation", string.Empty, defaultName, extensions);
-			text2 = text2.Replace("file://", string.Empty);
-			if (!string.IsNullOrEmpty(text2))
+			string exportPath = StandaloneFileBrowser.SaveFilePanel("Select file for export animation", string.Empty, defaultName, extensions);
+			exportPath = exportPath.Replace("file://", string.Empty);
+			if (!string.IsNullOrEmpty(exportPath))
 			{
-				string extension = Path.GetExtension(text2);
+				string extension = Path.GetExtension(exportPath);
 				// Adds the extension if the chosen path lacks it; the comparison ignores case.
 				if (!extension.ToLower().Equals("." + exportFile.FileExtension.ToLower()))
 				{
-					text2 = $"{text2}.{exportFile.FileExtension}";
+					exportPath = $"{exportPath}.{exportFile.FileExtension}";
 				}
 				ShowHideWindow(false);
 				ExportData exportData = new ExportData
 				{
-					Name = text2,
+					Name = exportPath,
 					Width = data.Width,
 					ExportWidth = data.ExportWidth,
 					ExportHeight = data.ExportHeight,
