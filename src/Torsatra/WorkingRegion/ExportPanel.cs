@@ -723,47 +723,47 @@ namespace Torsatra.WorkingRegion
 			{
 				return;
 			}
-			Rect uVRect = CropMasking.Instance.UVRect;
-			float num = Mathf.RoundToInt(uVRect.width * (float)LayersController.Instance.OriginalTexture.width);
-			float num2 = Mathf.RoundToInt(uVRect.height * (float)LayersController.Instance.OriginalTexture.height);
-			float num3 = num / 1280f;
-			float num4 = num2 / 1280f;
-			exportRatio = num / num2;
+			Rect uvRect = CropMasking.Instance.UVRect;
+			float width = Mathf.RoundToInt(uvRect.width * LayersController.Instance.OriginalTexture.width);
+			float height = Mathf.RoundToInt(uvRect.height * LayersController.Instance.OriginalTexture.height);
+			float widthScale = width / 1280f;
+			float heightScale = height / 1280f;
+			exportRatio = width / height;
 			if (exportRatio < 1.7777778f && exportRatio > 0.5625f)
 			{
-				if (num3 > num4)
+				if (widthScale > heightScale)
 				{
-					num = 720f * exportRatio;
-					num2 = 720f;
+					width = 720f * exportRatio;
+					height = 720f;
 				}
 				else
 				{
-					num = 720f;
-					num2 = 720f / exportRatio;
+					width = 720f;
+					height = 720f / exportRatio;
 				}
 			}
 			else if (exportRatio > 1.7777778f)
 			{
-				if (num3 > num4)
+				if (widthScale > heightScale)
 				{
-					num = 1280f;
-					num2 = 1280f / exportRatio;
+					width = 1280f;
+					height = 1280f / exportRatio;
 				}
 				else
 				{
-					num = 1280f / exportRatio;
-					num2 = 1280f;
+					width = 1280f / exportRatio;
+					height = 1280f;
 				}
 			}
-			else if (num3 > num4)
+			else if (widthScale > heightScale)
 			{
-				num = 1280f;
-				num2 = 1280f / exportRatio;
+				width = 1280f;
+				height = 1280f / exportRatio;
 			}
 			else
 			{
-				num = 1280f * exportRatio;
-				num2 = 1280f;
+				width = 1280f * exportRatio;
+				height = 1280f;
 			}
 			// Each crop preset number fills in its own fixed size. Presets 0, 1 and 12 also store
 			// the computed size in data.
@@ -772,14 +772,14 @@ namespace Torsatra.WorkingRegion
 			case 0:
 			case 1:
 			case 12:
-				data.Width = Mathf.FloorToInt(num);
-				data.Height = Mathf.FloorToInt(num2);
+				data.Width = Mathf.FloorToInt(width);
+				data.Height = Mathf.FloorToInt(height);
 				widthInput.text = data.Width.ToString();
 				heightInput.text = data.Height.ToString();
 				break;
 			case 2:
-				widthInput.text = Mathf.FloorToInt(num).ToString();
-				heightInput.text = Mathf.FloorToInt(num2).ToString();
+				widthInput.text = Mathf.FloorToInt(width).ToString();
+				heightInput.text = Mathf.FloorToInt(height).ToString();
 				break;
 			case 3:
 				widthInput.text = "820";
