@@ -726,94 +726,94 @@ namespace Torsatra.WorkingRegion
 			Rect uvRect = CropMasking.Instance.UVRect;
 			float width = Mathf.RoundToInt(uvRect.width * LayersController.Instance.OriginalTexture.width);
 			float height = Mathf.RoundToInt(uvRect.height * LayersController.Instance.OriginalTexture.height);
-			float widthScale = width / 1280f;
-			float heightScale = height / 1280f;
+			float widthScale = width / HD_VIDEO_UPPER_BOUND;
+			float heightScale = height / HD_VIDEO_UPPER_BOUND;
 			exportRatio = width / height;
-			if (exportRatio < 1.7777778f && exportRatio > 0.5625f)
+			if (exportRatio < DEFAULT_EXPORT_RATIO && exportRatio > 0.5625f)
 			{
 				if (widthScale > heightScale)
 				{
-					width = 720f * exportRatio;
-					height = 720f;
+					width = HD_VIDEO_LOWER_BOUND * exportRatio;
+					height = HD_VIDEO_LOWER_BOUND;
 				}
 				else
 				{
-					width = 720f;
-					height = 720f / exportRatio;
+					width = HD_VIDEO_LOWER_BOUND;
+					height = HD_VIDEO_LOWER_BOUND / exportRatio;
 				}
 			}
-			else if (exportRatio > 1.7777778f)
+			else if (exportRatio > DEFAULT_EXPORT_RATIO)
 			{
 				if (widthScale > heightScale)
 				{
-					width = 1280f;
-					height = 1280f / exportRatio;
+					width = HD_VIDEO_UPPER_BOUND;
+					height = HD_VIDEO_UPPER_BOUND / exportRatio;
 				}
 				else
 				{
-					width = 1280f / exportRatio;
-					height = 1280f;
+					width = HD_VIDEO_UPPER_BOUND / exportRatio;
+					height = HD_VIDEO_UPPER_BOUND;
 				}
 			}
 			else if (widthScale > heightScale)
 			{
-				width = 1280f;
-				height = 1280f / exportRatio;
+				width = HD_VIDEO_UPPER_BOUND;
+				height = HD_VIDEO_UPPER_BOUND / exportRatio;
 			}
 			else
 			{
-				width = 1280f * exportRatio;
-				height = 1280f;
+				width = HD_VIDEO_UPPER_BOUND * exportRatio;
+				height = HD_VIDEO_UPPER_BOUND;
 			}
-			// Each crop preset number fills in its own fixed size. Presets 0, 1 and 12 also store
-			// the computed size in data.
+			// Each crop preset fills in its own fixed size. The free, original and custom crops also
+			// store the computed size in data.
 			switch (CropMasking.Instance.CropPreset)
 			{
-			case 0:
-			case 1:
-			case 12:
+			case Constants.CROP_TOOL_PANEL_FREE_CROP_INDEX:
+			case Constants.CROP_TOOL_PANEL_ORIGINAL_CROP_INDEX:
+			case Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX:
 				data.Width = Mathf.FloorToInt(width);
 				data.Height = Mathf.FloorToInt(height);
 				widthInput.text = data.Width.ToString();
 				heightInput.text = data.Height.ToString();
 				break;
-			case 2:
+			case Constants.CROP_TOOL_PANEL_4_3_CROP_INDEX:
 				widthInput.text = Mathf.FloorToInt(width).ToString();
 				heightInput.text = Mathf.FloorToInt(height).ToString();
 				break;
-			case 3:
+			case Constants.CROP_TOOL_PANEL_FACEBOOK_CROP_INDEX:
 				widthInput.text = "820";
 				heightInput.text = "312";
 				break;
-			case 4:
+			case Constants.CROP_TOOL_PANEL_720_CROP_INDEX:
 				widthInput.text = "1280";
 				heightInput.text = "720";
 				break;
-			case 5:
+			case Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX:
 				widthInput.text = "720";
 				heightInput.text = "1280";
 				break;
-			case 6:
+			case Constants.CROP_TOOL_PANEL_1080_CROP_INDEX:
 				widthInput.text = "1920";
 				heightInput.text = "1080";
 				break;
-			case 7:
+			case Constants.CROP_TOOL_PANEL_1080_PORTRAIT_CROP_INDEX:
 				widthInput.text = "1080";
 				heightInput.text = "1920";
 				break;
-			case 8:
+			case Constants.CROP_TOOL_PANEL_4K_CROP_INDEX:
 				widthInput.text = "3840";
 				heightInput.text = "2160";
 				break;
-			case 9:
+			case Constants.CROP_TOOL_PANEL_4K_PORTRAIT_CROP_INDEX:
 				widthInput.text = "2160";
 				heightInput.text = "3840";
 				break;
-			case 10:
+			case Constants.CROP_TOOL_PANEL_SQUARE_720_CROP_INDEX:
 				widthInput.text = "720";
 				heightInput.text = "720";
 				break;
-			case 11:
+			case Constants.CROP_TOOL_PANEL_SQUARE_1080_CROP_INDEX:
 				widthInput.text = "1080";
 				heightInput.text = "1080";
 				break;
