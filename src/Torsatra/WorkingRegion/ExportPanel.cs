@@ -519,18 +519,18 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		private void ValidateExportWidth(int width, bool updateHeight = true)
 		{
-			int num = (!keepAspectRatio.isOn) ? data.Height : Mathf.FloorToInt((float)width / exportRatio);
+			int height = (!keepAspectRatio.isOn) ? data.Height : Mathf.FloorToInt(width / exportRatio);
 			ShowHideWidthInputWarning(false);
 			data.Width = width;
 			if (resolutionDropdown.value == 0 && updateHeight)
 			{
-				heightInput.text = num.ToString();
-				ValidateExportHeight(num, false);
+				heightInput.text = height.ToString();
+				ValidateExportHeight(height, false);
 			}
 			else if (resolutionDropdown.value == 0)
 			{
 				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
-				data.ExportHeight = ((num % 2 != 1) ? num : (num + 1));
+				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
 			}
 		}
 
@@ -556,17 +556,17 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		private void ValidateExportHeight(int height, bool updateWidth = true)
 		{
-			int num = (!keepAspectRatio.isOn) ? data.Width : Mathf.FloorToInt((float)height * exportRatio);
+			int width = (!keepAspectRatio.isOn) ? data.Width : Mathf.FloorToInt(height * exportRatio);
 			ShowHideHeightInputWarning(false);
 			data.Height = height;
 			if (resolutionDropdown.value == 0 && updateWidth)
 			{
-				widthInput.text = num.ToString();
-				ValidateExportWidth(num, false);
+				widthInput.text = width.ToString();
+				ValidateExportWidth(width, false);
 			}
 			else if (resolutionDropdown.value == 0)
 			{
-				data.ExportWidth = ((num % 2 != 1) ? num : (num + 1));
+				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
 				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
 			}
 		}
