@@ -497,7 +497,7 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		public void OnEndEditWidth(string newValue)
 		{
-			if (resolutionDropdown.value != 0)
+			if (resolutionDropdown.value != CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				return;
 			}
@@ -522,12 +522,12 @@ namespace Torsatra.WorkingRegion
 			int height = (!keepAspectRatio.isOn) ? data.Height : Mathf.FloorToInt(width / exportRatio);
 			ShowHideWidthInputWarning(false);
 			data.Width = width;
-			if (resolutionDropdown.value == 0 && updateHeight)
+			if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE && updateHeight)
 			{
 				heightInput.text = height.ToString();
 				ValidateExportHeight(height, false);
 			}
-			else if (resolutionDropdown.value == 0)
+			else if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
 				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
@@ -536,7 +536,7 @@ namespace Torsatra.WorkingRegion
 
 		public void OnEndEditHeight(string newValue)
 		{
-			if (resolutionDropdown.value != 0)
+			if (resolutionDropdown.value != CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				return;
 			}
@@ -559,12 +559,12 @@ namespace Torsatra.WorkingRegion
 			int width = (!keepAspectRatio.isOn) ? data.Width : Mathf.FloorToInt(height * exportRatio);
 			ShowHideHeightInputWarning(false);
 			data.Height = height;
-			if (resolutionDropdown.value == 0 && updateWidth)
+			if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE && updateWidth)
 			{
 				widthInput.text = width.ToString();
 				ValidateExportWidth(width, false);
 			}
-			else if (resolutionDropdown.value == 0)
+			else if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
 				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
@@ -854,10 +854,10 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		public void OnResolutionOptionChanged(int value)
 		{
-			widthInput.interactable = (value == 0);
-			heightInput.interactable = (value == 0);
-			keepAspectRatio.interactable = (value == 0);
-			if (value == 0)
+			widthInput.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			heightInput.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			keepAspectRatio.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			if (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				data.Width = ((data.Width % 2 != 1) ? data.Width : (data.Width + 1));
 				data.Height = ((data.Height % 2 != 1) ? data.Height : (data.Height + 1));
