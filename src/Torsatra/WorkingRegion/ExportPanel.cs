@@ -332,11 +332,9 @@ namespace Torsatra.WorkingRegion
 		private void InitRotationDropdown()
 		{
 			rotationDropdown.options.Clear();
-			int[] array = rotations;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < rotations.Length; i++)
 			{
-				int num = array[i];
-				rotationDropdown.options.Add(new Dropdown.OptionData(num + "°"));
+				rotationDropdown.options.Add(new Dropdown.OptionData(rotations[i] + "°"));
 			}
 			rotationDropdown.RefreshShownValue();
 			rotationDropdown.value = 0;
@@ -345,9 +343,9 @@ namespace Torsatra.WorkingRegion
 		private void InitFileTypeDropdown()
 		{
 			fileTypeDropdown.options.Clear();
-			foreach (int item in Enum.GetValues(typeof(ExportFileType)))
+			foreach (ExportFileType fileType in Enum.GetValues(typeof(ExportFileType)))
 			{
-				fileTypeDropdown.options.Add(new Dropdown.OptionData(GetExportFileTypeName((ExportFileType)item)));
+				fileTypeDropdown.options.Add(new Dropdown.OptionData(GetExportFileTypeName(fileType)));
 			}
 			fileTypeDropdown.RefreshShownValue();
 			fileTypeDropdown.value = 0;
@@ -356,11 +354,9 @@ namespace Torsatra.WorkingRegion
 		private void InitFrameRateDropdown()
 		{
 			frameRateDropdown.options.Clear();
-			float[] array = fps;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < fps.Length; i++)
 			{
-				float num = array[i];
-				frameRateDropdown.options.Add(new Dropdown.OptionData(num + " Fps"));
+				frameRateDropdown.options.Add(new Dropdown.OptionData(fps[i] + " Fps"));
 			}
 			frameRateDropdown.RefreshShownValue();
 			frameRateDropdown.value = 8;
@@ -405,9 +401,9 @@ namespace Torsatra.WorkingRegion
 		private void InitCodecDropdown()
 		{
 			codecDropdown.options.Clear();
-			foreach (int item in Enum.GetValues(typeof(ExportCodecs)))
+			foreach (ExportCodecs codec in Enum.GetValues(typeof(ExportCodecs)))
 			{
-				codecDropdown.options.Add(new Dropdown.OptionData(((ExportCodecs)item).ToString()));
+				codecDropdown.options.Add(new Dropdown.OptionData(codec.ToString()));
 			}
 			codecDropdown.RefreshShownValue();
 			codecDropdown.value = 0;
