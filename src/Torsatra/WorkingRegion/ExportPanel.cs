@@ -25,8 +25,7 @@ namespace Torsatra.WorkingRegion
 		private const int DEFAULT_FILE_TYPE_DROPDOWN_VALUE = 0;
 
 		/// <summary>
-		/// Index into fps, selecting 30 fps; InitFrameRateDropdown sets the same index as a
-		/// literal.
+		/// Index into fps, selecting 30 fps.
 		/// </summary>
 		private const int DEFAULT_FRAME_RATE_DROPDOWN_VALUE = 8;
 
@@ -337,7 +336,7 @@ namespace Torsatra.WorkingRegion
 				rotationDropdown.options.Add(new Dropdown.OptionData(rotations[i] + "°"));
 			}
 			rotationDropdown.RefreshShownValue();
-			rotationDropdown.value = 0;
+			rotationDropdown.value = DEFAULT_ROTATION_DROPDOWN_VALUE;
 		}
 
 		private void InitFileTypeDropdown()
@@ -348,7 +347,7 @@ namespace Torsatra.WorkingRegion
 				fileTypeDropdown.options.Add(new Dropdown.OptionData(GetExportFileTypeName(fileType)));
 			}
 			fileTypeDropdown.RefreshShownValue();
-			fileTypeDropdown.value = 0;
+			fileTypeDropdown.value = DEFAULT_FILE_TYPE_DROPDOWN_VALUE;
 		}
 
 		private void InitFrameRateDropdown()
@@ -359,7 +358,7 @@ namespace Torsatra.WorkingRegion
 				frameRateDropdown.options.Add(new Dropdown.OptionData(fps[i] + " Fps"));
 			}
 			frameRateDropdown.RefreshShownValue();
-			frameRateDropdown.value = 8;
+			frameRateDropdown.value = DEFAULT_FRAME_RATE_DROPDOWN_VALUE;
 		}
 
 		/// <summary>
@@ -406,7 +405,7 @@ namespace Torsatra.WorkingRegion
 				codecDropdown.options.Add(new Dropdown.OptionData(codec.ToString()));
 			}
 			codecDropdown.RefreshShownValue();
-			codecDropdown.value = 0;
+			codecDropdown.value = DEFAULT_CODEC_DROPDOWN_VALUE;
 		}
 
 		/// <summary>
@@ -891,7 +890,7 @@ namespace Torsatra.WorkingRegion
 				{
 					animationLoopDurationSlider.value = minFacebookSliderValue;
 				}
-				fileTypeDropdown.value = 0;
+				fileTypeDropdown.value = DEFAULT_FILE_TYPE_DROPDOWN_VALUE;
 				fileTypeDropdown.interactable = false;
 				hintText.SetActive(true);
 				animationLoopDurationMinText.text = minFacebookSliderValue.ToString();
