@@ -608,25 +608,25 @@ namespace Torsatra.WorkingRegion
 					CheckExportImageBounds();
 				}
 				string text = string.Empty;
-				if (data.Width < 100)
+				if (data.Width < MIN_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be greater or equal " + 100 + "px\n";
+					text = text + "Width must be greater or equal " + MIN_EXPORT_SIZE + "px\n";
 				}
-				if (data.Width > 4096)
+				if (data.Width > MAX_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be less or equal " + 4096 + "px\n";
+					text = text + "Width must be less or equal " + MAX_EXPORT_SIZE + "px\n";
 				}
-				if (data.Height < 100)
+				if (data.Height < MIN_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be greater or equal " + 100 + "px";
+					text = text + "Height must be greater or equal " + MIN_EXPORT_SIZE + "px";
 				}
-				if (data.Height > 4096)
+				if (data.Height > MAX_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be less or equal " + 4096 + "px";
+					text = text + "Height must be less or equal " + MAX_EXPORT_SIZE + "px";
 				}
 				if (!string.IsNullOrEmpty(text))
 				{
