@@ -607,30 +607,30 @@ namespace Torsatra.WorkingRegion
 				{
 					CheckExportImageBounds();
 				}
-				string text = string.Empty;
+				string errors = string.Empty;
 				if (data.Width < MIN_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be greater or equal " + MIN_EXPORT_SIZE + "px\n";
+					errors = errors + "Width must be greater or equal " + MIN_EXPORT_SIZE + "px\n";
 				}
 				if (data.Width > MAX_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be less or equal " + MAX_EXPORT_SIZE + "px\n";
+					errors = errors + "Width must be less or equal " + MAX_EXPORT_SIZE + "px\n";
 				}
 				if (data.Height < MIN_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be greater or equal " + MIN_EXPORT_SIZE + "px";
+					errors = errors + "Height must be greater or equal " + MIN_EXPORT_SIZE + "px";
 				}
 				if (data.Height > MAX_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be less or equal " + MAX_EXPORT_SIZE + "px";
+					errors = errors + "Height must be less or equal " + MAX_EXPORT_SIZE + "px";
 				}
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(errors))
 				{
-					throw new Exception(text);
+					throw new Exception(errors);
 				}
 				ExportImage();
 			}
