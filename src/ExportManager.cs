@@ -167,7 +167,7 @@ public class ExportManager : MonoBehaviour
         arguments += string.Format("-vf \"scale=(iw*sar)*min({0}/(iw*sar)\\,{1}/ih):ih*min({0}/(iw*sar)\\,{1}/ih), pad={0}:{1}:({0}-iw*min({0}/iw\\,{1}/ih))/2:({1}-ih*min({0}/iw\\,{1}/ih))/2\"", dataToExport.ExportWidth, dataToExport.ExportHeight);
 
         string videoBitrate = GetVideoBitrate(dataToExport.ExportWidth, dataToExport.ExportHeight, dataToExport.FpsValue);
-        arguments += GetVideoName(dataToExport.Name, dataToExport.FileType, dataToExport.Codec, videoBitrate);
+        arguments += GetOutputArguments(dataToExport.Name, dataToExport.FileType, dataToExport.Codec, videoBitrate);
 
         var startInfo = new ProcessStartInfo();
         startInfo.FileName = FFMPEG.FfmpegMain.InitializeFfmpegPath();
@@ -293,42 +293,42 @@ public class ExportManager : MonoBehaviour
         Destroy(frameTexture);
     }
 
-    public static string GetVideoName(string exportVideoPath, ExportFileType videoType, ExportCodecs codec, string bitrate)
+    public static string GetOutputArguments(string exportVideoPath, ExportFileType videoType, ExportCodecs codec, string bitrate)
     {
-        string videoName = string.Empty;
+        string outputArguments = string.Empty;
 
         switch(videoType)
         {   
             case ExportFileType.GIF:
                 {
-                    videoName = string.Format(" \"{0}\"", exportVideoPath);
+                    outputArguments = string.Format(" \"{0}\"", exportVideoPath);
                 }
                 break;
             case ExportFileType.MP4:
                 {
                     // yuv420p keeps H.264 output playable in common players. The file extension
                     // picks the container.
-                    videoName = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
+                    outputArguments = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
                 }
                 break;
             case ExportFileType.MOV:
                 {
-                    videoName = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
+                    outputArguments = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
                 }
                 break;
             case ExportFileType.FLV:
                 {
-                    videoName = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
+                    outputArguments = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
                 }
                 break;
             default:
                 {
-                    videoName = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
+                    outputArguments = " -vcodec libx264 -pix_fmt yuv420p -b:v " + bitrate + " \"" + exportVideoPath + "\"";
                 }
                 break;
         }
 
-        return videoName;
+        return outputArguments;
     }
 
     private string GetVideoBitrate(int width, int height, float fps)
