@@ -115,10 +115,8 @@ namespace PicAnimate.WorkingRegion {
         /// </summary>
         private float exportRatio = 1;
         public void Awake() {
-            // Kept equal to minSliderValue and maxSliderValue so the labels set below match the
-            // slider range.
-            animationLoopDurationSlider.minValue = 2;
-            animationLoopDurationSlider.maxValue = 44;
+            animationLoopDurationSlider.minValue = minSliderValue;
+            animationLoopDurationSlider.maxValue = maxSliderValue;
             
             animationLoopDurationMinText.text = minSliderValue.ToString();
             animationloopDurationMaxText.text = maxSliderValue.ToString();
