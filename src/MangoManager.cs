@@ -200,15 +200,15 @@ public class VidelloManager : MonoBehaviour
     /// </summary>
     private void ParseErrorCode(string json, string error)
     {
-        VidelloError metadata = null;
+        VidelloError videlloError = null;
         try
         {
-            metadata = JsonUtility.FromJson<VidelloError>(json);
+            videlloError = JsonUtility.FromJson<VidelloError>(json);
         }
         catch (System.ArgumentException)
         {
         }
-        bool hasError = metadata != null && metadata.metadata != null && !string.IsNullOrEmpty(metadata.metadata.error);
-        OnApiError.Invoke(hasError ? metadata.metadata.error : error);
+        bool hasError = videlloError != null && videlloError.metadata != null && !string.IsNullOrEmpty(videlloError.metadata.error);
+        OnApiError.Invoke(hasError ? videlloError.metadata.error : error);
     }
 }
