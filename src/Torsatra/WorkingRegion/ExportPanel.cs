@@ -25,8 +25,7 @@ namespace Torsatra.WorkingRegion
 		private const int DEFAULT_FILE_TYPE_DROPDOWN_VALUE = 0;
 
 		/// <summary>
-		/// Index into fps, selecting 30 fps; InitFrameRateDropdown sets the same index as a
-		/// literal.
+		/// Index into fps, selecting 30 fps.
 		/// </summary>
 		private const int DEFAULT_FRAME_RATE_DROPDOWN_VALUE = 8;
 
@@ -332,38 +331,34 @@ namespace Torsatra.WorkingRegion
 		private void InitRotationDropdown()
 		{
 			rotationDropdown.options.Clear();
-			int[] array = rotations;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < rotations.Length; i++)
 			{
-				int num = array[i];
-				rotationDropdown.options.Add(new Dropdown.OptionData(num + "°"));
+				rotationDropdown.options.Add(new Dropdown.OptionData(rotations[i] + "°"));
 			}
 			rotationDropdown.RefreshShownValue();
-			rotationDropdown.value = 0;
+			rotationDropdown.value = DEFAULT_ROTATION_DROPDOWN_VALUE;
 		}
 
 		private void InitFileTypeDropdown()
 		{
 			fileTypeDropdown.options.Clear();
-			foreach (int item in Enum.GetValues(typeof(ExportFileType)))
+			foreach (ExportFileType fileType in Enum.GetValues(typeof(ExportFileType)))
 			{
-				fileTypeDropdown.options.Add(new Dropdown.OptionData(GetExportFileTypeName((ExportFileType)item)));
+				fileTypeDropdown.options.Add(new Dropdown.OptionData(GetExportFileTypeName(fileType)));
 			}
 			fileTypeDropdown.RefreshShownValue();
-			fileTypeDropdown.value = 0;
+			fileTypeDropdown.value = DEFAULT_FILE_TYPE_DROPDOWN_VALUE;
 		}
 
 		private void InitFrameRateDropdown()
 		{
 			frameRateDropdown.options.Clear();
-			float[] array = fps;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < fps.Length; i++)
 			{
-				float num = array[i];
-				frameRateDropdown.options.Add(new Dropdown.OptionData(num + " Fps"));
+				frameRateDropdown.options.Add(new Dropdown.OptionData(fps[i] + " Fps"));
 			}
 			frameRateDropdown.RefreshShownValue();
-			frameRateDropdown.value = 8;
+			frameRateDropdown.value = DEFAULT_FRAME_RATE_DROPDOWN_VALUE;
 		}
 
 		/// <summary>
@@ -405,12 +400,12 @@ namespace Torsatra.WorkingRegion
 		private void InitCodecDropdown()
 		{
 			codecDropdown.options.Clear();
-			foreach (int item in Enum.GetValues(typeof(ExportCodecs)))
+			foreach (ExportCodecs codec in Enum.GetValues(typeof(ExportCodecs)))
 			{
-				codecDropdown.options.Add(new Dropdown.OptionData(((ExportCodecs)item).ToString()));
+				codecDropdown.options.Add(new Dropdown.OptionData(codec.ToString()));
 			}
 			codecDropdown.RefreshShownValue();
-			codecDropdown.value = 0;
+			codecDropdown.value = DEFAULT_CODEC_DROPDOWN_VALUE;
 		}
 
 		/// <summary>
@@ -497,7 +492,7 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		public void OnEndEditWidth(string newValue)
 		{
-			if (resolutionDropdown.value != 0)
+			if (resolutionDropdown.value != CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				return;
 			}
@@ -519,24 +514,24 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		private void ValidateExportWidth(int width, bool updateHeight = true)
 		{
-			int num = (!keepAspectRatio.isOn) ? data.Height : Mathf.FloorToInt((float)width / exportRatio);
+			int height = (!keepAspectRatio.isOn) ? data.Height : Mathf.FloorToInt(width / exportRatio);
 			ShowHideWidthInputWarning(false);
 			data.Width = width;
-			if (resolutionDropdown.value == 0 && updateHeight)
+			if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE && updateHeight)
 			{
-				heightInput.text = num.ToString();
-				ValidateExportHeight(num, false);
+				heightInput.text = height.ToString();
+				ValidateExportHeight(height, false);
 			}
-			else if (resolutionDropdown.value == 0)
+			else if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
-				data.ExportHeight = ((num % 2 != 1) ? num : (num + 1));
+				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
 			}
 		}
 
 		public void OnEndEditHeight(string newValue)
 		{
-			if (resolutionDropdown.value != 0)
+			if (resolutionDropdown.value != CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				return;
 			}
@@ -556,17 +551,17 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		private void ValidateExportHeight(int height, bool updateWidth = true)
 		{
-			int num = (!keepAspectRatio.isOn) ? data.Width : Mathf.FloorToInt((float)height * exportRatio);
+			int width = (!keepAspectRatio.isOn) ? data.Width : Mathf.FloorToInt(height * exportRatio);
 			ShowHideHeightInputWarning(false);
 			data.Height = height;
-			if (resolutionDropdown.value == 0 && updateWidth)
+			if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE && updateWidth)
 			{
-				widthInput.text = num.ToString();
-				ValidateExportWidth(num, false);
+				widthInput.text = width.ToString();
+				ValidateExportWidth(width, false);
 			}
-			else if (resolutionDropdown.value == 0)
+			else if (resolutionDropdown.value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
-				data.ExportWidth = ((num % 2 != 1) ? num : (num + 1));
+				data.ExportWidth = ((width % 2 != 1) ? width : (width + 1));
 				data.ExportHeight = ((height % 2 != 1) ? height : (height + 1));
 			}
 		}
@@ -612,30 +607,30 @@ namespace Torsatra.WorkingRegion
 				{
 					CheckExportImageBounds();
 				}
-				string text = string.Empty;
-				if (data.Width < 100)
+				string errors = string.Empty;
+				if (data.Width < MIN_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be greater or equal " + 100 + "px\n";
+					errors = errors + "Width must be greater or equal " + MIN_EXPORT_SIZE + "px\n";
 				}
-				if (data.Width > 4096)
+				if (data.Width > MAX_EXPORT_SIZE)
 				{
 					ShowHideWidthInputWarning(true);
-					text = text + "Width must be less or equal " + 4096 + "px\n";
+					errors = errors + "Width must be less or equal " + MAX_EXPORT_SIZE + "px\n";
 				}
-				if (data.Height < 100)
+				if (data.Height < MIN_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be greater or equal " + 100 + "px";
+					errors = errors + "Height must be greater or equal " + MIN_EXPORT_SIZE + "px";
 				}
-				if (data.Height > 4096)
+				if (data.Height > MAX_EXPORT_SIZE)
 				{
 					ShowHideHeightInputWarning(true);
-					text = text + "Height must be less or equal " + 4096 + "px";
+					errors = errors + "Height must be less or equal " + MAX_EXPORT_SIZE + "px";
 				}
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(errors))
 				{
-					throw new Exception(text);
+					throw new Exception(errors);
 				}
 				ExportImage();
 			}
@@ -658,20 +653,20 @@ namespace Torsatra.WorkingRegion
 			{
 				new ExtensionFilter(exportFile.DisplayName, exportFile.FileExtension)
 			};
-			string text2 = StandaloneFileBrowser.SaveFilePanel("Select file for export animation", string.Empty, defaultName, extensions);
-			text2 = text2.Replace("file://", string.Empty);
-			if (!string.IsNullOrEmpty(text2))
+			string exportPath = StandaloneFileBrowser.SaveFilePanel("Select file for export animation", string.Empty, defaultName, extensions);
+			exportPath = exportPath.Replace("file://", string.Empty);
+			if (!string.IsNullOrEmpty(exportPath))
 			{
-				string extension = Path.GetExtension(text2);
+				string extension = Path.GetExtension(exportPath);
 				// Adds the extension if the chosen path lacks it; the comparison ignores case.
 				if (!extension.ToLower().Equals("." + exportFile.FileExtension.ToLower()))
 				{
-					text2 = $"{text2}.{exportFile.FileExtension}";
+					exportPath = $"{exportPath}.{exportFile.FileExtension}";
 				}
 				ShowHideWindow(false);
 				ExportData exportData = new ExportData
 				{
-					Name = text2,
+					Name = exportPath,
 					Width = data.Width,
 					ExportWidth = data.ExportWidth,
 					ExportHeight = data.ExportHeight,
@@ -723,97 +718,97 @@ namespace Torsatra.WorkingRegion
 			{
 				return;
 			}
-			Rect uVRect = CropMasking.Instance.UVRect;
-			float num = Mathf.RoundToInt(uVRect.width * (float)LayersController.Instance.OriginalTexture.width);
-			float num2 = Mathf.RoundToInt(uVRect.height * (float)LayersController.Instance.OriginalTexture.height);
-			float num3 = num / 1280f;
-			float num4 = num2 / 1280f;
-			exportRatio = num / num2;
-			if (exportRatio < 1.7777778f && exportRatio > 0.5625f)
+			Rect uvRect = CropMasking.Instance.UVRect;
+			float width = Mathf.RoundToInt(uvRect.width * LayersController.Instance.OriginalTexture.width);
+			float height = Mathf.RoundToInt(uvRect.height * LayersController.Instance.OriginalTexture.height);
+			float widthScale = width / HD_VIDEO_UPPER_BOUND;
+			float heightScale = height / HD_VIDEO_UPPER_BOUND;
+			exportRatio = width / height;
+			if (exportRatio < DEFAULT_EXPORT_RATIO && exportRatio > 0.5625f)
 			{
-				if (num3 > num4)
+				if (widthScale > heightScale)
 				{
-					num = 720f * exportRatio;
-					num2 = 720f;
+					width = HD_VIDEO_LOWER_BOUND * exportRatio;
+					height = HD_VIDEO_LOWER_BOUND;
 				}
 				else
 				{
-					num = 720f;
-					num2 = 720f / exportRatio;
+					width = HD_VIDEO_LOWER_BOUND;
+					height = HD_VIDEO_LOWER_BOUND / exportRatio;
 				}
 			}
-			else if (exportRatio > 1.7777778f)
+			else if (exportRatio > DEFAULT_EXPORT_RATIO)
 			{
-				if (num3 > num4)
+				if (widthScale > heightScale)
 				{
-					num = 1280f;
-					num2 = 1280f / exportRatio;
+					width = HD_VIDEO_UPPER_BOUND;
+					height = HD_VIDEO_UPPER_BOUND / exportRatio;
 				}
 				else
 				{
-					num = 1280f / exportRatio;
-					num2 = 1280f;
+					width = HD_VIDEO_UPPER_BOUND / exportRatio;
+					height = HD_VIDEO_UPPER_BOUND;
 				}
 			}
-			else if (num3 > num4)
+			else if (widthScale > heightScale)
 			{
-				num = 1280f;
-				num2 = 1280f / exportRatio;
+				width = HD_VIDEO_UPPER_BOUND;
+				height = HD_VIDEO_UPPER_BOUND / exportRatio;
 			}
 			else
 			{
-				num = 1280f * exportRatio;
-				num2 = 1280f;
+				width = HD_VIDEO_UPPER_BOUND * exportRatio;
+				height = HD_VIDEO_UPPER_BOUND;
 			}
-			// Each crop preset number fills in its own fixed size. Presets 0, 1 and 12 also store
-			// the computed size in data.
+			// Each crop preset fills in its own fixed size. The free, original and custom crops also
+			// store the computed size in data.
 			switch (CropMasking.Instance.CropPreset)
 			{
-			case 0:
-			case 1:
-			case 12:
-				data.Width = Mathf.FloorToInt(num);
-				data.Height = Mathf.FloorToInt(num2);
+			case Constants.CROP_TOOL_PANEL_FREE_CROP_INDEX:
+			case Constants.CROP_TOOL_PANEL_ORIGINAL_CROP_INDEX:
+			case Constants.CROP_TOOL_PANEL_CUSTOM_CROP_INDEX:
+				data.Width = Mathf.FloorToInt(width);
+				data.Height = Mathf.FloorToInt(height);
 				widthInput.text = data.Width.ToString();
 				heightInput.text = data.Height.ToString();
 				break;
-			case 2:
-				widthInput.text = Mathf.FloorToInt(num).ToString();
-				heightInput.text = Mathf.FloorToInt(num2).ToString();
+			case Constants.CROP_TOOL_PANEL_4_3_CROP_INDEX:
+				widthInput.text = Mathf.FloorToInt(width).ToString();
+				heightInput.text = Mathf.FloorToInt(height).ToString();
 				break;
-			case 3:
+			case Constants.CROP_TOOL_PANEL_FACEBOOK_CROP_INDEX:
 				widthInput.text = "820";
 				heightInput.text = "312";
 				break;
-			case 4:
+			case Constants.CROP_TOOL_PANEL_720_CROP_INDEX:
 				widthInput.text = "1280";
 				heightInput.text = "720";
 				break;
-			case 5:
+			case Constants.CROP_TOOL_PANEL_720_PORTRAIT_CROP_INDEX:
 				widthInput.text = "720";
 				heightInput.text = "1280";
 				break;
-			case 6:
+			case Constants.CROP_TOOL_PANEL_1080_CROP_INDEX:
 				widthInput.text = "1920";
 				heightInput.text = "1080";
 				break;
-			case 7:
+			case Constants.CROP_TOOL_PANEL_1080_PORTRAIT_CROP_INDEX:
 				widthInput.text = "1080";
 				heightInput.text = "1920";
 				break;
-			case 8:
+			case Constants.CROP_TOOL_PANEL_4K_CROP_INDEX:
 				widthInput.text = "3840";
 				heightInput.text = "2160";
 				break;
-			case 9:
+			case Constants.CROP_TOOL_PANEL_4K_PORTRAIT_CROP_INDEX:
 				widthInput.text = "2160";
 				heightInput.text = "3840";
 				break;
-			case 10:
+			case Constants.CROP_TOOL_PANEL_SQUARE_720_CROP_INDEX:
 				widthInput.text = "720";
 				heightInput.text = "720";
 				break;
-			case 11:
+			case Constants.CROP_TOOL_PANEL_SQUARE_1080_CROP_INDEX:
 				widthInput.text = "1080";
 				heightInput.text = "1080";
 				break;
@@ -854,10 +849,10 @@ namespace Torsatra.WorkingRegion
 		/// </summary>
 		public void OnResolutionOptionChanged(int value)
 		{
-			widthInput.interactable = (value == 0);
-			heightInput.interactable = (value == 0);
-			keepAspectRatio.interactable = (value == 0);
-			if (value == 0)
+			widthInput.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			heightInput.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			keepAspectRatio.interactable = (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE);
+			if (value == CUSTOM_RESOLUTION_DROPDOWN_VALUE)
 			{
 				data.Width = ((data.Width % 2 != 1) ? data.Width : (data.Width + 1));
 				data.Height = ((data.Height % 2 != 1) ? data.Height : (data.Height + 1));
@@ -895,7 +890,7 @@ namespace Torsatra.WorkingRegion
 				{
 					animationLoopDurationSlider.value = minFacebookSliderValue;
 				}
-				fileTypeDropdown.value = 0;
+				fileTypeDropdown.value = DEFAULT_FILE_TYPE_DROPDOWN_VALUE;
 				fileTypeDropdown.interactable = false;
 				hintText.SetActive(true);
 				animationLoopDurationMinText.text = minFacebookSliderValue.ToString();
