@@ -57,21 +57,17 @@ public class AnimationTests : SceneTest
         var line = Assert.Single(Lines.lines);
         Assert.Equal(new Vector2(100f / 512f, 100f / 256f), (Vector2)line.StartPosition);
         Assert.Equal(new Vector2(200f / 512f, 150f / 256f), (Vector2)line.EndPosition);
-        Find<TopPanelMenu>().Undo();
-        Host.RunFrames(1);
+        Undo();
         Assert.Empty(Lines.lines);
-        Find<TopPanelMenu>().Redo();
-        Host.RunFrames(1);
+        Redo();
         Assert.Single(Lines.lines);
 
         // A press and release that draw nothing (the delete tool on) add no step: the undone line can still be redone.
-        Click(Find<TopPanelMenu>().gameObject, "undoButton");
-        Host.RunFrames(1);
+        Undo();
         AnimationPoints.Instance.DeletePointsToggle.isOn = true;
         Reopen(Scenes.Get<Toggle>(AnimationPoints.Instance, "animationPointsToggle"));
         AddLine(300, 100, 400, 100);
-        Click(Find<TopPanelMenu>().gameObject, "redoButton");
-        Host.RunFrames(1);
+        Redo();
         Assert.Single(Lines.lines);
     }
 
@@ -84,10 +80,8 @@ public class AnimationTests : SceneTest
         {
             AddLine(20 + 40 * i, 50, 20 + 40 * i, 80);
         }
-        Find<TopPanelMenu>().Undo();
-        Host.RunFrames(1);
-        Find<TopPanelMenu>().Redo();
-        Host.RunFrames(1);
+        Undo();
+        Redo();
         AddLine(400, 200, 450, 200);
         Assert.Equal(10, Lines.lines.Count);
         Assert.Null(Popup());
@@ -165,8 +159,7 @@ public class AnimationTests : SceneTest
         var line = Object.FindObjectsOfType<LineController>().Single(l => l.Line.ID == Lines.lines[1].ID);
         line.GetComponentInChildren<Toggle>().GetComponent<EventTrigger>().OnPointerDown(press);
         Assert.Single(Lines.lines);
-        Find<TopPanelMenu>().Undo();
-        Host.RunFrames(1);
+        Undo();
         Assert.Equal(2, Lines.lines.Count);
     }
 
@@ -180,7 +173,7 @@ public class AnimationTests : SceneTest
         Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.QuickLoop;
         Assert.Equal((1, 3, 1.5), (data.preset, data.mode, data.seconds));
         Assert.Single(Scenes.Get<System.Collections.IList>(UndoController.Instance, "actions"));
-        Find<TopPanelMenu>().Undo();
+        Undo();
         Assert.Equal((0, 0, 2.0), (data.preset, data.mode, data.seconds));
 
         var seconds = Scenes.Get<Slider>(properties, "secondsSlider");
@@ -194,14 +187,14 @@ public class AnimationTests : SceneTest
         drag.OnBeginDrag(null);
         seconds.value = 5;
         drag.OnEndDrag(null);
-        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Undo();
         Assert.Equal((1, 1.5), (data.preset, data.seconds));
 
         // Undoing a preset change brings back the easing chosen under Default Roll.
         Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.DefaultRoll;
         Scenes.Get<Dropdown>(properties, "easingDropDown").value = (int)AnimationEasing.Sine;
         Scenes.Get<Dropdown>(properties, "preset").value = (int)AnimationPresetsEnum.QuickLoop;
-        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Undo();
         Assert.Equal((0, (int)AnimationEasing.Sine), (data.preset, data.easing));
 
         Scenes.Get<Dropdown>(properties, "fpsDropDown").value = 0;
@@ -255,7 +248,7 @@ public class AnimationTests : SceneTest
         reverse.GetComponent<EventTrigger>().OnPointerDown(null);
         reverse.isOn = !reverse.isOn;
         reverse.GetComponent<EventTrigger>().OnPointerClick(null);
-        Find<TopPanelMenu>().Undo();
+        Undo();
         data = ProjectManager.Instance.Data.animationPropertiesData;
         Assert.Equal(before, (data.isReverseAnimation, data.seconds, data.preset));
     }

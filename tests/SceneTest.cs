@@ -62,6 +62,20 @@ public abstract class SceneTest : IDisposable
         toggle.isOn = true;
     }
 
+    /// <summary>Clicks the top panel's undo button and lets the step run a frame.</summary>
+    protected static void Undo()
+    {
+        Click(Find<TopPanelMenu>().gameObject, "undoButton");
+        Host.RunFrames(1);
+    }
+
+    /// <summary>Clicks the top panel's redo button and lets the step run a frame.</summary>
+    protected static void Redo()
+    {
+        Click(Find<TopPanelMenu>().gameObject, "redoButton");
+        Host.RunFrames(1);
+    }
+
     /// <summary>Opens the working region's File menu with its toggle.</summary>
     protected static Torsatra.FileMenu OpenMenu()
     {

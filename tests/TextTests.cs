@@ -34,12 +34,6 @@ public class TextTests : SceneTest
         control.GetComponent<EventTrigger>().OnPointerClick(Pointer());
     }
 
-    private static void Undo()
-    {
-        Find<TopPanelMenu>().Undo();
-        Host.RunFrames(1);
-    }
-
     [Fact]
     public void ATextIsAddedStyledDraggedUndoneAndRemoved()
     {

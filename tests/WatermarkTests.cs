@@ -154,15 +154,14 @@ public class WatermarkTests : SceneTest
         Assert.Equal(Vector2.one, rect.anchorMax);
 
         // A release after an undo, then after a redo, records the opacity that was shown before it.
-        var top = Find<TopPanelMenu>().gameObject;
         slider.value = 0.8f;
         slider.GetComponent<EventTrigger>().OnPointerUp(new PointerEventData(EventSystem.current));
-        Click(top, "undoButton");
+        Undo();
         Assert.Equal(0.5f, ProjectManager.Instance.Data.watermarkData.Opaque);
-        Click(top, "redoButton");
+        Redo();
         slider.value = 0.3f;
         slider.GetComponent<EventTrigger>().OnPointerUp(new PointerEventData(EventSystem.current));
-        Click(top, "undoButton");
+        Undo();
         Assert.Equal(0.8f, ProjectManager.Instance.Data.watermarkData.Opaque);
     }
 
